@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-public class gameSystem
+public partial class gameSystem
 {
 	/// <summary>
 	/// Runs the field menu once per frame. Only one branch of the main chain runs, in priority

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ModalDialog : MonoBehaviour {
+	public class ModalBool {
+		public ModalBool(bool b) { }
+	}
+}
