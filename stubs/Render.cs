@@ -1,0 +1,259 @@
+// Stands in for the Unity engine: cameras, lights, particles, renderers, materials, textures, fonts,
+// animation and sound clips. Nothing is drawn or played: each keeps the values set on it. The camera's
+// projection between world and viewport is computed for real.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	public class Camera : Behaviour
+	{
+		public float depth;
+		public int cullingMask = -1;
+		public Rect rect = new Rect(0, 0, 1, 1);
+		public bool orthographic;
+		public float orthographicSize = 5f;
+		public float fieldOfView = 60f;
+		public float near = 0.3f;
+		public float far = 1000f;
+		public Color backgroundColor = Color.black;
+
+		public float pixelWidth { get { return Screen.width * rect.width; } }
+		public float pixelHeight { get { return Screen.height * rect.height; } }
+		public float aspect { get { return pixelHeight > 0 ? pixelWidth / pixelHeight : 1f; } }
+
+		void HalfSize(float dist, out float hw, out float hh)
+		{
+			hh = orthographic ? orthographicSize : dist * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+			hw = hh * aspect;
+		}
+
+		public Vector3 WorldToViewportPoint(Vector3 p)
+		{
+			Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+			HalfSize(local.z, out float hw, out float hh);
+			if (hw == 0 || hh == 0) return new Vector3(0.5f, 0.5f, local.z);
+			return new Vector3(local.x / hw * 0.5f + 0.5f, local.y / hh * 0.5f + 0.5f, local.z);
+		}
+
+		public Vector3 ViewportToWorldPoint(Vector3 v)
+		{
+			HalfSize(v.z, out float hw, out float hh);
+			Vector3 local = new Vector3((v.x - 0.5f) * 2f * hw, (v.y - 0.5f) * 2f * hh, v.z);
+			return transform.position + transform.rotation * local;
+		}
+
+		public Ray ViewportPointToRay(Vector3 v)
+		{
+			Vector3 nearPoint = ViewportToWorldPoint(new Vector3(v.x, v.y, near));
+			Vector3 origin = orthographic ? nearPoint : transform.position;
+			Vector3 dir = orthographic ? transform.forward : nearPoint - transform.position;
+			return new Ray(origin, dir);
+		}
+	}
+
+	public class Light : Behaviour
+	{
+		public float range = 10f;
+		public float intensity = 1f;
+		public Color color = Color.white;
+	}
+
+	public class ParticleSystem : Component
+	{
+		public float time;
+		public float startSize = 1f;
+		public Color startColor = Color.white;
+		public float playbackSpeed = 1f;
+		public float duration = 1f;
+		public bool loop;
+
+		/// <summary>A system lives while it loops or its time has not run past its duration.</summary>
+		public bool IsAlive() { return loop || time < duration; }
+		public bool IsAlive(bool withChildren) { return IsAlive(); }
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public Material[] materials = new Material[] { new Material() };
+		public Material material { get { return materials.Length > 0 ? materials[0] : null; } set { materials = new[] { value }; } }
+	}
+
+	public class Material : Object
+	{
+		public Texture mainTexture;
+		public Color color = Color.white;
+		public int renderQueue;
+		public Material() { }
+		public Material(Material source) { mainTexture = source.mainTexture; color = source.color; name = source.name; }
+	}
+
+	public class Texture : Object
+	{
+		public int width;
+		public int height;
+	}
+
+	public enum TextureFormat { ARGB32, RGBA32, RGB24 }
+
+	public class Texture2D : Texture
+	{
+		Color[] pixels;
+
+		public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, false) { }
+
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		{
+			this.width = width;
+			this.height = height;
+			pixels = new Color[Math.Max(0, width * height)];
+		}
+
+		/// <summary>Reads the size of a PNG (from its header); the pixels stay blank.</summary>
+		internal static Texture2D FromImageFile(string path)
+		{
+			byte[] head = new byte[24];
+			using (FileStream fs = File.OpenRead(path)) fs.Read(head, 0, head.Length);
+			int w = 1, h = 1;
+			if (head[1] == 'P' && head[2] == 'N' && head[3] == 'G') {
+				w = head[16] << 24 | head[17] << 16 | head[18] << 8 | head[19];
+				h = head[20] << 24 | head[21] << 16 | head[22] << 8 | head[23];
+			}
+			return new Texture2D(w, h);
+		}
+
+		/// <summary>Takes the size from PNG data; the pixels stay blank.</summary>
+		public bool LoadImage(byte[] data)
+		{
+			if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
+			width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
+			height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
+			pixels = new Color[width * height];
+			return true;
+		}
+
+		public Color[] GetPixels(int miplevel) { return (Color[])pixels.Clone(); }
+		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
+
+		/// <summary>Reads from the screen, which the stand-in never draws: the pixels come out black.</summary>
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+			for (int y = 0; y < (int)source.height; y++)
+				for (int x = 0; x < (int)source.width; x++) {
+					int i = (destY + y) * width + destX + x;
+					if (i >= 0 && i < pixels.Length) pixels[i] = Color.black;
+				}
+		}
+
+		public void Apply() { }
+	}
+
+	public struct CharacterInfo
+	{
+		public int index;
+		public Rect uv;
+		public Rect vert;
+		public float width;
+		public bool flipped;
+	}
+
+	/// <summary>A font with a fixed glyph grid on a blank texture: 16 columns, square cells of its size.</summary>
+	public class Font : Object
+	{
+		public readonly Material material = new Material { mainTexture = new Texture2D(1024, 1024) };
+		public int fontSize = 24;
+
+		public bool GetCharacterInfo(char ch, out CharacterInfo info)
+		{
+			int cells = 1024 / fontSize, i = ch % (cells * cells);
+			float cw = fontSize / 1024f;
+			float w = ch < 0x100 ? fontSize / 2 : fontSize;
+			info = new CharacterInfo {
+				index = ch,
+				width = w,
+				uv = new Rect(i % cells * cw, i / cells * cw, cw * w / fontSize, cw),
+				vert = new Rect(0, 0, w, -fontSize),
+			};
+			return true;
+		}
+	}
+
+	public static class GL
+	{
+		public static Color clearColor;
+		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth)
+		{
+			if (clearColor) GL.clearColor = backgroundColor;
+		}
+	}
+
+	public static class RenderSettings
+	{
+		public static Color ambientLight = Color.white;
+	}
+
+	public class AnimationState
+	{
+		public string name;
+		public float length = 1f;
+		public float speed = 1f;
+		public float time;
+		public int layer;
+		internal bool playing;
+	}
+
+	/// <summary>Clips by name; Play and Stop keep which are playing, and each frame's Update of the
+	/// host moves their time on.</summary>
+	public class Animation : Behaviour
+	{
+		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+		public bool playAutomatically = true;
+		public AnimationClip clip = new AnimationClip { name = "wait00" };
+
+		public AnimationState this[string name] {
+			get {
+				if (!states.TryGetValue(name, out AnimationState s)) states[name] = s = new AnimationState { name = name };
+				return s;
+			}
+		}
+
+		public bool Play(string name)
+		{
+			AnimationState s = this[name];
+			foreach (AnimationState o in states.Values) if (o.layer == s.layer) o.playing = false;
+			s.playing = true;
+			s.time = 0;
+			return true;
+		}
+
+		public void Stop(string name) { AnimationState s = this[name]; s.playing = false; s.time = 0; }
+
+		public bool IsPlaying(string name) { return states.TryGetValue(name, out AnimationState s) && s.playing; }
+
+		/// <summary>Moves the playing clips on by one frame; a clip that reaches its end stops.</summary>
+		public void Step(float dt)
+		{
+			foreach (AnimationState s in states.Values) {
+				if (!s.playing) continue;
+				s.time += dt * s.speed;
+				if (s.time >= s.length) { s.time = 0; s.playing = false; }
+			}
+		}
+
+		internal override Component CloneComponent()
+		{
+			Animation a = (Animation)base.CloneComponent();
+			typeof(Animation).GetField("states", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(a, new Dictionary<string, AnimationState>());
+			return a;
+		}
+	}
+
+	public class AnimationClip : Object { }
+
+	public class AudioClip : Object
+	{
+		public float length;
+	}
+}
