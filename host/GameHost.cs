@@ -1,0 +1,72 @@
+// Does Unity's part of starting the game and no more: builds the scene's objects, sends the messages
+// each frame, and feeds Input from outside.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class GameHost
+{
+	readonly HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
+	int releaseIn;
+	Vector2 pointer;
+
+	/// <summary>The scene: "MainCamera" with a Camera, GSYS and GPLAY, and "Particle2" with ParticleScript2.</summary>
+	public void Boot()
+	{
+		GameObject main = new GameObject("MainCamera");
+		main.AddComponent<Camera>();
+		main.AddComponent<GSYS>();
+		main.AddComponent<GPLAY>();
+		GameObject particle = new GameObject("Particle2");
+		particle.AddComponent<ParticleScript2>();
+		StartNew();
+	}
+
+	static IEnumerable<MonoBehaviour> Live()
+	{
+		return GameObject.AllObjects().SelectMany(g => g.GetComponentsInChildren<MonoBehaviour>()).Distinct().ToList();
+	}
+
+	/// <summary>Awake then Start, once, to every behaviour not seen yet (also effect objects made later).</summary>
+	void StartNew()
+	{
+		List<MonoBehaviour> fresh = Live().Where(b => !started.Contains(b)).ToList();
+		foreach (MonoBehaviour b in fresh) { started.Add(b); b.SendMessage("Awake"); }
+		foreach (MonoBehaviour b in fresh) b.SendMessage("Start");
+	}
+
+	/// <summary>One frame: Update to every live enabled behaviour, the coroutines, OnPreRender, OnGUI.</summary>
+	public void Frame()
+	{
+		StartNew();
+		foreach (MonoBehaviour b in Live()) if (b.enabled && b.gameObject != null && GameObject.Find(b.gameObject.name) != null) b.SendMessage("Update");
+		MonoBehaviour.StepCoroutines();
+		foreach (GameObject g in GameObject.AllObjects()) {
+			foreach (Animation a in g.GetComponentsInChildren<Animation>()) a.Step(Time.deltaTime);
+			foreach (ParticleSystem p in g.GetComponentsInChildren<ParticleSystem>()) p.time += Time.deltaTime * p.playbackSpeed;
+		}
+		foreach (MonoBehaviour b in Live().Where(b => b.GetComponent<Camera>() != null)) b.SendMessage("OnPreRender");
+		foreach (MonoBehaviour b in Live()) if (b.enabled) b.SendMessage("OnGUI");
+		GUI.click = null;
+		Input.EndFrame();
+		Time.NextFrame();
+		if (releaseIn > 0 && --releaseIn == 0) Input.SetPointer(pointer.x, pointer.y, false);
+	}
+
+	/// <summary>A tap at (x, y) in screen pixels, origin top left: pressed for the next frame, then let go.</summary>
+	public void Tap(float x, float y)
+	{
+		pointer = new Vector2(x, Screen.height - y);
+		Input.SetPointer(pointer.x, pointer.y, true);
+		GUI.click = new Vector2(x, y);
+		releaseIn = 1;
+	}
+
+	/// <summary>A key pressed for one frame.</summary>
+	public void Key(KeyCode key)
+	{
+		Input.SetKey(key, true);
+		Frame();
+		Input.SetKey(key, false);
+	}
+}
