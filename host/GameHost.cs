@@ -24,7 +24,7 @@ public class GameHost
 
 	static IEnumerable<MonoBehaviour> Live()
 	{
-		return GameObject.AllObjects().SelectMany(g => g.GetComponentsInChildren<MonoBehaviour>()).Distinct().ToList();
+		return GameObject.AllObjects().Where(g => g.activeSelf).SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList();
 	}
 
 	/// <summary>Awake then Start, once, to every behaviour not seen yet (also effect objects made later).</summary>
@@ -39,11 +39,12 @@ public class GameHost
 	public void Frame()
 	{
 		StartNew();
-		foreach (MonoBehaviour b in Live()) if (b.enabled && b.gameObject != null && GameObject.Find(b.gameObject.name) != null) b.SendMessage("Update");
+		foreach (MonoBehaviour b in Live()) if (b.enabled && b.gameObject != null) b.SendMessage("Update");
 		MonoBehaviour.StepCoroutines();
 		foreach (GameObject g in GameObject.AllObjects()) {
-			foreach (Animation a in g.GetComponentsInChildren<Animation>()) a.Step(Time.deltaTime);
-			foreach (ParticleSystem p in g.GetComponentsInChildren<ParticleSystem>()) p.time += Time.deltaTime * p.playbackSpeed;
+			foreach (Animation a in g.GetComponents<Animation>()) a.Step(Time.deltaTime);
+			foreach (AudioSource a in g.GetComponents<AudioSource>()) a.Step(Time.deltaTime);
+			foreach (ParticleSystem p in g.GetComponents<ParticleSystem>()) p.time += Time.deltaTime * p.playbackSpeed;
 		}
 		foreach (MonoBehaviour b in Live().Where(b => b.GetComponent<Camera>() != null)) b.SendMessage("OnPreRender");
 		foreach (MonoBehaviour b in Live()) if (b.enabled) b.SendMessage("OnGUI");

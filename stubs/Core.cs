@@ -66,6 +66,12 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		public int layer;
 		public readonly Transform transform;
+		bool activeSelf_ = true;
+
+		/// <summary>An inactive object is not found by Find and gets no messages.</summary>
+		public bool active { get { return activeSelf_; } set { activeSelf_ = value; } }
+		public bool activeSelf { get { return activeSelf_; } }
+		public void SetActive(bool value) { activeSelf_ = value; }
 
 		public GameObject() : this("New Game Object") { }
 
@@ -82,7 +88,7 @@ namespace UnityEngine
 
 		public static GameObject Find(string name)
 		{
-			return all.FirstOrDefault(g => g.name == name);
+			return all.FirstOrDefault(g => g.name == name && g.activeSelf);
 		}
 
 		public T AddComponent<T>() where T : Component, new() { return (T)Attach(new T()); }
@@ -100,6 +106,8 @@ namespace UnityEngine
 		internal Component[] Components() { return components.ToArray(); }
 
 		public T GetComponent<T>() where T : class { return components.OfType<T>().FirstOrDefault(); }
+
+		public T[] GetComponents<T>() where T : class { return components.OfType<T>().ToArray(); }
 
 		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type); }
 

@@ -256,4 +256,24 @@ namespace UnityEngine
 	{
 		public float length;
 	}
+
+	/// <summary>Plays nothing: keeps its clip, volume and loop, and whether it plays or is paused.
+	/// A clip that does not loop counts as playing until the host has run its length in frames.</summary>
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public bool loop;
+		public float time;
+		bool playing, paused;
+
+		public bool isPlaying { get { return playing && !paused && (loop || clip == null || time < clip.length); } }
+		public void Play() { playing = true; paused = false; time = 0; }
+		public void Stop() { playing = paused = false; time = 0; }
+		public void Pause() { paused = true; }
+		public void UnPause() { paused = false; }
+
+		/// <summary>Host: the clip's time moves on by one frame.</summary>
+		public void Step(float dt) { if (playing && !paused) time += dt; }
+	}
 }
