@@ -35,7 +35,7 @@ public partial class gameSystem{
 	private void tag_area_draw( gameSystem.GameLib app , int idx ) {
 		set_draw_ofs(0, 0) ;
 		if(app.btl_pha == 7 || 
-			(app.btl_pha == 6 && (this.skill_data_tbl[app.skillIdxSta][11] != -2 && this.skill_data_tbl[app.skillIdxSta][3] != 2)) || 
+			(app.btl_pha == 6 && (skill_data_tbl[app.skillIdxSta][11] != -2 && skill_data_tbl[app.skillIdxSta][3] != 2)) || 
 			(app.btl_pha == 4 && (app.btl_moji_flg & 2048) != 0)
 		){
 			int tag_x = this.pos_x_get( app , idx , ( int )this.shared_data.btl_chr_down_x[idx]) ;
@@ -427,7 +427,7 @@ public partial class gameSystem{
 				if(app.mov_yuka_x[midx] != 0 || app.mov_yuka_y[midx] != 0){
 					app.gchr_object_x[cidx] += app.mov_yuka_x[midx];
 					app.gchr_object_y[cidx] += app.mov_yuka_y[midx];
-					app.gchr_spd[cidx] = maze;
+					app.gchr_spd[cidx] = (short)maze;
 					app.gchr_flg[cidx] |= 64 | 2048;
 					app.sftKeyChg = 0;
 					app.sftKeyChg2 = 0;
@@ -551,7 +551,7 @@ public partial class gameSystem{
 
 		if ( ( tag < this.shared_data.btl_ply_max ) && ( app.btl_chr_flg[ tag ] & 0x10A0000 )  == 0 ) {
 			Result = 1;
-		}else if(this.shared_data.btl_chr_pos[ tag ] == 0 || (app.scr_hensu[ 514 + app.scr_hensu[ 269 + this.shared_data.btl_act_que_tbl[ 0 ] ] ] >= 0 && this.item_dat_tbl[app.scr_hensu[ 514 + app.scr_hensu[ 269 + this.shared_data.btl_act_que_tbl[ 0 ] ] ]][1] == 1 && ( app.btl_chr_flg2[ this.shared_data.btl_act_que_tbl[ 0 ] ] & 0x40000000 ) == 0)) {
+		}else if(this.shared_data.btl_chr_pos[ tag ] == 0 || (app.scr_hensu[ 514 + app.scr_hensu[ 269 + this.shared_data.btl_act_que_tbl[ 0 ] ] ] >= 0 && item_dat_tbl[app.scr_hensu[ 514 + app.scr_hensu[ 269 + this.shared_data.btl_act_que_tbl[ 0 ] ] ]][1] == 1 && ( app.btl_chr_flg2[ this.shared_data.btl_act_que_tbl[ 0 ] ] & 0x40000000 ) == 0)) {
 			Result = 1;
 		}else if(this.shared_data.btl_chr_area[ tag ] >= 7 && this.area_chr_chk( app, this.shared_data.btl_chr_area[ tag ] - 3, 0 ) == 0) {
 			Result = 1;
@@ -737,7 +737,7 @@ public partial class gameSystem{
 		int r_tag;
 		int tag_flg = 0;
 		if(app.btl_com_dat == 2 || app.btl_com_dat == 9){
-			if(this.skill_data_tbl[ skl_idx ][11] == -2){
+			if(skill_data_tbl[ skl_idx ][11] == -2){
 				return idx;
 			}
 		}
@@ -781,7 +781,7 @@ public partial class gameSystem{
 		pro = 80;
 		max_idx = 1;
 
-		if ( this.skill_data_tbl[ app.skillIdxSta ][ 13 ] == 99 ) {
+		if ( skill_data_tbl[ app.skillIdxSta ][ 13 ] == 99 ) {
 			max_idx = 2;
 		}
 
@@ -791,8 +791,8 @@ public partial class gameSystem{
 				if (  !app.steal_end_chk[ idx - this.shared_data.btl_ply_max ][0] || !app.steal_end_chk[ idx - this.shared_data.btl_ply_max ][1] ) {
 					if ( this.srnd( app )% 100 < pro ) {
 						app.steal_item_no[ app.steal_msg_idx ] = -1;
-						if ( this.srnd( app )%100 < 85 ||  this.skill_data_tbl[ app.skillIdxSta ][12] == 0 ) {
-							if( this.skill_data_tbl[ app.skillIdxSta ][12] != 2 ) {
+						if ( this.srnd( app )%100 < 85 ||  skill_data_tbl[ app.skillIdxSta ][12] == 0 ) {
+							if( skill_data_tbl[ app.skillIdxSta ][12] != 2 ) {
 								if (  !app.steal_end_chk[ idx - this.shared_data.btl_ply_max ][0] && app.monster_dat_tbl[ app.Attack_Target - this.shared_data.btl_ply_max ][13] != -1 ) {
 									app.steal_item_no[ app.steal_msg_idx ] = ( sbyte )app.monster_dat_tbl[ idx - this.shared_data.btl_ply_max ][13];
 									app.steal_end_chk[ idx - this.shared_data.btl_ply_max ][0] = true;//Item 1

@@ -751,8 +751,8 @@ public partial class gameSystem {
 			if( ay < 0 ) {
 				ty *= -1;
 			}
-			app.gchr_x[ num ] += tx;
-			app.gchr_y[ num ] += ty;
+			app.gchr_x[ num ] += (short)tx;
+			app.gchr_y[ num ] += (short)ty;
 			if( app.gchr_x[ num ] != app.gchr_object_x[ num ] || app.gchr_y[ num ] != app.gchr_object_y[ num ]) {
 				if( num == app.ply_sub_num  && eve == -1 ) {
 					app.old_speed = -1;

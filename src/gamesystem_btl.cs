@@ -326,7 +326,7 @@ public partial class gameSystem
                     }
                     else
                     {
-                        this.skill_target_name_draw(app, (int)this.skill_data_tbl[(int)app.skillIdxSta][3]);
+                        this.skill_target_name_draw(app, (int)skill_data_tbl[(int)app.skillIdxSta][3]);
                     }
                 }
                 // The decrement comes before the zero test, so a moji_time of 1 ends the message
@@ -364,12 +364,12 @@ public partial class gameSystem
             // -1 marks no pattern. The move request modes, ptn_chg and ptn_chg_req below use the
             // same -1 for empty.
             app.btl_chr_ptn[idx] = -1;
-            app.btl_chr_hp_max[idx] = 0L;
-            app.btl_chr_hp[idx] = 0L;
+            app.btl_chr_hp_max[idx] = 0;
+            app.btl_chr_hp[idx] = 0;
             app.btl_chr_hp_write[idx] = 0;
-            app.btl_chr_sp[idx] = 0L;
+            app.btl_chr_sp[idx] = 0;
             app.btl_chr_sp_write[idx] = 0;
-            app.btl_chr_sp_max[idx] = 0L;
+            app.btl_chr_sp_max[idx] = 0;
             app.btl_chr_str[idx] = 0;
             app.btl_chr_str2[idx] = 0;
             app.btl_chr_atk2[idx] = 0;
