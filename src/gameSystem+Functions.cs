@@ -207,7 +207,7 @@ public partial class gameSystem {
 						if (app.selSys != q_sel) {
 							app.selSys = q_sel;
 							this.sel_ctrl_sub_init(app, 1, app.selSys, 5, 1, 1);
-							if (this.touch_mode == 0) {
+							if (touch_mode == 0) {
 								this.snd_req_sub(app, 15, 1);
 							} else {
 								// In touch mode, snd = 1 makes the block below confirm in the same
@@ -220,7 +220,7 @@ public partial class gameSystem {
 						}
 						if (app.selOpt != 0) {
 							app.selOpt = 0;
-							if (snd == 1 && this.touch_mode == 0) {
+							if (snd == 1 && touch_mode == 0) {
 								snd = 0;
 								this.snd_req_sub(app, 15, 1);
 							}
@@ -228,7 +228,7 @@ public partial class gameSystem {
 					} else {
 						if ((this.shared_data.crack_flg == 0) && ((this.shared_data.joyTrg & 131072L) != 0L)) {
 							app.selOpt = 1;
-							if (this.touch_mode == 0) {
+							if (touch_mode == 0) {
 								this.snd_req_sub(app, 15, 1);
 							} else {
 								snd = 1;
@@ -240,7 +240,7 @@ public partial class gameSystem {
 						a_sel = this.get_sc_key_idx(this.shared_data.joyTrg & 12288L);
 						if (app.selAsk != a_sel) {
 							app.selAsk = a_sel;
-							if (this.touch_mode == 0) {
+							if (touch_mode == 0) {
 								this.snd_req_sub(app, 15, 1);
 							} else {
 								snd = 1;

@@ -113,7 +113,7 @@ public partial class gameSystem
 				}
 			}
 		}
-		else if (app.kakin_jump_flg == 0 && app.kakin_shop_flg == 0 && (shared_data.mnuFlg & 0x100000u) == 0u && app.menu_act_time == 0 && shared_data.sys_save[0x11] == 0 && flick_chk(0uL, -gameSystem.screen_ofx, 0, gameSystem.screen_width, 180, -gameSystem.screen_ofx, 0, gameSystem.screen_width, 100) == 3)
+		else if (app.kakin_jump_flg == 0 && app.kakin_shop_flg == 0 && (shared_data.mnuFlg & 0x100000u) == 0u && app.menu_act_time == 0 && shared_data.sys_save[0x11] == 0 && flick_chk(0uL, -screen_ofx, 0, screen_width, 180, -screen_ofx, 0, screen_width, 100) == 3)
 		{
 			this.snd_req_sub(app, 3, 1);
 			app.menu_act_time = 5;

@@ -15,9 +15,9 @@ private void nor_atk_act_set( gameSystem.GameLib app, int idx, int wait )							
 	int spa = 1;
 	if( idx < shared_data.btl_ply_max )														//* 988:
 	{
-		if( gameSystem.GSYS.cobj_data_obj[ 0 + app.scr_hensu[ 269 + idx ] ] != null )		//* 989:
+		if( GSYS.cobj_data_obj[ 0 + app.scr_hensu[ 269 + idx ] ] != null )		//* 989:
 		{
-			_as = gameSystem.GSYS.cobj_data_obj[ 0 + app.scr_hensu[ 269 + idx ] ].animation[ anime_name_tbl[ 2 ] ];			//* 990:
+			_as = GSYS.cobj_data_obj[ 0 + app.scr_hensu[ 269 + idx ] ].animation[ anime_name_tbl[ 2 ] ];			//* 990:
 			_as.speed = 1;
 			if( app.btl_auto_flg ) {																//* 991:
 				_as.speed = 2;
@@ -49,9 +49,9 @@ private void nor_atk_act_set( gameSystem.GameLib app, int idx, int wait )							
 	{
 		// Enemy idx maps to object slot 8 + (idx - btl_ply_max). Example: with btl_ply_max 4, idx
 		// 5 uses slot 9.
-		if( gameSystem.GSYS.cobj_data_obj[ 8 + idx - shared_data.btl_ply_max ] != null )		//* 1001:
+		if( GSYS.cobj_data_obj[ 8 + idx - shared_data.btl_ply_max ] != null )		//* 1001:
 		{
-			_as = gameSystem.GSYS.cobj_data_obj[ 8 + idx - shared_data.btl_ply_max ].animation[ emy_anime_name_tbl[ 3 ] ];			//* 1002:
+			_as = GSYS.cobj_data_obj[ 8 + idx - shared_data.btl_ply_max ].animation[ emy_anime_name_tbl[ 3 ] ];			//* 1002:
 			_as.speed = 1;
 			app.btlaniTime = 6;																	//* 1003:
 			if( app.btl_auto_flg ) {															//* 1004:

@@ -616,7 +616,7 @@ public partial class gameSystem
         {
             // Menu flag bits are ORed into cptDrw and are not cleared here, so they accumulate
             // across calls.
-            app.cptDrw |= this.shared_data.mnuFlg;
+            app.cptDrw |= (int)this.shared_data.mnuFlg;
         }
         if (app.scr_hensu[0x12f] != 0)
         {

@@ -675,7 +675,7 @@ public partial class gameSystem
 				sizex /= app.mini_map_zoom;
 				sizey /= app.mini_map_zoom;
 			}
-			short saved3gs = shared_data.sys_flag_3gs;
+			short saved3gs = (short)shared_data.sys_flag_3gs;
 			if (put_mode == 999)
 			{
 				if (saved3gs != 0)

@@ -95,7 +95,7 @@ public partial class gameSystem{
                             }
                             else {
                                 app.selOdr = keyIdx;
-                                if (this.touch_mode == 0) {
+                                if (touch_mode == 0) {
                                     this.snd_req_sub(app, 15, 1);
                                 }
                                 else {
@@ -180,7 +180,7 @@ public partial class gameSystem{
             if (chr == 3 && this.party_col_chg_chk(app, 0)) {
                 bupIdx = 6;
             }
-            if (this.menu_stat_img_set_flg == 0) {
+            if (menu_stat_img_set_flg == 0) {
                 this.menu_bup_draw(app, 0, 640 - this.get_ptn_height(app, bupPtnTbl[bupIdx]), bupIdx, 100);
             }
             else {
@@ -565,7 +565,7 @@ public partial class gameSystem{
             if (chr == 3 && this.party_col_chg_chk(app, 0)) {
                 bupIdx = 6;
             }
-            if (this.menu_stat_img_set_flg == 0) {
+            if (menu_stat_img_set_flg == 0) {
                 this.menu_bup_draw(app, 0, 640 - this.get_ptn_height(app, bupPtnTbl[bupIdx]), bupIdx, 100);
             }
             else {

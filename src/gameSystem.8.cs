@@ -207,7 +207,7 @@ public partial class gameSystem
 			}
 			if (this.shared_data.mnuFlg != 0)
 			{
-				app.cptDrw |= this.shared_data.mnuFlg;
+				app.cptDrw |= (int)this.shared_data.mnuFlg;
 			}
 			if (app.scr_hensu[301] != 0)
 			{

@@ -356,7 +356,7 @@ public partial class gameSystem
 		public int efe_pri;
 		public int eve_skip_adr;
 		public int kyu_timer;
-		public int mnuFlg;
+		public long mnuFlg;
 		public int btl_scr_ofs_x;
 		public int btl_scr_ofs_x_sub;
 		public int btl_scr_ofs_spd;
