@@ -73,6 +73,12 @@ namespace UnityEngine
 		public bool activeSelf { get { return activeSelf_; } }
 		public void SetActive(bool value) { activeSelf_ = value; }
 
+		public void SetActiveRecursively(bool state)
+		{
+			SetActive(state);
+			foreach (Transform child in transform.children) child.gameObject.SetActiveRecursively(state);
+		}
+
 		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name)
@@ -250,7 +256,10 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value.x, value.y, value.z); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
+		public Vector3 up {
+			get { return rotation * Vector3.up; }
+			set { rotation = Quaternion.FromToRotation(up, value) * rotation; }
+		}
 		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 TransformPoint(Vector3 p)

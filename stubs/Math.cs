@@ -87,12 +87,25 @@ namespace UnityEngine
 			}
 		}
 
+		public static Quaternion FromToRotation(Vector3 from, Vector3 to)
+		{
+			Vector3 a = from.normalized, b = to.normalized, axis = Vector3.Cross(a, b);
+			float dot = Mathf.Clamp(Vector3.Dot(a, b), -1f, 1f);
+			if (axis.sqrMagnitude < 1e-10f) {
+				if (dot > 0) return identity;
+				axis = Vector3.Cross(a, Mathf.Abs(a.x) < 0.9f ? Vector3.right : Vector3.up);
+			}
+			return AngleAxis((float)Math.Acos(dot) * Mathf.Rad2Deg, axis);
+		}
+
 		public static Quaternion Inverse(Quaternion q)
 		{
 			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
 			if (n < 1e-12f) return identity;
 			return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
 		}
+
+		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
 		public static Quaternion LookRotation(Vector3 forward, Vector3 up)
 		{

@@ -7,8 +7,13 @@ using System.IO;
 
 namespace UnityEngine
 {
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+
 	public class Camera : Behaviour
 	{
+		public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
+		/// <summary>Set, it is used instead of the transform (its view looks down -z, as the engine's does).</summary>
+		public Matrix4x4? worldToCameraMatrix;
 		public float depth;
 		public int cullingMask = -1;
 		public Rect rect = new Rect(0, 0, 1, 1);
@@ -32,6 +37,7 @@ namespace UnityEngine
 		public Vector3 WorldToViewportPoint(Vector3 p)
 		{
 			Vector3 local = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+			if (worldToCameraMatrix.HasValue) { local = worldToCameraMatrix.Value.MultiplyPoint3x4(p); local.z = -local.z; }
 			HalfSize(local.z, out float hw, out float hh);
 			if (hw == 0 || hh == 0) return new Vector3(0.5f, 0.5f, local.z);
 			return new Vector3(local.x / hw * 0.5f + 0.5f, local.y / hh * 0.5f + 0.5f, local.z);
@@ -81,19 +87,73 @@ namespace UnityEngine
 		public Material material { get { return materials.Length > 0 ? materials[0] : null; } set { materials = new[] { value }; } }
 	}
 
+	public class MeshRenderer : Renderer { }
+
+	/// <summary>Keeps the geometry set on it.</summary>
+	public class Mesh : Object
+	{
+		public Vector3[] vertices = new Vector3[0];
+		public Vector2[] uv = new Vector2[0];
+		public Color[] colors = new Color[0];
+		readonly System.Collections.Generic.List<int[]> triangles = new System.Collections.Generic.List<int[]>();
+		public Bounds bounds;
+		public int subMeshCount {
+			get { return triangles.Count; }
+			set { while (triangles.Count < value) triangles.Add(new int[0]); if (triangles.Count > value) triangles.RemoveRange(value, triangles.Count - value); }
+		}
+		public int[] GetTriangles(int submesh) { return triangles[submesh]; }
+		public void SetTriangles(int[] tris, int submesh) { subMeshCount = Math.Max(subMeshCount, submesh + 1); triangles[submesh] = tris; }
+		public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles.Clear(); }
+		public void MarkDynamic() { }
+
+		public void RecalculateBounds()
+		{
+			if (vertices.Length == 0) { bounds = new Bounds(); return; }
+			Vector3 min = vertices[0], max = vertices[0];
+			foreach (Vector3 v in vertices) {
+				min = new Vector3(Math.Min(min.x, v.x), Math.Min(min.y, v.y), Math.Min(min.z, v.z));
+				max = new Vector3(Math.Max(max.x, v.x), Math.Max(max.y, v.y), Math.Max(max.z, v.z));
+			}
+			bounds = new Bounds((min + max) * 0.5f, max - min);
+		}
+	}
+
+	public class MeshFilter : Component
+	{
+		public Mesh mesh;
+	}
+
+	public class Shader : Object
+	{
+		public static Shader Find(string name) { return new Shader { name = name }; }
+	}
+
+	/// <summary>Keeps its shader, texture, colour and the values set on it by name.</summary>
 	public class Material : Object
 	{
+		public Shader shader;
 		public Texture mainTexture;
 		public Color color = Color.white;
 		public int renderQueue;
+		public readonly Dictionary<string, float> values = new Dictionary<string, float>();
+		public readonly HashSet<string> keywords = new HashSet<string>();
 		public Material() { }
-		public Material(Material source) { mainTexture = source.mainTexture; color = source.color; name = source.name; }
+		public Material(Shader shader) { this.shader = shader; }
+		public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; name = source.name; }
+		public void SetInt(string name, int value) { values[name] = value; }
+		public void SetFloat(string name, float value) { values[name] = value; }
+		public void EnableKeyword(string keyword) { keywords.Add(keyword); }
 	}
+
+	public enum FilterMode { Point, Bilinear }
+	public enum TextureWrapMode { Repeat, Clamp }
 
 	public class Texture : Object
 	{
 		public int width;
 		public int height;
+		public FilterMode filterMode = FilterMode.Bilinear;
+		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
 	}
 
 	public enum TextureFormat { ARGB32, RGBA32, RGB24 }
@@ -164,6 +224,9 @@ namespace UnityEngine
 	{
 		public readonly Material material = new Material { mainTexture = new Texture2D(1024, 1024) };
 		public int fontSize = 24;
+
+		/// <summary>The grid holds every character already, so there is nothing to add.</summary>
+		public void RequestCharactersInTexture(string characters) { }
 
 		public bool GetCharacterInfo(char ch, out CharacterInfo info)
 		{
@@ -276,4 +339,11 @@ namespace UnityEngine
 		/// <summary>Host: the clip's time moves on by one frame.</summary>
 		public void Step(float dt) { if (playing && !paused) time += dt; }
 	}
+}
+
+namespace UnityEngine.Rendering
+{
+	public enum BlendMode { One = 1, SrcAlpha = 5, OneMinusSrcAlpha = 10 }
+	public enum CompareFunction { LessEqual = 4, Always = 8 }
+	public enum CullMode { Off = 0, Back = 2 }
 }

@@ -40,8 +40,3 @@ namespace UnityEngine
 		public static void ShowAchievementsUI() { Active?.ShowAchievementsUI(); }
 	}
 }
-
-namespace UnityEngine.Rendering
-{
-	public enum ShadowCastingMode { Off, On }
-}
