@@ -340,7 +340,7 @@ public partial class gameSystem  {
 	void mes_worp_chk( GameLib app ) {
 		if( app.mes_worp_flg != 0 ) {
 			if( ( app.worpMap == 207 || app.worpMap == app.mapNum ) && app.scr_flg[ 63 ] == 0 ) {
-				chara_worp( app,(short)app.worpPosX,(short)app.worpPosY,(int)app.worpMuki );
+				chara_worp( app,(short)app.worpPosX,(short)app.worpPosY,(sbyte)app.worpMuki );
 				if ( app.scr_flg[KEY_DIR_ANA_ALL4] == 2 ){
 					efe_set( app, 11, 4, 480, 320, 0 );
 					app.scr_flg[KEY_DIR_ANA_ALL4] = 0;

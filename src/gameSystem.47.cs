@@ -378,7 +378,7 @@ public partial class gameSystem
 					ofsY = plyY - (int)app.gchr_y[(int)app.plyIdx];
 				}
 				this.map_top_obj_ofs_add(app, ofsX, ofsY);
-				this.gctrl_chara_worp(app, (int)app.plyIdx, (short)plyX, (short)plyY, (int)app.gchr_muki[(int)app.plyIdx]);
+				this.gctrl_chara_worp(app, (int)app.plyIdx, (short)plyX, (short)plyY, (short)app.gchr_muki[(int)app.plyIdx]);
 			}
 		}
 		int spaceX = app.scr_max_x - app.scr_min_x - ssizex;

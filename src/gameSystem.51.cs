@@ -385,7 +385,7 @@ public partial class gameSystem
                             // entries is carried into the warp.
                             app.worpPosX = (int)app.scr_hensu[1426 + (int)app.plyIdx];
                             app.worpPosY = (int)app.scr_hensu[1428 + (int)app.plyIdx];
-                            app.worpMuki = (int)app.gchr_muki[(int)app.plyIdx];
+                            app.worpMuki = (sbyte)app.gchr_muki[(int)app.plyIdx];
                             app.worpMap = (int)app.scr_hensu[1424 + (int)app.plyIdx];
                             app.scr_hensu[6] = (short)6;
                             app.local_map_jmp = -1;
@@ -447,7 +447,7 @@ public partial class gameSystem
                 app.gchr_move_muki[num] = app.gchr_muki[index];
                 // The flag is raised only for the duration of this talk_chk call.
                 app.lif_thw_flg = (sbyte)1;
-                int num2 = talk_chk(app, num, (int)app.gchr_x[num], (int)app.gchr_y[num], (int)app.gchr_muki[index], 3);
+                int num2 = talk_chk(app, num, (short)app.gchr_x[num], (short)app.gchr_y[num], (sbyte)app.gchr_muki[index], 3);
                 app.lif_thw_flg = (sbyte)0;
                 if (num2 >= 0 && num2 <= (int)app.atrWlk[3] && (int)app.gchr_char_type[num] != 1 && (int)app.gchr_move_type[num] != KEY_DIR_6)
                 {
@@ -695,7 +695,7 @@ public partial class gameSystem
             app.gchr_y[npcNum] = app.gchr_object_y[npcNum] = app.ply_pos_buf[KEY_DIR_0 - ofs][1];
             // The full direction code is kept in ply_npc_muki, but only its low two bits become
             // the facing.
-            int num3 = move_muki_get2(app, (int)app.gchr_object_x[npcNum], (int)app.gchr_object_y[npcNum], (int)app.gchr_object_x[obj_chr], (int)app.gchr_object_y[obj_chr]);
+            int num3 = move_muki_get2(app, (short)app.gchr_object_x[npcNum], (short)app.gchr_object_y[npcNum], (short)app.gchr_object_x[obj_chr], (short)app.gchr_object_y[obj_chr]);
             app.ply_npc_muki = (sbyte)num3;
             int muki = num3 & 3;
             app.gchr_muki[npcNum] = app.gchr_move_muki[npcNum] = (sbyte)muki;

@@ -13,7 +13,7 @@ public partial class gameSystem
       int actNum, actChr;
       bool eventGo;
       int slipped, fallAtr, h;
-      int
+      const int
       msg_wait = 0;
       int moveDir, moveSpd, keyBits, floorDist, ofsX, ofsY, talkIdx, faceDir, stepSpd;
       sbyte

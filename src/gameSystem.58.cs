@@ -45,9 +45,9 @@ public partial class gameSystem
 			//終了位置はプレイヤーの初期座標を使う
 			if(idx >= 115) {
 				app.view_object_x = app.wk_move_pos_x[pcnt] = (short)app.v2_scr_x[0];
-				app.view_x = (float)(app.wk_move_pos_x[pcnt]);
+				app.view_x = (int)(app.wk_move_pos_x[pcnt]);
 				app.view_object_y = app.wk_move_pos_y[pcnt] = (short)app.v2_scr_y[0];
-				app.view_y = (float)(app.wk_move_pos_y[pcnt]);
+				app.view_y = (int)(app.wk_move_pos_y[pcnt]);
 				app.wk_move_spd[pcnt] = KEY_DIR_3;
 			} else {
 				app.wk_move_pos_x[pcnt] = app.gchr_x[idx];

@@ -482,7 +482,7 @@ public partial class gameSystem
                     // command.
                     for(cmdIdx = 0; cmdIdx < 1; cmdIdx++)
                     {
-                        switch(app.move_cmd_para[moveIdx][app.move_pos_idx[moveIdx]][cmdIdx][0])
+                        switch((int)app.move_cmd_para[moveIdx][app.move_pos_idx[moveIdx]][cmdIdx][0])
                         {
                             case 'E':
                                 efe_set(app, app.move_cmd_para[moveIdx][app.move_pos_idx[moveIdx]][cmdIdx][1], app.move_cmd_para[moveIdx][app.move_pos_idx[moveIdx]][cmdIdx][2], app.move_cmd_para[moveIdx][app.move_pos_idx[moveIdx]][cmdIdx][3], app.move_cmd_para[moveIdx][app.move_pos_idx[moveIdx]][cmdIdx][4], app.move_cmd_para[moveIdx][app.move_pos_idx[moveIdx]][cmdIdx][5]);
