@@ -303,7 +303,7 @@ public partial class gameSystem {
 		public int[] gchr_spd_y = new int[115];
 		public int[] gchr_stat_idx = new int[115];
 		public int[] gchr_stp_cnt = new int[115];
-		public int[] gchr_str = new int[115];
+		public short[] gchr_str = new short[115];
 		public int[] gchr_talk_flg = new int[115];
 		public int[] gchr_think_cnt = new int[115];
 		public short[] gchr_up_disp_alp = new short[115];
