@@ -30,9 +30,21 @@ namespace UnityEngine
 		}
 	}
 
+	public enum RuntimePlatform { LinuxPlayer = 13, IPhonePlayer = 8, Android = 11 }
+
+	public static class SystemInfo
+	{
+		public static string operatingSystem { get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; } }
+	}
+
 	public static class Application
 	{
 		public static int targetFrameRate = -1;
+		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
+		/// <summary>The build's integrity check: the stand-in can vouch for no build, so it answers
+		/// that the check is there and the build is not genuine.</summary>
+		public static bool genuineCheckAvailable { get { return true; } }
+		public static bool genuine { get { return false; } }
 		public static string persistentDataPath {
 			get {
 				string p = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
@@ -84,10 +96,14 @@ namespace UnityEngine
 		public static void Log(object message) { output?.Invoke(message?.ToString()); }
 	}
 
+	public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
+
 	public static class Handheld
 	{
 		public static int vibrateCount;
+		public static string lastMovie;
 		public static void Vibrate() { vibrateCount++; }
+		public static void PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode mode) { lastMovie = path; }
 	}
 
 	public class WWW : IDisposable

@@ -31,6 +31,9 @@ namespace UnityEngine
 		static bool mouseHeld, mouseDown, mouseUp;
 
 		public static Vector3 mousePosition;
+		/// <summary>Host: the names of the game pads plugged in.</summary>
+		public static string[] joystickNames = new string[0];
+		public static string[] GetJoystickNames() { return (string[])joystickNames.Clone(); }
 
 		public static bool GetKey(KeyCode key) { return held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }

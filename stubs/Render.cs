@@ -85,6 +85,7 @@ namespace UnityEngine
 		public bool enabled = true;
 		public Material[] materials = new Material[] { new Material() };
 		public Material material { get { return materials.Length > 0 ? materials[0] : null; } set { materials = new[] { value }; } }
+		public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
 	}
 
 	public class MeshRenderer : Renderer { }
