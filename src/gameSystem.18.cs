@@ -30,34 +30,34 @@ public partial class gameSystem
 			gameSystem.menu_stat_img_set_flg--;
 			if (gameSystem.menu_stat_img_set_flg == 0)
 			{
-				this.image_ptn_set_name_png(app, "set1", 4, gameSystem.bup00_ptn, 560uL, 0, -1);
+				this.image_ptn_set_name_png(app, "set1", 4, gameSystem.bup00_ptn, 560, 0, -1);
 			}
 			else if (gameSystem.menu_stat_img_set_flg == 1)
 			{
-				this.image_ptn_set_name_png(app, "set1", 4, gameSystem.bup01_ptn, 590uL, 1, -1);
+				this.image_ptn_set_name_png(app, "set1", 4, gameSystem.bup01_ptn, 590, 1, -1);
 			}
 			else if (gameSystem.menu_stat_img_set_flg == 2)
 			{
-				this.image_ptn_set_name_png(app, "set1", 4, gameSystem.bup02_ptn, 662uL, 2, -1);
+				this.image_ptn_set_name_png(app, "set1", 4, gameSystem.bup02_ptn, 662, 2, -1);
 			}
 			else if (gameSystem.menu_stat_img_set_flg == 3)
 			{
-				if (!gameSystem.party_col_chg_chk(app, 0))
+				if (!party_col_chg_chk(app, 0))
 				{
-					this.image_ptn_set_name_png(app, "set1", 4, gameSystem.bup03_ptn, 692uL, 3, -1);
+					this.image_ptn_set_name_png(app, "set1", 4, gameSystem.bup03_ptn, 692, 3, -1);
 				}
 				else
 				{
-					this.image_ptn_set_name_png(app, "set1", 4, gameSystem.bup06_ptn, 810uL, 6, -1);
+					this.image_ptn_set_name_png(app, "set1", 4, gameSystem.bup06_ptn, 810, 6, -1);
 				}
 			}
 			else if (gameSystem.menu_stat_img_set_flg == 4)
 			{
-				this.image_ptn_set_name_png(app, "set1", 4, gameSystem.bup04_ptn, 722uL, 4, -1);
+				this.image_ptn_set_name_png(app, "set1", 4, gameSystem.bup04_ptn, 722, 4, -1);
 			}
 			else if (gameSystem.menu_stat_img_set_flg == 5)
 			{
-				this.image_ptn_set_name_png(app, "set1", 4, gameSystem.bup05_ptn, 752uL, 5, -1);
+				this.image_ptn_set_name_png(app, "set1", 4, gameSystem.bup05_ptn, 752, 5, -1);
 			}
 			gameSystem.menu_stat_img_set_flg = 0;
 		}
@@ -113,7 +113,7 @@ public partial class gameSystem
 				}
 			}
 		}
-		else if (app.kakin_jump_flg == 0 && app.kakin_shop_flg == 0 && (shared_data.mnuFlg & 0x100000u) == 0u && app.menu_act_time == 0 && shared_data.sys_save[0x11] == 0 && flick_chk(0uL, -screen_ofx, 0, screen_width, 180, -screen_ofx, 0, screen_width, 100) == 3)
+		else if (app.kakin_jump_flg == 0 && app.kakin_shop_flg == 0 && (shared_data.mnuFlg & 0x100000u) == 0u && app.menu_act_time == 0 && shared_data.sys_save[0x11] == 0 && flick_chk(0, -screen_ofx, 0, screen_width, 180, -screen_ofx, 0, screen_width, 100) == 3)
 		{
 			this.snd_req_sub(app, 3, 1);
 			app.menu_act_time = 5;
@@ -771,7 +771,7 @@ public partial class gameSystem
 									}
 									else
 									{
-										int num24 = gameSystem.tbx_bit_data_get(app, (int)app.scr_hensu[299]);
+										int num24 = tbx_bit_data_get(app, (int)app.scr_hensu[299]);
 										for (int i = 0; i < 20; i++)
 										{
 											if ((int)app.tbox_map_idx_tbl[i] == (int)app.scr_hensu[260])

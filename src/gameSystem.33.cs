@@ -470,7 +470,7 @@ private void btl_data_ini( gameSystem.GameLib app )													//* 1263:
 		app.skill_act_flg = false;														//* 1482:
 		app.bcombo_num_idx = 0;															//* 1483:
 	} else {
-		app.btlaniTime = app.moji_time = 30;											//* 1485:
+		app.btlaniTime = (sbyte)(app.moji_time = 30);											//* 1485:
 	}
 	app.emy_attack_flg = false;															//* 1487:
 	app.btl_damage_point = 0;															//* 1488:

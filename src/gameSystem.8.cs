@@ -113,7 +113,7 @@ public partial class gameSystem
 			this.data_idx_save(app, this.shared_data.sys_save, 0, 0, 256);
 			if (app.bk_gamPha == 34L)
 			{
-				app.bk_gamPha = 21L;
+				app.bk_gamPha = 21;
 			}
 		}
 		

@@ -53,6 +53,9 @@ public partial class gameSystem {
 		public int[] scr_msg_cnt = new int[3];
 		public short[][] scr_stop = new short[50][];
 		public string[] soft_label = new string[2];
+		// ソフトキー 0/1 が「戻る」「終了」のとき 1（key_ctrl が毎フレーム決める）
+		public int[] menu_return = new int[2];
+		public int[] menu_end = new int[2];
 		public string[] steal_msg = new string[4];
 		public short[] tmp_hensu = new short[267];
 		public string[] top_msg = new string[30];

@@ -313,6 +313,17 @@ public partial class gameSystem {
 	private Delegate[][] menu_func_tbl = new Delegate[16][];
 	public static int delegate_idx;
 	public static int menu_stat_img_set_flg;
+
+	// 描画リクエストの共有バッファ（app_mem_init が中の配列を作る）
+	public static short[][] img_req_data = new short[100][];
+	public static short[][] si_req_data = new short[64][];
+	public static short[][] li_req_data = new short[100][];
+	public static short[][] en_req_data = new short[90][];
+	public static short[][] li_chk_buff = new short[90][];
+	public static short[][] li_other_data = new short[90][];
+	public static short[][] req_chk_buff = new short[100][];
+	public static sbyte[][] efe_ani_cnt = new sbyte[100][];
+	public static sbyte[][] efe_ani_idx = new sbyte[100][];
 	public int sel_ctrl_exec;
 	public int opt_dialog_flg;
 	public int opt_old_csr_idx;
