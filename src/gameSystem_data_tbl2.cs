@@ -853,10 +853,19 @@ public partial class gameSystem {
 		new int[]{-1, 0, 0},	// 99
 	};
 
-	// キャラごとのメニュー用バストアップの先頭パターン
+	// キャラごとのメニュー用バストアップの先頭パターン（menu_stat_img_set_flg が bup0N_ptn を置く番号）
 	public static readonly int[] menu_bup_start_tbl = {
-		300, 303, 306, 309, 312, 315, 318, 321,
+		560, 590, 662, 692, 722, 752, 810, 810,
 	};
+
+	// メニュー用バストアップ set1_00N のパターン {x, y, w, h}：全身、顔（75x75 で描く）、メニュー用
+	public static readonly short[] bup00_ptn = { 0, 0, 256, 256, 0, 0, 75, 75, 0, 0, 128, 128 };
+	public static readonly short[] bup01_ptn = bup00_ptn;
+	public static readonly short[] bup02_ptn = bup00_ptn;
+	public static readonly short[] bup03_ptn = bup00_ptn;
+	public static readonly short[] bup04_ptn = bup00_ptn;
+	public static readonly short[] bup05_ptn = bup00_ptn;
+	public static readonly short[] bup06_ptn = bup00_ptn;
 
 	// キャラごとの顔の位置 {X, Y, X2, Y2}
 	public static readonly int[][] face_pos_tbl = {
