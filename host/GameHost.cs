@@ -1,14 +1,28 @@
 // Does Unity's part of starting the game and no more: builds the scene's objects, sends the messages
 // each frame, and feeds Input from outside.
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public class GameHost
 {
+	/// <summary>Called after each frame.</summary>
+	public event Action FrameDone;
 	readonly HashSet<MonoBehaviour> started = new HashSet<MonoBehaviour>();
 	int releaseIn;
 	Vector2 pointer;
+
+	/// <summary>The game's phase (its shared_data.gamPha), or -1 before the game exists.</summary>
+	public long Phase {
+		get {
+			gameSystem game = Glb.Wk.game_system;
+			if (game == null) return -1;
+			object shared = typeof(gameSystem).GetField("shared_data", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(game);
+			return Convert.ToInt64(shared.GetType().GetField("gamPha").GetValue(shared));
+		}
+	}
 
 	/// <summary>The scene: "MainCamera" with a Camera, GSYS and GPLAY, and "Particle2" with ParticleScript2.</summary>
 	public void Boot()
@@ -52,6 +66,7 @@ public class GameHost
 		Input.EndFrame();
 		Time.NextFrame();
 		if (releaseIn > 0 && --releaseIn == 0) Input.SetPointer(pointer.x, pointer.y, false);
+		FrameDone?.Invoke();
 	}
 
 	/// <summary>A tap at (x, y) in screen pixels, origin top left: pressed for the next frame, then let go.</summary>
@@ -60,7 +75,7 @@ public class GameHost
 		pointer = new Vector2(x, Screen.height - y);
 		Input.SetPointer(pointer.x, pointer.y, true);
 		GUI.click = new Vector2(x, y);
-		releaseIn = 1;
+		releaseIn = 3;
 	}
 
 	/// <summary>A key pressed for one frame.</summary>

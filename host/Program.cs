@@ -2,7 +2,8 @@
 //   tap X Y    a tap at screen pixel X,Y (origin top left)
 //   key NAME   a key press (a KeyCode name: Return, UpArrow, Z ...)
 //   N          run N frames
-// What the game prints through Debug.Log goes to standard output. Without input it runs 300 frames.
+// What the game prints through Debug.Log goes to standard output, and each change of the game's
+// phase as "frame N: phase P" (phase 7 is the title screen). Without input it runs 300 frames.
 using System;
 using UnityEngine;
 
@@ -12,6 +13,10 @@ public static class Program
 	{
 		GameHost host = new GameHost();
 		host.Boot();
+		long phase = -2;
+		host.FrameDone += () => {
+			if (host.Phase != phase) Console.WriteLine("frame " + Time.frameCount + ": phase " + (phase = host.Phase));
+		};
 		bool any = false;
 		string line;
 		while ((line = Console.ReadLine()) != null) {

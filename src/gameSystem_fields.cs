@@ -277,14 +277,14 @@ public partial class gameSystem {
 	public string[] keep_read_tex_name = new string[200];
 	public int[] img_load_type = new int[256];
 
-	// 3D オブジェクト・エフェクト
-	public int[] cobj_ani_type = new int[35];
-	public int[] cobj_ani_tim = new int[35];
-	public int[] cobj_ani_st = new int[35];
-	public int[] cobj_ani_ed = new int[35];
-	public int[] cobj_ani_stop = new int[35];
-	public bool[] cobj_ani_loop_flg = new bool[35];
-	public bool[] cobj_data_del_flg = new bool[35];
+	// 3D オブジェクト・エフェクト（番号は GSYS.cobj_data_obj と同じ 153 個）
+	public int[] cobj_ani_type = new int[153];
+	public int[] cobj_ani_tim = new int[153];
+	public int[] cobj_ani_st = new int[153];
+	public int[] cobj_ani_ed = new int[153];
+	public int[] cobj_ani_stop = new int[153];
+	public bool[] cobj_ani_loop_flg = new bool[153];
+	public bool[] cobj_data_del_flg = new bool[153];
 	public bool[] cobj_tex_del_flg = new bool[200];
 	public int req_efe_idx;
 	public float req_efe_size = 1f;

@@ -12,8 +12,8 @@ namespace UnityEngine
 {
 	public static class Screen
 	{
-		public static int width = 480;
-		public static int height = 800;
+		public static int width = 960;
+		public static int height = 640;
 	}
 
 	public static class Time

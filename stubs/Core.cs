@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 
@@ -387,21 +388,26 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>A bundle in its plainest form: a zip archive whose entries are its assets.</summary>
 	public class AssetBundle : Object
 	{
-		readonly string dir;
-		AssetBundle(string dir) { this.dir = dir; }
+		readonly string path;
+		AssetBundle(string path) { this.path = path; }
 
-		/// <summary>A bundle in its plainest form: a folder whose files are its assets.</summary>
 		public static AssetBundle CreateFromFile(string path)
 		{
-			return Directory.Exists(path) ? new AssetBundle(path) : null;
+			return File.Exists(path) ? new AssetBundle(path) : null;
 		}
 
 		public Object Load(string name)
 		{
-			string file = Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == name);
-			return file == null ? null : Resources.LoadFile(file, name);
+			using (ZipArchive zip = ZipFile.OpenRead(path)) {
+				ZipArchiveEntry e = zip.Entries.FirstOrDefault(x => Path.GetFileNameWithoutExtension(x.Name) == name);
+				if (e == null) return null;
+				string tmp = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + Path.GetExtension(e.Name));
+				e.ExtractToFile(tmp);
+				try { return Resources.LoadFile(tmp, name); } finally { File.Delete(tmp); }
+			}
 		}
 
 		public void Unload(bool unloadAllLoadedObjects) { }
