@@ -75,7 +75,7 @@ public class GameHost
 		pointer = new Vector2(x, Screen.height - y);
 		Input.SetPointer(pointer.x, pointer.y, true);
 		GUI.click = new Vector2(x, y);
-		releaseIn = 3;
+		releaseIn = 1;
 	}
 
 	/// <summary>A key pressed for one frame.</summary>
