@@ -1,7 +1,7 @@
 // The start command: boots the scene, then reads lines from standard input:
 //   tap X Y    a tap at screen pixel X,Y (origin top left)
 //   key NAME   a key press (a KeyCode name: Return, UpArrow, Z ...)
-//   N          run N frames
+//   N          run N frames (at the game's frame rate)
 // What the game prints through Debug.Log goes to standard output, and each change of the game's
 // phase as "frame N: phase P" (phase 7 is the title screen). Without input it runs 300 frames.
 using System;
@@ -25,11 +25,23 @@ public static class Program
 			any = true;
 			if (w[0] == "tap" && w.Length == 3) host.Tap(float.Parse(w[1]), float.Parse(w[2]));
 			else if (w[0] == "key" && w.Length == 2 && Enum.TryParse(w[1], out KeyCode k)) host.Key(k);
-			else if (int.TryParse(w[0], out int n)) for (int i = 0; i < n; i++) host.Frame();
+			else if (int.TryParse(w[0], out int n)) for (int i = 0; i < n; i++) PacedFrame(host);
 			else Console.Error.WriteLine("? " + line);
 			if (Application.quitRequested) break;
 		}
-		if (!any) for (int i = 0; i < 300; i++) host.Frame();
+		if (!any) for (int i = 0; i < 300; i++) PacedFrame(host);
 		return 0;
+	}
+
+	static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+
+	/// <summary>One frame, held to the game's frame rate (Application.targetFrameRate) as the engine does.</summary>
+	static void PacedFrame(GameHost host)
+	{
+		host.Frame();
+		if (Application.targetFrameRate <= 0) return;
+		long wait = 1000 / Application.targetFrameRate - clock.ElapsedMilliseconds;
+		if (wait > 0) System.Threading.Thread.Sleep((int)wait);
+		clock.Restart();
 	}
 }
