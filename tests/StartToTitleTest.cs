@@ -1,28 +1,53 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>The game's start, driven through the host's steps as the start command does.</summary>
-public class StartToTitleTest
+/// <summary>A first start, driven through the host's steps as the start command does, to the title screen.</summary>
+public class GameAtTitle : IDisposable
 {
-	internal static string RepoRoot()
+	public readonly GameHost host = new GameHost();
+	public readonly string persist = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	readonly LocalDownloadServer server;
+
+	public GameAtTitle()
+	{
+		string root = RepoRoot();
+		server = new LocalDownloadServer(Path.Combine(root, "download"));
+		Environment.SetEnvironmentVariable("WWW_HOST_MAP", "downloads.example=127.0.0.1:" + server.Port);
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", persist);
+		Resources.Root = Path.Combine(root, "Assets", "Resources");
+
+		host.Boot();
+		Run(50);
+		// The cloud-save question of the first start: cancel.
+		host.Tap(290, 510);
+		Run(20);
+		// The download prompt: the first choice (already marked) downloads the data.
+		host.Tap(480, 250);
+		RunUntil(() => Glb.Wk.game_system.gameLibWork.gamMod == 31);
+		Run(30);
+		// "Download finished": start the game.
+		host.Tap(480, 420);
+		RunUntil(() => host.Phase == 7);
+	}
+
+	static string RepoRoot()
 	{
 		for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
 			if (File.Exists(Path.Combine(d.FullName, "Game.csproj"))) return d.FullName;
 		throw new DirectoryNotFoundException("Game.csproj");
 	}
 
-	static void Run(GameHost host, int frames)
+	public void Run(int frames)
 	{
 		for (int i = 0; i < frames; i++) host.Frame();
 	}
 
 	/// <summary>Frames until the condition holds; the download takes real time, so the bound is in seconds.</summary>
-	static void RunUntil(GameHost host, Func<bool> done)
+	void RunUntil(Func<bool> done)
 	{
 		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 		while (!done() && clock.Elapsed.TotalSeconds < 60) {
@@ -31,34 +56,58 @@ public class StartToTitleTest
 		}
 	}
 
+	public void Dispose() { server.Dispose(); }
+}
+
+public class StartToTitleTest : IClassFixture<GameAtTitle>
+{
+	readonly GameAtTitle game;
+	public StartToTitleTest(GameAtTitle game) { this.game = game; }
+
 	[Fact]
 	public void FirstStartDownloadsTheDataAndReachesTheTitleScreen()
 	{
-		string root = RepoRoot();
-		string persist = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-		using (LocalDownloadServer server = new LocalDownloadServer(Path.Combine(root, "download"))) {
-			Environment.SetEnvironmentVariable("WWW_HOST_MAP", "downloads.example=127.0.0.1:" + server.Port);
-			Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", persist);
-			Resources.Root = Path.Combine(root, "Assets", "Resources");
+		Assert.Equal(7L, game.host.Phase);
+		Assert.True(File.Exists(Path.Combine(game.persist, "sdcard", "data43_00.bin")));
+	}
 
-			GameHost host = new GameHost();
-			List<long> phases = new List<long>();
-			host.FrameDone += () => { if (phases.Count == 0 || phases[phases.Count - 1] != host.Phase) phases.Add(host.Phase); };
-			host.Boot();
-			Run(host, 50);
-			// The cloud-save question of the first start: cancel.
-			host.Tap(290, 510);
-			Run(host, 20);
-			// The download prompt: the first choice (already marked) downloads the data.
-			host.Tap(480, 250);
-			RunUntil(host, () => Glb.Wk.game_system.gameLibWork.gamMod == 31);
-			Run(host, 30);
-			// "Download finished": start the game.
-			host.Tap(480, 420);
-			RunUntil(host, () => host.Phase == 7);
+	static int Points(gameSystem g)
+	{
+		short[] k = g.gameLibWork.kakin_hensu;
+		return (k[0] & 65535) + k[1] * 65536;
+	}
 
-			Assert.Equal(7L, host.Phase);
-			Assert.True(File.Exists(Path.Combine(persist, "sdcard", "data43_00.bin")));
+	/// <summary>The purchase as game_exec finishes it: the point screen has closed, its points are added.</summary>
+	int Buy(int paid)
+	{
+		gameSystem g = Glb.Wk.game_system;
+		Binding.paid_point = paid;
+		try {
+			g.kakin_req_flg = 8;
+			Binding.priritec_plugin_init();
+			Binding.priritec_point_buy();
+			game.Run(1);
+		} finally {
+			Binding.paid_point = 0;
 		}
+		Assert.Equal(0, g.kakin_req_flg);
+		return Points(g);
+	}
+
+	[Fact]
+	public void AnUnpaidPurchaseAddsNoPoints()
+	{
+		int before = Points(Glb.Wk.game_system);
+		Assert.Equal(before, Buy(0));
+	}
+
+	[Fact]
+	public void PaidPointsAreAddedUpToTheCap()
+	{
+		gameSystem g = Glb.Wk.game_system;
+		g.gameLibWork.kakin_hensu[0] = 0;
+		g.gameLibWork.kakin_hensu[1] = 0;
+		Assert.Equal(300, Buy(300));
+		Assert.Equal(99999, Buy(120000));
 	}
 }
