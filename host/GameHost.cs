@@ -78,6 +78,12 @@ public class GameHost
 		releaseIn = 1;
 	}
 
+	/// <summary>The application goes to the background (true) or comes back (false).</summary>
+	public void Pause(bool paused)
+	{
+		foreach (MonoBehaviour b in Live()) b.SendMessage("OnApplicationPause", paused);
+	}
+
 	/// <summary>A key pressed for one frame.</summary>
 	public void Key(KeyCode key)
 	{

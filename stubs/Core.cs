@@ -202,6 +202,13 @@ namespace UnityEngine
 			else m.Invoke(this, null);
 		}
 
+		/// <summary>Sends a message that takes one argument (OnApplicationPause ...) if the behaviour has it.</summary>
+		public void SendMessage(string methodName, object value)
+		{
+			MethodInfo m = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { value.GetType() }, null);
+			m?.Invoke(this, new[] { value });
+		}
+
 		/// <summary>Runs every started coroutine on to its next yield (the host calls it once a frame).</summary>
 		public static void StepCoroutines()
 		{

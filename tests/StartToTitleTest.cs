@@ -110,4 +110,23 @@ public class StartToTitleTest : IClassFixture<GameAtTitle>
 		Assert.Equal(300, Buy(300));
 		Assert.Equal(99999, Buy(120000));
 	}
+
+	static bool BgmPlaying()
+	{
+		return Slb.AudioTable.ch_obj[Slb.AudioTable.CH_BGM].GetComponent<AudioSource>().isPlaying;
+	}
+
+	[Fact]
+	public void PauseStopsTheTitleMusicAndResumeBringsItBack()
+	{
+		game.Run(1);
+		Assert.Equal(8, Slb.SndDrv.old_bgm_no);
+		game.host.Pause(true);
+		Assert.False(BgmPlaying());
+		game.host.Pause(false);
+		game.Run(30);
+		Assert.True(BgmPlaying());
+		Assert.Equal(8, Slb.SndDrv.old_bgm_no);
+		Assert.Equal(7L, game.host.Phase);
+	}
 }
