@@ -371,59 +371,9 @@ public partial class gameSystem {
 	public int mov_samy;
 	public string nums = string.Empty;
 
-	// 表（中身は data 側：ここでは型だけ）
-	public short[] chr_ptn;
-	public string[][] help;
-	public string[][] e_help;
-	public string[] help_head;
-	public string[] e_help_head;
-	public int[][] ini_ply_data;
-	public int[][] ini_zoku_data;
-	public int[] ply_next_lv;
-	public short[] ply_next_skill_lv;
-	public int[] point_col_tb;
+	// 表の中身は gameSystem_data_tbl3.cs。ここは作業用
 	public int[] tbl_make_base = new int[2];
 	public int[] tbl_make_makFlg = new int[2];
-	public sbyte[] icade_opt_idx_cnt;
-	public sbyte[] icade_opt_syssave_idx;
-	public string[][] map_atr_file_table;
-	public int[] mini_map_town_point;
-	public short[][][] map_floor_num_sp_data;
-	public int[] chr_name_col;
-	public int[] col_tbl;
-	public string[] tougijyou_emy_grp_name;
-	public string[] e_tougijyou_emy_grp_name;
-	public int[] image_file_size;
-	public int[] monster_image_size;
-	public int[,] kakin_item_para;
-	public int[] logo_cnt_tim = { 90 };
-	public int[] logo_pha_chg = { 5 };
-	public int[] opt_dat_idx;
-	public int[] opt_idx_cnt;
-	public int[] opt_pos_x;
-	public int[] item_drp_efe;
-	public short[,] btl_chr_pos_dat_sub;
-	public int[] btl_ptn_start;
-	public int[][] chr_stat_hosei;
-	public int[][] chr_up_rank;
-	public int[,] sub_quest_mon_cnt = new int[0, 5];
-	public short[][][] eve_field_map_tbl;
-	public short[] help03_ptn;
-	public short[] kumo00_ptn;
-	public short[] kumo01_ptn;
-	public short[] kumo02_ptn;
-	public short[] new_sys00_ptn;
-	public short[] new_sys01_ptn;
-	public short[] new_sys02_ptn;
-	public short[] st_bup00_ptn;
-	public short[] st_bup01_ptn;
-	public short[] st_bup02_ptn;
-	public short[] st_bup03_ptn;
-	public short[] st_bup04_ptn;
-	public short[] st_bup05_ptn;
-	public short[] st_bup06_ptn;
-	public short[] title_new_ptn;
-	public short[] map_ex_ptn;
 
 	static T[][] req_tbl_make<T>() {
 		T[][] tbl = new T[REQ_MAX][];
