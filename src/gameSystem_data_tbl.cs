@@ -25,7 +25,7 @@
 //   characters : 8 (party members 0-7).
 //   other counts the text tables share: particle effects (pefe_dat_tbl) 200 (0-199; 177 is
 //              used by name), help pictures (help_ptn_tbl) 100 (0-99), ally animations 27,
-//              enemy animations 7, arena (tougijyou_info_tbl) 3 cups x 3 levels,
+//              enemy animations 7, arena (tougijyou_info_tbl) 4 cups x 3 levels,
 //              boss-war items 5 (0-4, name number = row).
 //   wep_str_tbl (issue 6's list, not declared here) is numeric: the attack of weapons 70-189
 //              (120 entries; sword 12, spear 18 in this data).
