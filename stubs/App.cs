@@ -77,12 +77,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static bool HasKey(string key) { return Keys.ContainsKey(key); }
-		public static int GetInt(string key, int defaultValue = 0) { return Keys.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue; }
-		public static void SetInt(string key, int value) { Keys[key] = value.ToString(); }
-		public static string GetString(string key, string defaultValue = "") { return Keys.TryGetValue(key, out string v) ? v : defaultValue; }
-		public static void SetString(string key, string value) { Keys[key] = value; }
-
 		public static void Save()
 		{
 			File.WriteAllLines(File_, Keys.Select(kv => Uri.EscapeDataString(kv.Key) + "\t" + Uri.EscapeDataString(kv.Value)));
@@ -96,7 +90,7 @@ namespace UnityEngine
 		public static void Log(object message) { output?.Invoke(message?.ToString()); }
 	}
 
-	public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
+	public enum FullScreenMovieControlMode { CancelOnInput = 2 }
 
 	public static class Handheld
 	{

@@ -55,7 +55,6 @@ namespace UnityEngine
 			return ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return o != null; }
 		public override bool Equals(object o) { return o is Object other ? this == other : false; }
 		public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override string ToString() { return name; }
@@ -79,8 +78,6 @@ namespace UnityEngine
 			SetActive(state);
 			foreach (Transform child in transform.children) child.gameObject.SetActiveRecursively(state);
 		}
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name)
 		{
@@ -110,8 +107,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal Component[] Components() { return components.ToArray(); }
-
 		public T GetComponent<T>() where T : class { return components.OfType<T>().FirstOrDefault(); }
 
 		public T[] GetComponents<T>() where T : class { return components.OfType<T>().ToArray(); }
@@ -133,7 +128,6 @@ namespace UnityEngine
 
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
 		internal GameObject Clone(Transform parent)
 		{
@@ -164,7 +158,6 @@ namespace UnityEngine
 		public Transform transform { get { return gameObject?.transform; } }
 		public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
 		public Component GetComponent(string type) { return gameObject.GetComponent(type); }
-		public T[] GetComponentsInChildren<T>() where T : class { return gameObject.GetComponentsInChildren<T>(); }
 		internal virtual Component CloneComponent() { return (Component)MemberwiseClone(); }
 	}
 
@@ -247,8 +240,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
 		public Quaternion rotation {
@@ -261,14 +252,11 @@ namespace UnityEngine
 			set { localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value.x, value.y, value.z); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value.x, value.y, value.z); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 up {
 			get { return rotation * Vector3.up; }
 			set { rotation = Quaternion.FromToRotation(up, value) * rotation; }
 		}
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -296,8 +284,6 @@ namespace UnityEngine
 			Vector3 dir = target - position;
 			if (dir.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(dir, Vector3.up);
 		}
-
-		public void Translate(Vector3 v) { localPosition = localPosition + rotation * v; }
 	}
 
 	/// <summary>Reads the files under Assets/Resources (the folder is found from the working directory
@@ -354,7 +340,7 @@ namespace UnityEngine
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 	}
 
-	public class AsyncOperation { public bool isDone = true; }
+	public class AsyncOperation { }
 
 	public class TextAsset : Object
 	{

@@ -15,7 +15,6 @@ public class GPGSocial : ISocialPlatform
 	class LocalUser : ILocalUser
 	{
 		public bool authenticated { get { return NerdGPG.Instance().signedIn; } }
-		public string userName { get { return authenticated ? Environment.UserName : string.Empty; } }
 		public void Authenticate(Action<bool> callback) { NerdGPG.Instance().signIn(callback); }
 	}
 

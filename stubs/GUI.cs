@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: immediate-mode GUI (GUI, GUIStyle, GUIContent, Event). Nothing is
+// Stands in for the Unity engine: immediate-mode GUI (GUI, GUIStyle, GUIContent). Nothing is
 // drawn: each call keeps what it was asked to show, and GUI.Button answers true when the host clicked
 // inside its rectangle this frame.
 using System.Collections.Generic;
@@ -30,17 +30,6 @@ namespace UnityEngine
 	public class GUISkin
 	{
 		public GUIStyle label = new GUIStyle();
-		public GUIStyle button = new GUIStyle();
-		public GUIStyle box = new GUIStyle();
-	}
-
-	public enum EventType { MouseDown, MouseUp, Repaint, Layout }
-
-	public class Event
-	{
-		public EventType type = EventType.Repaint;
-		public Vector2 mousePosition;
-		public static Event current = new Event();
 	}
 
 	public static class GUI

@@ -16,8 +16,8 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None = 0, Return = 13, Escape = 27,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		Return = 13, Escape = 27,
+		A = 97, C = 99, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, T = 116, U, V, W, X, Y, Z,
 		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
 		F1 = 282, F2, F3, F4, F5,
 		RightShift = 303, LeftShift, Menu = 319,

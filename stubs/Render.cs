@@ -7,7 +7,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, Depth = 3 }
 
 	public class Camera : Behaviour
 	{
@@ -22,7 +22,6 @@ namespace UnityEngine
 		public float fieldOfView = 60f;
 		public float near = 0.3f;
 		public float far = 1000f;
-		public Color backgroundColor = Color.black;
 
 		public float pixelWidth { get { return Screen.width * rect.width; } }
 		public float pixelHeight { get { return Screen.height * rect.height; } }
@@ -62,8 +61,6 @@ namespace UnityEngine
 	public class Light : Behaviour
 	{
 		public float range = 10f;
-		public float intensity = 1f;
-		public Color color = Color.white;
 	}
 
 	public class ParticleSystem : Component
@@ -77,14 +74,11 @@ namespace UnityEngine
 
 		/// <summary>A system lives while it loops or its time has not run past its duration.</summary>
 		public bool IsAlive() { return loop || time < duration; }
-		public bool IsAlive(bool withChildren) { return IsAlive(); }
 	}
 
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		public Material[] materials = new Material[] { new Material() };
-		public Material material { get { return materials.Length > 0 ? materials[0] : null; } set { materials = new[] { value }; } }
 		public Material[] sharedMaterials { get { return materials; } set { materials = value; } }
 	}
 
@@ -102,7 +96,6 @@ namespace UnityEngine
 			get { return triangles.Count; }
 			set { while (triangles.Count < value) triangles.Add(new int[0]); if (triangles.Count > value) triangles.RemoveRange(value, triangles.Count - value); }
 		}
-		public int[] GetTriangles(int submesh) { return triangles[submesh]; }
 		public void SetTriangles(int[] tris, int submesh) { subMeshCount = Math.Max(subMeshCount, submesh + 1); triangles[submesh] = tris; }
 		public void Clear() { vertices = new Vector3[0]; uv = new Vector2[0]; colors = new Color[0]; triangles.Clear(); }
 		public void MarkDynamic() { }
@@ -140,7 +133,6 @@ namespace UnityEngine
 		public readonly HashSet<string> keywords = new HashSet<string>();
 		public Material() { }
 		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; color = source.color; name = source.name; }
 		public void SetInt(string name, int value) { values[name] = value; }
 		public void SetFloat(string name, float value) { values[name] = value; }
 		public void EnableKeyword(string keyword) { keywords.Add(keyword); }
@@ -157,7 +149,7 @@ namespace UnityEngine
 		public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
 	}
 
-	public enum TextureFormat { ARGB32, RGBA32, RGB24 }
+	public enum TextureFormat { ARGB32 }
 
 	public class Texture2D : Texture
 	{
@@ -196,7 +188,6 @@ namespace UnityEngine
 		}
 
 		public Color[] GetPixels(int miplevel) { return (Color[])pixels.Clone(); }
-		public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
 
 		/// <summary>Reads from the screen, which the stand-in never draws: the pixels come out black.</summary>
 		public void ReadPixels(Rect source, int destX, int destY)

@@ -6,8 +6,6 @@ namespace UnityEngine.SocialPlatforms
 {
 	public interface ILocalUser
 	{
-		bool authenticated { get; }
-		string userName { get; }
 		void Authenticate(Action<bool> callback);
 	}
 
@@ -21,11 +19,7 @@ namespace UnityEngine.SocialPlatforms
 
 namespace UnityEngine.SocialPlatforms.Impl
 {
-	public class Achievement
-	{
-		public string id;
-		public double percentCompleted;
-	}
+	public class Achievement { }
 }
 
 namespace UnityEngine
