@@ -15,8 +15,8 @@ public class ParticleScript2 : MonoBehaviour {
 	/// Instantiates the effect resource name at (x, y, z) with scale (sx, sy, sz). The effect
 	/// faces from tag towards tag2 when the two differ; otherwise it is turned rot_y degrees
 	/// about y. z_vec (1 for the party side, -1 for the enemy side) tells the same facing as
-	/// rot_y (0 or 180), so the turn is taken from rot_y alone. par_name, when not empty, names
-	/// the object the effect is hung under.
+	/// rot_y (0 or 180), so the turn is taken from rot_y alone. par_name, when not empty, is the
+	/// name given to the made object, by which the caller finds it.
 	/// </summary>
 	public GameObject make_particle2(string name, float x, float y, float z, float sx, float sy, float sz,
 	                                 float rot_y, float z_vec, Vector3 tag, Vector3 tag2, string par_name) {
@@ -33,10 +33,7 @@ public class ParticleScript2 : MonoBehaviour {
 			obj = (GameObject)Instantiate(res, new Vector3(x, y, z), rot);
 			obj.transform.localScale = new Vector3(sx, sy, sz);
 			if (!string.IsNullOrEmpty(par_name)) {
-				GameObject par = GameObject.Find(par_name);
-				if (par != null) {
-					obj.transform.parent = par.transform;
-				}
+				obj.name = par_name;
 			}
 			// star2 takes the live count as its id at Start and gives it back when it removes
 			// the effect.

@@ -56,7 +56,7 @@ public partial class gameSystem {
 		// ソフトキー 0/1 が「戻る」「終了」のとき 1（key_ctrl が毎フレーム決める）
 		public int[] menu_return = new int[2];
 		public int[] menu_end = new int[2];
-		public string[] steal_msg = new string[4];
+		public string[] steal_msg = new string[6];
 		public short[] tmp_hensu = new short[267];
 		public string[] top_msg = new string[30];
 		public short[][] top_msg_tbl = new short[30][];
@@ -182,7 +182,7 @@ public partial class gameSystem {
 		public int[] tama_zof_x = new int[1];
 		public int[] tama_zof_y = new int[1];
 		public int[] tama_zoom = new int[1];
-		public sbyte[] tbox_map_idx_tbl = new sbyte[20];
+		public sbyte[] tbox_map_idx_tbl = new sbyte[32];
 		public int[] top_draw_alpha = new int[2];
 		public int[] top_draw_idx = new int[2];
 		public int[] top_draw_kage = new int[2];
@@ -540,7 +540,7 @@ public partial class gameSystem {
 		public sbyte[] sort_chr_tbl = new sbyte[4];
 		public int[] stat_icon_draw_time = new int[6];
 		public bool[][] steal_end_chk = new bool[6][];
-		public sbyte[] steal_item_no = new sbyte[4];
+		public sbyte[] steal_item_no = new sbyte[6];
 		public short[][] time_stop_data = new short[8][];
 		public short[] toki_btl_act_ring_ico = new short[12];
 		public short[] toki_btl_skl_use_select = new short[12];
