@@ -5,6 +5,10 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
+/// <summary>The one game that all test classes share (the engine's objects are global): [Collection("game")].</summary>
+[CollectionDefinition("game")]
+public class GameCollection : ICollectionFixture<GameAtTitle> { }
+
 /// <summary>A first start, driven through the host's steps as the start command does, to the title screen.</summary>
 public class GameAtTitle : IDisposable
 {
@@ -46,8 +50,30 @@ public class GameAtTitle : IDisposable
 		for (int i = 0; i < frames; i++) host.Frame();
 	}
 
+	/// <summary>A field of the game's private shared_data (gamPha, mnuFlg, scr_flg ...).</summary>
+	public static System.Reflection.FieldInfo SharedField(string name, out object shared)
+	{
+		const System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
+		shared = typeof(gameSystem).GetField("shared_data", any).GetValue(Glb.Wk.game_system);
+		return shared.GetType().GetField(name, any);
+	}
+	public static object Shared(string name) { return SharedField(name, out object s).GetValue(s); }
+	public static void SetShared(string name, object value)
+	{
+		System.Reflection.FieldInfo f = SharedField(name, out object s);
+		f.SetValue(s, Convert.ChangeType(value, f.FieldType));
+	}
+
+	/// <summary>Back to the title screen, as the game's own title phase (5) sets it up.</summary>
+	public void ToTitle()
+	{
+		SetShared("gamPha", 5);
+		RunUntil(() => host.Phase == 7);
+		Run(5);
+	}
+
 	/// <summary>Frames until the condition holds; the download takes real time, so the bound is in seconds.</summary>
-	void RunUntil(Func<bool> done)
+	public void RunUntil(Func<bool> done)
 	{
 		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 		while (!done() && clock.Elapsed.TotalSeconds < 60) {
@@ -59,7 +85,8 @@ public class GameAtTitle : IDisposable
 	public void Dispose() { server.Dispose(); }
 }
 
-public class StartToTitleTest : IClassFixture<GameAtTitle>
+[Collection("game")]
+public class StartToTitleTest
 {
 	readonly GameAtTitle game;
 	public StartToTitleTest(GameAtTitle game) { this.game = game; }
