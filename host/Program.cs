@@ -2,6 +2,8 @@
 //   tap X Y    a tap at screen pixel X,Y (origin top left)
 //   key NAME   a key press (a KeyCode name: Return, UpArrow, Z ...)
 //   N          run N frames (at the game's frame rate)
+//   pause      the application goes to the background: no frame runs until
+//   resume     it comes back
 // What the game prints through Debug.Log goes to standard output, and each change of the game's
 // phase as "frame N: phase P" (phase 7 is the title screen). Without input it runs 300 frames.
 using System;
@@ -17,7 +19,7 @@ public static class Program
 		host.FrameDone += () => {
 			if (host.Phase != phase) Console.WriteLine("frame " + Time.frameCount + ": phase " + (phase = host.Phase));
 		};
-		bool any = false;
+		bool any = false, paused = false;
 		string line;
 		while ((line = Console.ReadLine()) != null) {
 			string[] w = line.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
@@ -25,7 +27,8 @@ public static class Program
 			any = true;
 			if (w[0] == "tap" && w.Length == 3) host.Tap(float.Parse(w[1]), float.Parse(w[2]));
 			else if (w[0] == "key" && w.Length == 2 && Enum.TryParse(w[1], out KeyCode k)) host.Key(k);
-			else if (int.TryParse(w[0], out int n)) for (int i = 0; i < n; i++) PacedFrame(host);
+			else if (w[0] == "pause" || w[0] == "resume") host.Pause(paused = w[0] == "pause");
+			else if (int.TryParse(w[0], out int n)) { if (!paused) for (int i = 0; i < n; i++) PacedFrame(host); }
 			else Console.Error.WriteLine("? " + line);
 			if (Application.quitRequested) break;
 		}
