@@ -488,6 +488,7 @@ public partial class gameSystem
 		sjis_tbl_set ();
 		alphaKCanvas(gameLibWork );
 		menu_init ();
+		gchr_ptn_ctrl_init (gameLibWork);
 		pinch_flg=0;
 	}
 	

@@ -109,7 +109,8 @@ public partial class gameSystem {
 		public int[] makMedalIdx = new int[115];
 		public int[] makMstIdx = new int[115];
 		public int[] makObjIdx = new int[115];
-		public int[] makParDat = new int[5];
+		// EC parameters: a treasure box's kind, id, amount for each ED character (chkChrHit * 3 + 2).
+		public int[] makParDat = new int[115 * 3];
 		public int[] makWorpIdx = new int[115];
 		public sbyte[][] map_atr_cnt = new sbyte[250][];
 		public sbyte[][] map_dat_height = new sbyte[250][];

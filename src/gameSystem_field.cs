@@ -35,6 +35,7 @@ public partial class gameSystem
 		app.move_act_flg = 0;
 		app.move_lop_chr = -1;
 		app.move_aft_eve = -1;
+		app.npc_eve_req = -1;
 	}
 
 	/// <summary>

@@ -496,11 +496,26 @@ public partial class gameSystem
 	//--------------------------------
 
 	/// <summary>
-	/// Applies the make lists that scr_action_chk filled for the map's label: warp entries turn
-	/// on or off, monster and object slots are made or released.
+	/// Applies the make lists that scr_action_chk filled for the map's label: slot i of the main
+	/// list is made from entry i and released while its entry is 0 (a character already standing
+	/// is left where it is), warp entries turn on or off, monster and object slots are made or
+	/// released.
 	/// </summary>
 	private void char_make_ctrl(GameLib app)
 	{
+		app.eveChrCnt = app.makFlgCnt;
+		for (int i = 0; i < app.makFlgCnt; i++)
+		{
+			if (app.makFlgIdx[i] == 0)
+			{
+				app.gchr_flg[i] = 0;
+				app.gchr_flg2[i] = 0;
+			}
+			else if ((app.gchr_flg[i] & 1) == 0)
+			{
+				gchr_make_entry(app, i, app.makFlgIdx[i]);
+			}
+		}
 		for (int i = 0; i < app.makWorpCnt && i < app.worp_chr_cnt; i++)
 		{
 			if (app.makWorpIdx[i] == 0)
@@ -515,6 +530,30 @@ public partial class gameSystem
 		mst_make_ctrl(app);
 		sub_obj_make_ctrl(app);
 		app.map_rewrite_flg = 1;
+	}
+
+	/// <summary>
+	/// Makes slot j from the 13-byte block header at wk, mapped onto gchr_Chara as
+	/// sub_obj_make_ctrl maps it.
+	/// </summary>
+	private void gchr_make_entry(GameLib app, int j, int wk)
+	{
+		sbyte wk3 = (sbyte)get_byte_code(app, wk + 3);
+		gchr_Chara(app, j,
+					(short)get_byte_code(app, wk + 4),
+					(short)get_byte_code(app, wk + 5),
+					(sbyte)get_byte_code(app, wk + 1),
+					(sbyte)get_byte_code(app, wk + 2),
+					(sbyte)((wk3 >> 4) & 0x0F),
+					(sbyte)(wk3 & 0x0F),
+					(short)get_byte_code(app, wk + 6),
+					(short)get_byte_code(app, wk + 7),
+					(short)get_byte_code(app, wk + 8),
+					(short)get_byte_code(app, wk + 9),
+					(short)get_byte_code(app, wk + 10),
+					(sbyte)get_byte_code(app, wk + 11),
+					(sbyte)get_byte_code(app, wk + 12),
+					0, -1, 0);
 	}
 
 	/// <summary>
@@ -548,22 +587,7 @@ public partial class gameSystem
 				{
 					app.gchr_flg[j] = 0;
 					app.gchr_flg2[j] = 0;
-					sbyte wk3 = (sbyte)get_byte_code(app, wk + 3);
-					gchr_Chara(app, j,
-								(short)get_byte_code(app, wk + 4),
-								(short)get_byte_code(app, wk + 5),
-								(sbyte)get_byte_code(app, wk + 1),
-								(sbyte)get_byte_code(app, wk + 2),
-								(sbyte)((wk3 >> 4) & 0x0F),
-								(sbyte)(wk3 & 0x0F),
-								(short)get_byte_code(app, wk + 6),
-								(short)get_byte_code(app, wk + 7),
-								(short)get_byte_code(app, wk + 8),
-								(short)get_byte_code(app, wk + 9),
-								(short)get_byte_code(app, wk + 10),
-								(sbyte)get_byte_code(app, wk + 11),
-								(sbyte)get_byte_code(app, wk + 12),
-								0, -1, 0);
+					gchr_make_entry(app, j, wk);
 				}
 			}
 		}

@@ -14,7 +14,7 @@ public partial class gameSystem {
 	public GameWork gameWork = new GameWork();
 
 	// 言語・画面
-	public static bool japan = true;
+	public static bool japan = Application.systemLanguage == SystemLanguage.Japanese;
 	public int screen_width = 960;
 	public int screen_height = 640;
 	public int screen_ofx;
@@ -346,7 +346,7 @@ public partial class gameSystem {
 	public int warp_chk_flg;
 	public int move_time_cnter;
 	public int move_time_cnter_w;
-	private GCHR_PTN_CTRL[] gchr_ptn_ctrl_work;
+	private GCHR_PTN_CTRL[] gchr_ptn_ctrl_work = { new GCHR_PTN_CTRL() };
 	private COBWEB_CTRL[] cobweb_ctrl_work;
 	public int cobweb_ctrl_cnt;
 	public sbyte[] cobweb_tcb_buff;
@@ -371,9 +371,13 @@ public partial class gameSystem {
 	public int mov_samy;
 	public string nums = string.Empty;
 
-	// 表の中身は gameSystem_data_tbl3.cs。ここは作業用
-	public int[] tbl_make_base = new int[2];
-	public int[] tbl_make_makFlg = new int[2];
+	// The three condition tables of the event script (opcodes 06/07/08 index them by op - 6): the
+	// header size of a block and the make mode scr_action_chk_sub walks it in. Table 0: characters,
+	// gchr_Chara's 13-byte header, every block recorded into the make lists (mode 1); table 1:
+	// events, the marker and the act number, found one by one from scr_hensu[2] (mode 2); table 2:
+	// messages, the marker and a label reference, the first block that holds (mode 0).
+	public int[] tbl_make_base = { 13, 2, 3 };
+	public int[] tbl_make_makFlg = { 1, 2, 0 };
 
 	static T[][] req_tbl_make<T>() {
 		T[][] tbl = new T[REQ_MAX][];

@@ -1,6 +1,7 @@
 // Stands in for the Unity engine: Screen, Time, Application, PlayerPrefs, Debug, Handheld and WWW.
-// Time counts the frames the host runs; PlayerPrefs keeps its keys in a file; WWW fetches over HTTP,
-// with hosts mapped by the WWW_HOST_MAP setting ("host=host:port;...") to a server on this machine.
+// Time counts the frames the host runs; the system language follows this machine's language setting;
+// PlayerPrefs keeps its keys in a file; WWW fetches over HTTP, with hosts mapped by the WWW_HOST_MAP
+// setting ("host=host:port;...") to a server on this machine.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,6 +31,8 @@ namespace UnityEngine
 		}
 	}
 
+	public enum SystemLanguage { English = 10, Japanese = 22, Unknown = 42 }
+
 	public enum RuntimePlatform { LinuxPlayer = 13, IPhonePlayer = 8, Android = 11 }
 
 	public static class SystemInfo
@@ -51,6 +54,16 @@ namespace UnityEngine
 				if (string.IsNullOrEmpty(p)) p = Path.Combine(Directory.GetCurrentDirectory(), "persistent");
 				Directory.CreateDirectory(p);
 				return p;
+			}
+		}
+		/// <summary>The system's language: this machine's language setting (LANG, LC_ALL).</summary>
+		public static SystemLanguage systemLanguage {
+			get {
+				switch (System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName) {
+				case "ja": return SystemLanguage.Japanese;
+				case "en": return SystemLanguage.English;
+				default: return SystemLanguage.Unknown;
+				}
 			}
 		}
 		public static bool quitRequested;

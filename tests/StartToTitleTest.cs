@@ -69,7 +69,28 @@ public class GameAtTitle : IDisposable
 	{
 		SetShared("gamPha", 5);
 		RunUntil(() => host.Phase == 7);
-		Run(5);
+		Run(30);
+	}
+
+	/// <summary>From the title, a new game as a user starts it: NEW GAME (once a quick save adds
+	/// CONTINUE, further right and a first tap to move the cursor there), in English no voice,
+	/// NORMAL; then frames until the first map has its characters.</summary>
+	public void NewGame()
+	{
+		ToTitle();
+		if (Glb.Wk.game_system.game_q_save_data == 1) {
+			host.Tap(375, 411);
+			Run(30);
+		}
+		host.Tap(Glb.Wk.game_system.game_q_save_data == 1 ? 375 : 223, 411);
+		Run(30);
+		if (!gameSystem.japan) {
+			host.Tap(543, 411);
+			Run(30);
+		}
+		host.Tap(543, 411);
+		RunUntil(() => host.Phase == 13 && Glb.Wk.game_system.gameLibWork.eveChrCnt > 0);
+		Run(40);
 	}
 
 	/// <summary>Frames until the condition holds; the download takes real time, so the bound is in seconds.</summary>
