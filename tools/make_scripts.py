@@ -102,7 +102,7 @@ def common(lang):
     return s.done()
 
 
-def field(base, lang, people, opening, seen_flag):
+def field(base, lang, people, opening, seen_flag, bgm):
     """A field's file: its characters (slot 0 the player), the people's words, and the map-load
     code that makes the characters, fades the map in and shows the opening message once.
     A person: (image, dir, char_type, move_type, x, y, words_ja, words_en); words None: no talk."""
@@ -123,6 +123,7 @@ def field(base, lang, people, opening, seen_flag):
     s.op(0x2A, 2, 15, 0, 0, 0)
     s.op(0x19, seen_flag, 1, ref(1))
     s.op(0x17, seen_flag, 1)
+    s.op(0x2B, bgm)  # a new game starts the first map silent (scr_hensu[88] 99)
     s.op(0x02, ref(104))
     s.op(0x01, ref(1))
     s.text(104, *opening)
@@ -133,14 +134,14 @@ def world(base, lang):
     return field(base, lang, [
         (1, 3, 0, 0, 10, 10),
         (2, 3, 8, 0, 12, 10, '旅人「町は　北にある。\\E', 'Traveller: The town is to the north.\\E'),
-    ], ('広い　世界に　旅立つ　時が　来た。\\E', 'The time has come to set out into the wide world.\\E'), 400)
+    ], ('広い　世界に　旅立つ　時が　来た。\\E', 'The time has come to set out into the wide world.\\E'), 400, 0)
 
 
 def town(base, lang):
     return field(base, lang, [
         (1, 3, 0, 0, 5, 6),
         (2, 3, 8, 0, 5, 3, '町の人「ようこそ。\\E', 'Townsman: Welcome.\\E'),
-    ], ('町に　着いた。\\E', 'You reached the town.\\E'), 401)
+    ], ('町に　着いた。\\E', 'You reached the town.\\E'), 401, 2)
 
 
 def main():
