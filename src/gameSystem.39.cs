@@ -28,26 +28,7 @@ public partial class gameSystem  {
 				if( ( app.gchr_flg2[j] & 2 ) != 0 ) {
 					app.gchr_flg[j]  = 0;
 					app.gchr_flg2[j] = 0;
-		
-					// The byte at wk+3 packs two 4-bit values; masking after the shift drops the
-					// sign extension. For example, 0xA3 (-93 as sbyte) gives 10 and 3.
-					sbyte wk3 = (sbyte)get_byte_code( app, wk + 3 );
-		
-					gchr_Chara( app, j,
-								(short)get_byte_code( app, wk + 4 ),
-								(short)get_byte_code( app, wk + 5 ),
-								(sbyte)get_byte_code( app, wk + 1 ),
-								(sbyte)get_byte_code( app, wk + 2 ),
-								(sbyte)( ( wk3 >> 4 ) & 0x0F ),
-								(sbyte)( wk3 & 0x0F ),
-								(short)get_byte_code( app, wk + 6 ),
-								(short)get_byte_code( app, wk + 7 ),
-								(short)get_byte_code( app, wk + 8 ),
-								(short)get_byte_code( app, wk + 9 ),
-								(short)get_byte_code( app, wk + 10 ),
-								(sbyte)get_byte_code( app, wk + 11 ),
-								(sbyte)get_byte_code( app, wk + 12 ),
-								0,-1,0 );
+					gchr_make_entry( app, j, wk );
 				}
 			}
 		}

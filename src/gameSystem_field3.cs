@@ -533,11 +533,12 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// Makes slot j from the 13-byte block header at wk, mapped onto gchr_Chara as
-	/// sub_obj_make_ctrl maps it.
+	/// Makes slot j from the 13-byte block header at wk, mapped onto gchr_Chara.
 	/// </summary>
 	private void gchr_make_entry(GameLib app, int j, int wk)
 	{
+		// The byte at wk+3 packs two 4-bit values; masking after the shift drops the sign
+		// extension. For example, 0xA3 (-93 as sbyte) gives 10 and 3.
 		sbyte wk3 = (sbyte)get_byte_code(app, wk + 3);
 		gchr_Chara(app, j,
 					(short)get_byte_code(app, wk + 4),
