@@ -351,7 +351,7 @@ namespace UnityEngine
 
 	/// <summary>A prefab in its plainest form: a text file, one line an object, "path: Component Component ...",
 	/// the path naming the object and its parents with '/', the first line the root. Components are found
-	/// by type name in the loaded assemblies.</summary>
+	/// by type name in the loaded assemblies; a "field=value" after a component sets that field of it.</summary>
 	static class Prefab
 	{
 		internal static GameObject Read(string path)
@@ -372,9 +372,17 @@ namespace UnityEngine
 					go.transform.parent = byPath.TryGetValue(parent, out GameObject p) ? p.transform : root.transform;
 				}
 				byPath[objPath] = go;
+				Component last = null;
 				foreach (string comp in comps) {
+					int eq = comp.IndexOf('=');
+					if (eq > 0) {
+						// name=value sets a field of the component before it (a ParticleSystem's duration ...).
+						System.Reflection.FieldInfo f = last?.GetType().GetField(comp.Substring(0, eq));
+						f?.SetValue(last, Convert.ChangeType(comp.Substring(eq + 1), f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+						continue;
+					}
 					Type t = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(comp) ?? a.GetType("UnityEngine." + comp)).FirstOrDefault(x => x != null);
-					if (t != null && typeof(Component).IsAssignableFrom(t)) go.AddComponent(t);
+					if (t != null && typeof(Component).IsAssignableFrom(t)) last = go.AddComponent(t);
 				}
 			}
 			return root;
