@@ -1144,7 +1144,7 @@ public partial class gameSystem {
 		"攻撃アップ", "防御アップ", "与ダメージアップ", "被ダメージダウン", "回復",
 	};
 
-	// パーティクルエフェクトの名前（Resources/efe/ の下、pefe_dat_tbl と同じ 200 個）
+	// パーティクルエフェクトの名前（Resources/efe/ の下、pefe_dat_tbl と同じ 300 個、300 からは作らない）
 	public static readonly string[] pefe_name_tbl = {
 		"pefe000", "pefe001", "pefe002", "pefe003", "pefe004", "pefe005", "pefe006", "pefe007", "pefe008", "pefe009",
 		"pefe010", "pefe011", "pefe012", "pefe013", "pefe014", "pefe015", "pefe016", "pefe017", "pefe018", "pefe019",
@@ -1166,6 +1166,16 @@ public partial class gameSystem {
 		"pefe170", "pefe171", "pefe172", "pefe173", "pefe174", "pefe175", "pefe176", "pefe177", "pefe178", "pefe179",
 		"pefe180", "pefe181", "pefe182", "pefe183", "pefe184", "pefe185", "pefe186", "pefe187", "pefe188", "pefe189",
 		"pefe190", "pefe191", "pefe192", "pefe193", "pefe194", "pefe195", "pefe196", "pefe197", "pefe198", "pefe199",
+		"pefe200", "pefe201", "pefe202", "pefe203", "pefe204", "pefe205", "pefe206", "pefe207", "pefe208", "pefe209",
+		"pefe210", "pefe211", "pefe212", "pefe213", "pefe214", "pefe215", "pefe216", "pefe217", "pefe218", "pefe219",
+		"pefe220", "pefe221", "pefe222", "pefe223", "pefe224", "pefe225", "pefe226", "pefe227", "pefe228", "pefe229",
+		"pefe230", "pefe231", "pefe232", "pefe233", "pefe234", "pefe235", "pefe236", "pefe237", "pefe238", "pefe239",
+		"pefe240", "pefe241", "pefe242", "pefe243", "pefe244", "pefe245", "pefe246", "pefe247", "pefe248", "pefe249",
+		"pefe250", "pefe251", "pefe252", "pefe253", "pefe254", "pefe255", "pefe256", "pefe257", "pefe258", "pefe259",
+		"pefe260", "pefe261", "pefe262", "pefe263", "pefe264", "pefe265", "pefe266", "pefe267", "pefe268", "pefe269",
+		"pefe270", "pefe271", "pefe272", "pefe273", "pefe274", "pefe275", "pefe276", "pefe277", "pefe278", "pefe279",
+		"pefe280", "pefe281", "pefe282", "pefe283", "pefe284", "pefe285", "pefe286", "pefe287", "pefe288", "pefe289",
+		"pefe290", "pefe291", "pefe292", "pefe293", "pefe294", "pefe295", "pefe296", "pefe297", "pefe298", "pefe299",
 	};
 
 	// 味方のアニメーション名（27 種、anime_layer_tbl と同じ並び）
