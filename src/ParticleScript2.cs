@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// Sits on the scene object "Particle2". efe_particle_set asks it to place one effect: the
@@ -7,16 +6,13 @@ using System.Collections.Generic;
 /// </summary>
 public class ParticleScript2 : MonoBehaviour {
 
-	// Objects made since gameSystem last collected them, oldest first. A failed load leaves a
-	// null entry so the order still matches the requests.
-	public List<GameObject> made_list = new List<GameObject>();
-
 	/// <summary>
 	/// Instantiates the effect resource name at (x, y, z) with scale (sx, sy, sz). The effect
 	/// faces from tag towards tag2 when the two differ; otherwise it is turned rot_y degrees
 	/// about y. z_vec (1 for the party side, -1 for the enemy side) tells the same facing as
 	/// rot_y (0 or 180), so the turn is taken from rot_y alone. par_name, when not empty, is the
-	/// name given to the made object, by which the caller finds it.
+	/// name given to the made object, by which the caller finds it. Returns the object, or null
+	/// when the resource is missing.
 	/// </summary>
 	public GameObject make_particle2(string name, float x, float y, float z, float sx, float sy, float sz,
 	                                 float rot_y, float z_vec, Vector3 tag, Vector3 tag2, string par_name) {
@@ -40,11 +36,6 @@ public class ParticleScript2 : MonoBehaviour {
 			if (obj.GetComponent("star2") != null) {
 				Glb.Wk.game_system.req_efe_idx++;
 			}
-		}
-		made_list.Add(obj);
-		// The effect buffer has 100 slots, so older entries than that can no longer be claimed.
-		if (made_list.Count > 100) {
-			made_list.RemoveAt(0);
 		}
 		return obj;
 	}

@@ -21,13 +21,13 @@ public partial class gameSystem
             if (efe_buff_data_mode[i] - 1 < shared_data.btl_ply_max)
             {
               // Coordinates are kept times 100, so a stored 250 becomes 2.5f.
-              efe_particle_set(shared_data.efe_buff_data_efe_no[i], (float)shared_data.efe_buff_data_x[i] / 100,
+              efe_buff_obj[i] = efe_particle_set(shared_data.efe_buff_data_efe_no[i], (float)shared_data.efe_buff_data_x[i] / 100,
                              (float)shared_data.efe_buff_data_y[i] / 100, (float)shared_data.efe_buff_data_z[i] / 100,
                              0, 1, efe_buff_data_size[i], efe_buff_hatudou_pos[i], efe_buff_target_pos[i], string.Empty);
             }
             else
             {
-              efe_particle_set(shared_data.efe_buff_data_efe_no[i], (float)shared_data.efe_buff_data_x[i] / 100, (float)shared_data.efe_buff_data_y[i] / 100,
+              efe_buff_obj[i] = efe_particle_set(shared_data.efe_buff_data_efe_no[i], (float)shared_data.efe_buff_data_x[i] / 100, (float)shared_data.efe_buff_data_y[i] / 100,
                              (float)shared_data.efe_buff_data_z[i] / 100, 180, -1, efe_buff_data_size[i],
                              efe_buff_hatudou_pos[i], efe_buff_target_pos[i], string.Empty);
             }
@@ -537,7 +537,7 @@ public partial class gameSystem
   /// Table columns 0-2 are offsets, 3-5 are scales and 6 is speed. The Y offset is scaled by size,
   /// but X and Z are not.
   /// </summary>
-  void efe_particle_set(int no, float x, float y, float z, float rot_y, float z_vec, float size,
+  GameObject efe_particle_set(int no, float x, float y, float z, float rot_y, float z_vec, float size,
                                 Vector3 tag, Vector3 tag2, string par_name)
   {
     // A scene object named "Particle2" carrying ParticleScript2 must exist, or this throws.
@@ -553,7 +553,7 @@ public partial class gameSystem
     tag2.x += pefe_dat_tbl[no, 0];
     tag2.y += pefe_dat_tbl[no, 1] * size;
     tag2.z += pefe_dat_tbl[no, 2];
-    ptcl2.make_particle2("efe/" + pefe_name_tbl[no], x + pefe_dat_tbl[no, 0], y + pefe_dat_tbl[no, 1] * size, z + pefe_dat_tbl[no, 2],
+    return ptcl2.make_particle2("efe/" + pefe_name_tbl[no], x + pefe_dat_tbl[no, 0], y + pefe_dat_tbl[no, 1] * size, z + pefe_dat_tbl[no, 2],
                                pefe_dat_tbl[no, 3] * size, pefe_dat_tbl[no, 4] * size, pefe_dat_tbl[no, 5] * size,
                                rot_y, z_vec, tag, tag2, par_name);
   }

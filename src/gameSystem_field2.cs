@@ -110,20 +110,14 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// Runs once a frame beside draw_req_effect. Slots spawned since the last call take their
-	/// objects from Particle2; a slot is given back when its object is gone, when it spawned
+	/// Runs once a frame beside draw_req_effect, which keeps the object each slot spawned in
+	/// efe_buff_obj. A slot is given back when its object is gone, when it spawned
 	/// nothing (numbers 300 and up, or a missing resource) or nothing that ever removes itself,
 	/// or when the frames the effect data gives it have run out. effect_req_cnt is the number
 	/// of slots still held.
 	/// </summary>
 	private void efe_control()
 	{
-		ParticleScript2 ptcl2 = null;
-		GameObject holder = GameObject.Find("Particle2");
-		if (holder != null)
-		{
-			ptcl2 = (ParticleScript2)holder.GetComponent("ParticleScript2");
-		}
 		int cnt = 0;
 		for (int i = 0; i < 100; i++)
 		{
@@ -135,11 +129,6 @@ public partial class gameSystem
 			if (efe_buff_data_efe_file_no[i] == -1 && !efe_buff_spawned[i])
 			{
 				efe_buff_spawned[i] = true;
-				if (no < 300 && ptcl2 != null && ptcl2.made_list.Count > 0)
-				{
-					efe_buff_obj[i] = ptcl2.made_list[0];
-					ptcl2.made_list.RemoveAt(0);
-				}
 				efe_buff_life[i] = (no < efe_life_tbl.Length) ? efe_life_tbl[no] : 0;
 				// Only star2 and star3 remove an effect when its particles are done; an object
 				// without either and without a length in the effect data gives the slot back
@@ -224,15 +213,6 @@ public partial class gameSystem
 			for (int i = 0; i < shared_data.one_draw_efe_idx.Length; i++)
 			{
 				shared_data.one_draw_efe_idx[i] = -1;
-			}
-			GameObject holder = GameObject.Find("Particle2");
-			if (holder != null)
-			{
-				ParticleScript2 ptcl2 = (ParticleScript2)holder.GetComponent("ParticleScript2");
-				if (ptcl2 != null)
-				{
-					ptcl2.made_list.Clear();
-				}
 			}
 			shared_data.effect_data_num = 0;
 			shared_data.efe_req_idx_start = 0;
