@@ -1829,8 +1829,8 @@ public partial class gameSystem
 								if (put_cnt >= 65534 && (app.tefe_set_flg & (1 << app.tefe_set_cnt)) == 0)
 								{
 									// An id of 9999 kills the effect held in lock slot lock-1.
-									// Otherwise a lock above 0 records battle_efe_idx in that
-									// slot.
+									// Otherwise effect id is requested at (x, y) and a lock
+									// above 0 records its slot in that lock slot.
 									if (v17 == 9999)
 									{
 										if (app.tefe_lock_tbl[v41 - 1] >= 0)
@@ -1841,10 +1841,14 @@ public partial class gameSystem
 											app.tefe_lock_cnt--;
 										}
 									}
-									else if (v41 > 0)
+									else
 									{
-										app.tefe_lock_tbl[v41 - 1] = app.battle_efe_idx;
-										app.tefe_lock_cnt++;
+										app.battle_efe_idx = (short)effect_request(v17, v37, v39, 0, 0, 0, 1, Vector3.zero, Vector3.zero);
+										if (v41 > 0)
+										{
+											app.tefe_lock_tbl[v41 - 1] = app.battle_efe_idx;
+											app.tefe_lock_cnt++;
+										}
 									}
 
 									app.tefe_set_flg |= 1 << (app.tefe_set_cnt & KEY_DIR_19);
