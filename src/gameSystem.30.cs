@@ -9,6 +9,11 @@ public partial class gameSystem
         sbyte[] aw = new sbyte[] { 11, KEY_DIR_10, KEY_DIR_21, KEY_DIR_SC_UP, KEY_DIR_ALL, 66, 77 };
         short[] bg = new short[] { KEY_DIR_11, KEY_DIR_SC_DN, KEY_DIR_11, KEY_DIR_SC_DN };
 
+        // Held back while a large effect plays and for a while after (btl_efe_status_ctrl).
+        if (btl_efe_status_chk() != 0)
+        {
+            return;
+        }
         // Only enemy slots are visited, so the r >= btl_ply_max tests below always pass. In mode 0
         // every living enemy is drawn. In other modes an enemy is drawn while its icon timer is
         // nonzero, whatever its HP.

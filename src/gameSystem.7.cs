@@ -3728,6 +3728,7 @@ public partial class gameSystem
                 i3d_flush(app);
                 btl_char_disp(app);
                 efe_control();
+                btl_efe_status_ctrl();
                 btl_cock_draw(app);
                 if (((app.cptDrw & 8) == 0) || (app.scr_msg_disp_up_flg != 0))
                 {
