@@ -478,6 +478,7 @@ public partial class gameSystem
 		cam_flush_flg [0] = false;
 		cam_flush_flg [1] = false;
 		cam_flush_flg [2] = false;
+		effect_data_set(gameLibWork, 0);
 		// Key state is reset before sys_key_init so no press from before start-up carries over.
 		menuKeyTrg = shared_data.menuKeyChk = 0;
 		key_old_posi_work_init ();
