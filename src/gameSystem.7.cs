@@ -3624,6 +3624,7 @@ public partial class gameSystem
                         btl_obj_animation_chk(app);
                         btl_char_disp(app);
                         efe_control();
+                        btl_efe_status_ctrl();
 
                         dam_draw(app);
 
