@@ -1,0 +1,93 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Effect objects in a battle reached from a new game: made for their slot, their behaviours run, removed at their end.</summary>
+[Collection("game")]
+public class EffectTest
+{
+	readonly GameAtTitle game;
+	public EffectTest(GameAtTitle game) { this.game = game; }
+
+	static gameSystem G { get { return Glb.Wk.game_system; } }
+	static object Get(string name) { return typeof(gameSystem).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(G); }
+	static object Call(string name, params object[] args) { return typeof(gameSystem).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(G, args); }
+	static short[] SlotEffect { get { return (short[])GameAtTitle.Shared("efe_buff_data_efe_no"); } }
+	static int Markers { get { return GameObject.AllObjects().Count(o => o.name.StartsWith("efe_tag")); } }
+
+	/// <summary>A new game, then the moment its first encounter ends (phase 32), until the party's command ring is up.</summary>
+	void ToBattle()
+	{
+		game.Run(30);
+		game.host.Tap(223, 411);
+		game.Run(60);
+		game.host.Tap(543, 411);
+		game.RunUntil(() => game.host.Phase == 13);
+		GameAtTitle.SetShared("gamPha", 32);
+		// The field's script may have stopped paint_sub (being mended elsewhere): let the battle draw.
+		G.gameLibWork.paint_sub_flg = 0;
+		game.RunUntil(() => G.gameLibWork.btl_pha == 2);
+	}
+
+	[Fact]
+	public void AnAttackShowsItsEffectWhileTheBattleWaitsAndTheMarkersStay()
+	{
+		ToBattle();
+		Assert.Equal(8, Markers);
+		game.host.Tap(338, 510);
+		game.RunUntil(() => G.gameLibWork.btl_pha == 7);
+		int t = Convert.ToInt32(GameAtTitle.Shared("btl_ply_max"));
+		short[] x = (short[])GameAtTitle.Shared("btl_chr_down_x"), y = (short[])GameAtTitle.Shared("btl_chr_down_y");
+		for (int i = 0; i < 5 && G.gameLibWork.btl_pha == 7; i++) {
+			game.host.Tap(x[t], y[t] - 40);
+			game.Run(20);
+		}
+		int slot = -1;
+		game.RunUntil(() => (slot = G.gameLibWork.battle_efe_idx) >= 0 && ((GameObject[])Get("efe_buff_obj"))[slot] != null);
+		GameObject made = ((GameObject[])Get("efe_buff_obj"))[slot];
+		Assert.Equal(string.Format("pefe{0:D3}", SlotEffect[slot]), made.name);
+		Assert.NotNull(made.GetComponent("star3"));
+		while (made != null) {
+			Assert.Equal(32, G.gameLibWork.btl_pha);
+			game.Run(1);
+		}
+		game.RunUntil(() => G.gameLibWork.btl_pha != 32);
+		Assert.Equal(-1, SlotEffect[slot]);
+		Assert.Equal(8, Markers);
+		game.ToTitle();
+	}
+
+	[Fact]
+	public void ALargeEffectShakesFlashesShrinksItsLightHoldsTheStatusAndEnds()
+	{
+		ToBattle();
+		int slot = (int)Call("effect_request", 179, 0, 0, 250, 1, 0, 1f, Vector3.zero, Vector3.zero);
+		game.RunUntil(() => ((GameObject[])Get("efe_buff_obj"))[slot] != null);
+		GameObject made = ((GameObject[])Get("efe_buff_obj"))[slot];
+		Assert.Equal(1, G.req_efe_idx);
+		Light light = made.GetComponentsInChildren<Light>().Single();
+		Assert.NotNull(light.GetComponent("light10"));
+		float range = light.range;
+		bool shook = false, flashed = false, held = false;
+		for (int f = 0; f < 140; f++) {
+			game.Run(1);
+			shook |= G.cam_shake_flg;
+			flashed |= G.cam_flush_flg[0];
+			held |= (int)Call("btl_efe_status_chk") == 1;
+		}
+		Assert.True(shook && flashed && held);
+		// The effect data read at start gives the slot its frames.
+		Assert.True(((int[])Get("efe_buff_life"))[slot] > 0);
+		Assert.Equal(range, light.range);
+		game.Run(10);
+		Assert.True(light.range < range);
+		game.RunUntil(() => made == null);
+		Assert.False(G.cam_shake_flg);
+		Assert.Equal(0, G.req_efe_idx);
+		game.Run(1);
+		Assert.Equal(-1, SlotEffect[slot]);
+		game.ToTitle();
+	}
+}
