@@ -20,14 +20,13 @@ public class EffectTest
 	/// <summary>A new game, then the moment its first encounter ends (phase 32), until the party's command ring is up.</summary>
 	void ToBattle()
 	{
-		game.Run(30);
-		game.host.Tap(223, 411);
+		game.NewGame();
 		game.Run(60);
-		game.host.Tap(543, 411);
-		game.RunUntil(() => game.host.Phase == 13);
+		game.host.Tap(480, 320);
+		game.Run(20);
+		// The encounter's group, as encounter_chk sets it: the map's first.
+		G.gameLibWork.scr_hensu[317] = 0;
 		GameAtTitle.SetShared("gamPha", 32);
-		// The field's script may have stopped paint_sub (being mended elsewhere): let the battle draw.
-		G.gameLibWork.paint_sub_flg = 0;
 		game.RunUntil(() => G.gameLibWork.btl_pha == 2);
 	}
 
