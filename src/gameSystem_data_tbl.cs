@@ -12,9 +12,10 @@
 //              1 = "fire", 2 = "heal", 3 = "guard break", 22 = "power strike", 44 = "cure";
 //              monster skills 100 = "bite", 101 = "poison claw".  Others are unused rows.
 //              monster_skill_tbl holds 4 skill sets (rows), named by column 16 of set1_022.
-//   monsters : 160 ids (0-159): 0 slime, 1 bat, 2 wolf, 3 goblin, 4 poison toad, 5 skeleton,
-//              6 orc, 7 golem (boss); 138-149 are the treasure-box monsters that
-//              now_monster_set adds (copies of 0-5 twice: 138-143 box, 144-149 box in result);
+//   monsters : 160 ids (0-159): 30 slime, 31 bat, 32 wolf, 33 goblin, 34 poison toad,
+//              35 skeleton, 36 orc, 37 golem (boss); ids below KEY_DIR_18 (30) are special
+//              monsters (HP and EP x100); 138-149 are the treasure-box monsters that
+//              now_monster_set adds (copies of 30-35 twice: 138-143 box, 144-149 box in result);
 //              the other ids are unused rows (copies of the slime).  Their stats are in
 //              Assets/Resources/set1_022.bytes (160 records).
 //   maps     : map number 0 = field (world map), 1 = town.  Dungeon-indexed tables
@@ -1372,168 +1373,168 @@ public partial class gameSystem {
 		0, 0, 0, 0, 0,
 	};
 
-	// モンスター {画像, サイズ, 拡大率％}（能力値は set1_022 から読む）
+	// モンスター {画像, サイズ, 拡大率％}（能力値は set1_022 から読む、30 未満は特別なモンスター）
 	public static readonly short[][] monster_dat_tbl2 = {
-		new short[]{0, 1, 0},	// 0
-		new short[]{1, 1, 0},	// 1
-		new short[]{2, 1, 0},	// 2
-		new short[]{3, 1, 0},	// 3
-		new short[]{4, 1, 0},	// 4
-		new short[]{5, 1, 0},	// 5
-		new short[]{6, 2, 0},	// 6
-		new short[]{7, 4, 0},	// 7
-		new short[]{0, 1, 0},	// 8
-		new short[]{0, 1, 0},	// 9
-		new short[]{0, 1, 0},	// 10
-		new short[]{0, 1, 0},	// 11
-		new short[]{0, 1, 0},	// 12
-		new short[]{0, 1, 0},	// 13
-		new short[]{0, 1, 0},	// 14
-		new short[]{0, 1, 0},	// 15
-		new short[]{0, 1, 0},	// 16
-		new short[]{0, 1, 0},	// 17
-		new short[]{0, 1, 0},	// 18
-		new short[]{0, 1, 0},	// 19
-		new short[]{0, 1, 0},	// 20
-		new short[]{0, 1, 0},	// 21
-		new short[]{0, 1, 0},	// 22
-		new short[]{0, 1, 0},	// 23
-		new short[]{0, 1, 0},	// 24
-		new short[]{0, 1, 0},	// 25
-		new short[]{0, 1, 0},	// 26
-		new short[]{0, 1, 0},	// 27
-		new short[]{0, 1, 0},	// 28
-		new short[]{0, 1, 0},	// 29
-		new short[]{0, 1, 0},	// 30
-		new short[]{0, 1, 0},	// 31
-		new short[]{0, 1, 0},	// 32
-		new short[]{0, 1, 0},	// 33
-		new short[]{0, 1, 0},	// 34
-		new short[]{0, 1, 0},	// 35
-		new short[]{0, 1, 0},	// 36
-		new short[]{0, 1, 0},	// 37
-		new short[]{0, 1, 0},	// 38
-		new short[]{0, 1, 0},	// 39
-		new short[]{0, 1, 0},	// 40
-		new short[]{0, 1, 0},	// 41
-		new short[]{0, 1, 0},	// 42
-		new short[]{0, 1, 0},	// 43
-		new short[]{0, 1, 0},	// 44
-		new short[]{0, 1, 0},	// 45
-		new short[]{0, 1, 0},	// 46
-		new short[]{0, 1, 0},	// 47
-		new short[]{0, 1, 0},	// 48
-		new short[]{0, 1, 0},	// 49
-		new short[]{0, 1, 0},	// 50
-		new short[]{0, 1, 0},	// 51
-		new short[]{0, 1, 0},	// 52
-		new short[]{0, 1, 0},	// 53
-		new short[]{0, 1, 0},	// 54
-		new short[]{0, 1, 0},	// 55
-		new short[]{0, 1, 0},	// 56
-		new short[]{0, 1, 0},	// 57
-		new short[]{0, 1, 0},	// 58
-		new short[]{0, 1, 0},	// 59
-		new short[]{0, 1, 0},	// 60
-		new short[]{0, 1, 0},	// 61
-		new short[]{0, 1, 0},	// 62
-		new short[]{0, 1, 0},	// 63
-		new short[]{0, 1, 0},	// 64
-		new short[]{0, 1, 0},	// 65
-		new short[]{0, 1, 0},	// 66
-		new short[]{0, 1, 0},	// 67
-		new short[]{0, 1, 0},	// 68
-		new short[]{0, 1, 0},	// 69
-		new short[]{0, 1, 0},	// 70
-		new short[]{0, 1, 0},	// 71
-		new short[]{0, 1, 0},	// 72
-		new short[]{0, 1, 0},	// 73
-		new short[]{0, 1, 0},	// 74
-		new short[]{0, 1, 0},	// 75
-		new short[]{0, 1, 0},	// 76
-		new short[]{0, 1, 0},	// 77
-		new short[]{0, 1, 0},	// 78
-		new short[]{0, 1, 0},	// 79
-		new short[]{0, 1, 0},	// 80
-		new short[]{0, 1, 0},	// 81
-		new short[]{0, 1, 0},	// 82
-		new short[]{0, 1, 0},	// 83
-		new short[]{0, 1, 0},	// 84
-		new short[]{0, 1, 0},	// 85
-		new short[]{0, 1, 0},	// 86
-		new short[]{0, 1, 0},	// 87
-		new short[]{0, 1, 0},	// 88
-		new short[]{0, 1, 0},	// 89
-		new short[]{0, 1, 0},	// 90
-		new short[]{0, 1, 0},	// 91
-		new short[]{0, 1, 0},	// 92
-		new short[]{0, 1, 0},	// 93
-		new short[]{0, 1, 0},	// 94
-		new short[]{0, 1, 0},	// 95
-		new short[]{0, 1, 0},	// 96
-		new short[]{0, 1, 0},	// 97
-		new short[]{0, 1, 0},	// 98
-		new short[]{0, 1, 0},	// 99
-		new short[]{0, 1, 0},	// 100
-		new short[]{0, 1, 0},	// 101
-		new short[]{0, 1, 0},	// 102
-		new short[]{0, 1, 0},	// 103
-		new short[]{0, 1, 0},	// 104
-		new short[]{0, 1, 0},	// 105
-		new short[]{0, 1, 0},	// 106
-		new short[]{0, 1, 0},	// 107
-		new short[]{0, 1, 0},	// 108
-		new short[]{0, 1, 0},	// 109
-		new short[]{0, 1, 0},	// 110
-		new short[]{0, 1, 0},	// 111
-		new short[]{0, 1, 0},	// 112
-		new short[]{0, 1, 0},	// 113
-		new short[]{0, 1, 0},	// 114
-		new short[]{0, 1, 0},	// 115
-		new short[]{0, 1, 0},	// 116
-		new short[]{0, 1, 0},	// 117
-		new short[]{0, 1, 0},	// 118
-		new short[]{0, 1, 0},	// 119
-		new short[]{0, 1, 0},	// 120
-		new short[]{0, 1, 0},	// 121
-		new short[]{0, 1, 0},	// 122
-		new short[]{0, 1, 0},	// 123
-		new short[]{0, 1, 0},	// 124
-		new short[]{0, 1, 0},	// 125
-		new short[]{0, 1, 0},	// 126
-		new short[]{0, 1, 0},	// 127
-		new short[]{0, 1, 0},	// 128
-		new short[]{0, 1, 0},	// 129
-		new short[]{0, 1, 0},	// 130
-		new short[]{0, 1, 0},	// 131
-		new short[]{0, 1, 0},	// 132
-		new short[]{0, 1, 0},	// 133
-		new short[]{0, 1, 0},	// 134
-		new short[]{0, 1, 0},	// 135
-		new short[]{0, 1, 0},	// 136
-		new short[]{0, 1, 0},	// 137
-		new short[]{0, 1, 0},	// 138
-		new short[]{1, 1, 0},	// 139
-		new short[]{2, 1, 0},	// 140
-		new short[]{3, 1, 0},	// 141
-		new short[]{4, 1, 0},	// 142
-		new short[]{5, 1, 0},	// 143
-		new short[]{0, 1, 0},	// 144
-		new short[]{1, 1, 0},	// 145
-		new short[]{2, 1, 0},	// 146
-		new short[]{3, 1, 0},	// 147
-		new short[]{4, 1, 0},	// 148
-		new short[]{5, 1, 0},	// 149
-		new short[]{0, 1, 0},	// 150
-		new short[]{0, 1, 0},	// 151
-		new short[]{0, 1, 0},	// 152
-		new short[]{0, 1, 0},	// 153
-		new short[]{0, 1, 0},	// 154
-		new short[]{0, 1, 0},	// 155
-		new short[]{0, 1, 0},	// 156
-		new short[]{0, 1, 0},	// 157
-		new short[]{0, 1, 0},	// 158
-		new short[]{0, 1, 0},	// 159
+		new short[]{0, 1, 100},	// 0
+		new short[]{0, 1, 100},	// 1
+		new short[]{0, 1, 100},	// 2
+		new short[]{0, 1, 100},	// 3
+		new short[]{0, 1, 100},	// 4
+		new short[]{0, 1, 100},	// 5
+		new short[]{0, 1, 100},	// 6
+		new short[]{0, 1, 100},	// 7
+		new short[]{0, 1, 100},	// 8
+		new short[]{0, 1, 100},	// 9
+		new short[]{0, 1, 100},	// 10
+		new short[]{0, 1, 100},	// 11
+		new short[]{0, 1, 100},	// 12
+		new short[]{0, 1, 100},	// 13
+		new short[]{0, 1, 100},	// 14
+		new short[]{0, 1, 100},	// 15
+		new short[]{0, 1, 100},	// 16
+		new short[]{0, 1, 100},	// 17
+		new short[]{0, 1, 100},	// 18
+		new short[]{0, 1, 100},	// 19
+		new short[]{0, 1, 100},	// 20
+		new short[]{0, 1, 100},	// 21
+		new short[]{0, 1, 100},	// 22
+		new short[]{0, 1, 100},	// 23
+		new short[]{0, 1, 100},	// 24
+		new short[]{0, 1, 100},	// 25
+		new short[]{0, 1, 100},	// 26
+		new short[]{0, 1, 100},	// 27
+		new short[]{0, 1, 100},	// 28
+		new short[]{0, 1, 100},	// 29
+		new short[]{0, 1, 100},	// 30
+		new short[]{1, 1, 100},	// 31
+		new short[]{2, 1, 100},	// 32
+		new short[]{3, 1, 100},	// 33
+		new short[]{4, 1, 100},	// 34
+		new short[]{5, 1, 100},	// 35
+		new short[]{6, 2, 100},	// 36
+		new short[]{7, 4, 100},	// 37
+		new short[]{0, 1, 100},	// 38
+		new short[]{0, 1, 100},	// 39
+		new short[]{0, 1, 100},	// 40
+		new short[]{0, 1, 100},	// 41
+		new short[]{0, 1, 100},	// 42
+		new short[]{0, 1, 100},	// 43
+		new short[]{0, 1, 100},	// 44
+		new short[]{0, 1, 100},	// 45
+		new short[]{0, 1, 100},	// 46
+		new short[]{0, 1, 100},	// 47
+		new short[]{0, 1, 100},	// 48
+		new short[]{0, 1, 100},	// 49
+		new short[]{0, 1, 100},	// 50
+		new short[]{0, 1, 100},	// 51
+		new short[]{0, 1, 100},	// 52
+		new short[]{0, 1, 100},	// 53
+		new short[]{0, 1, 100},	// 54
+		new short[]{0, 1, 100},	// 55
+		new short[]{0, 1, 100},	// 56
+		new short[]{0, 1, 100},	// 57
+		new short[]{0, 1, 100},	// 58
+		new short[]{0, 1, 100},	// 59
+		new short[]{0, 1, 100},	// 60
+		new short[]{0, 1, 100},	// 61
+		new short[]{0, 1, 100},	// 62
+		new short[]{0, 1, 100},	// 63
+		new short[]{0, 1, 100},	// 64
+		new short[]{0, 1, 100},	// 65
+		new short[]{0, 1, 100},	// 66
+		new short[]{0, 1, 100},	// 67
+		new short[]{0, 1, 100},	// 68
+		new short[]{0, 1, 100},	// 69
+		new short[]{0, 1, 100},	// 70
+		new short[]{0, 1, 100},	// 71
+		new short[]{0, 1, 100},	// 72
+		new short[]{0, 1, 100},	// 73
+		new short[]{0, 1, 100},	// 74
+		new short[]{0, 1, 100},	// 75
+		new short[]{0, 1, 100},	// 76
+		new short[]{0, 1, 100},	// 77
+		new short[]{0, 1, 100},	// 78
+		new short[]{0, 1, 100},	// 79
+		new short[]{0, 1, 100},	// 80
+		new short[]{0, 1, 100},	// 81
+		new short[]{0, 1, 100},	// 82
+		new short[]{0, 1, 100},	// 83
+		new short[]{0, 1, 100},	// 84
+		new short[]{0, 1, 100},	// 85
+		new short[]{0, 1, 100},	// 86
+		new short[]{0, 1, 100},	// 87
+		new short[]{0, 1, 100},	// 88
+		new short[]{0, 1, 100},	// 89
+		new short[]{0, 1, 100},	// 90
+		new short[]{0, 1, 100},	// 91
+		new short[]{0, 1, 100},	// 92
+		new short[]{0, 1, 100},	// 93
+		new short[]{0, 1, 100},	// 94
+		new short[]{0, 1, 100},	// 95
+		new short[]{0, 1, 100},	// 96
+		new short[]{0, 1, 100},	// 97
+		new short[]{0, 1, 100},	// 98
+		new short[]{0, 1, 100},	// 99
+		new short[]{0, 1, 100},	// 100
+		new short[]{0, 1, 100},	// 101
+		new short[]{0, 1, 100},	// 102
+		new short[]{0, 1, 100},	// 103
+		new short[]{0, 1, 100},	// 104
+		new short[]{0, 1, 100},	// 105
+		new short[]{0, 1, 100},	// 106
+		new short[]{0, 1, 100},	// 107
+		new short[]{0, 1, 100},	// 108
+		new short[]{0, 1, 100},	// 109
+		new short[]{0, 1, 100},	// 110
+		new short[]{0, 1, 100},	// 111
+		new short[]{0, 1, 100},	// 112
+		new short[]{0, 1, 100},	// 113
+		new short[]{0, 1, 100},	// 114
+		new short[]{0, 1, 100},	// 115
+		new short[]{0, 1, 100},	// 116
+		new short[]{0, 1, 100},	// 117
+		new short[]{0, 1, 100},	// 118
+		new short[]{0, 1, 100},	// 119
+		new short[]{0, 1, 100},	// 120
+		new short[]{0, 1, 100},	// 121
+		new short[]{0, 1, 100},	// 122
+		new short[]{0, 1, 100},	// 123
+		new short[]{0, 1, 100},	// 124
+		new short[]{0, 1, 100},	// 125
+		new short[]{0, 1, 100},	// 126
+		new short[]{0, 1, 100},	// 127
+		new short[]{0, 1, 100},	// 128
+		new short[]{0, 1, 100},	// 129
+		new short[]{0, 1, 100},	// 130
+		new short[]{0, 1, 100},	// 131
+		new short[]{0, 1, 100},	// 132
+		new short[]{0, 1, 100},	// 133
+		new short[]{0, 1, 100},	// 134
+		new short[]{0, 1, 100},	// 135
+		new short[]{0, 1, 100},	// 136
+		new short[]{0, 1, 100},	// 137
+		new short[]{0, 1, 100},	// 138
+		new short[]{1, 1, 100},	// 139
+		new short[]{2, 1, 100},	// 140
+		new short[]{3, 1, 100},	// 141
+		new short[]{4, 1, 100},	// 142
+		new short[]{5, 1, 100},	// 143
+		new short[]{0, 1, 100},	// 144
+		new short[]{1, 1, 100},	// 145
+		new short[]{2, 1, 100},	// 146
+		new short[]{3, 1, 100},	// 147
+		new short[]{4, 1, 100},	// 148
+		new short[]{5, 1, 100},	// 149
+		new short[]{0, 1, 100},	// 150
+		new short[]{0, 1, 100},	// 151
+		new short[]{0, 1, 100},	// 152
+		new short[]{0, 1, 100},	// 153
+		new short[]{0, 1, 100},	// 154
+		new short[]{0, 1, 100},	// 155
+		new short[]{0, 1, 100},	// 156
+		new short[]{0, 1, 100},	// 157
+		new short[]{0, 1, 100},	// 158
+		new short[]{0, 1, 100},	// 159
 	};
 
 	// モンスターのスキルセット（set1_022 の列 16 が 1 から数えた番号、0 は空き、277 未満）
@@ -1547,106 +1548,106 @@ public partial class gameSystem {
 	// 出現グループ 0-59: {候補0, 候補1, 候補2, 候補3, 最少数, 最多数, 上限つきモンスター, 上限}
 	// 60 以降: そのまま並べる固定編成
 	public static readonly short[][] monster_group_tbl = {
-		new short[]{0, 1, 0, 1, 1, 3, -1, -1},	// 0
-		new short[]{0, 2, 1, 4, 2, 3, 4, 1},	// 1
-		new short[]{3, 2, 3, 5, 1, 3, 5, 1},	// 2
-		new short[]{6, 3, 3, 6, 2, 3, 6, 1},	// 3
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 4
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 5
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 6
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 7
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 8
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 9
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 10
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 11
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 12
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 13
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 14
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 15
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 16
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 17
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 18
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 19
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 20
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 21
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 22
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 23
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 24
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 25
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 26
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 27
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 28
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 29
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 30
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 31
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 32
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 33
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 34
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 35
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 36
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 37
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 38
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 39
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 40
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 41
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 42
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 43
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 44
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 45
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 46
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 47
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 48
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 49
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 50
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 51
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 52
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 53
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 54
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 55
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 56
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 57
-		new short[]{0, -1, -1, -1, 1, 1, -1, -1},	// 58
-		new short[]{7, -1, -1, -1, 1, 1, -1, -1},	// 59
-		new short[]{6, 3, 3},	// 60
-		new short[]{0, 0},	// 61
-		new short[]{0, 0},	// 62
-		new short[]{0, 0},	// 63
-		new short[]{7},	// 64
-		new short[]{0, 0},	// 65
-		new short[]{0, 0},	// 66
-		new short[]{0, 0},	// 67
-		new short[]{0, 0},	// 68
-		new short[]{0, 0},	// 69
-		new short[]{0, 0},	// 70
-		new short[]{0, 0},	// 71
-		new short[]{0, 0},	// 72
-		new short[]{0, 0},	// 73
-		new short[]{0, 0},	// 74
-		new short[]{0, 0},	// 75
-		new short[]{0, 0},	// 76
-		new short[]{0, 0},	// 77
-		new short[]{7},	// 78
-		new short[]{7},	// 79
-		new short[]{0, 0},	// 80
-		new short[]{0, 0},	// 81
-		new short[]{0, 0},	// 82
-		new short[]{0, 0},	// 83
-		new short[]{0, 0},	// 84
-		new short[]{0, 0},	// 85
-		new short[]{0, 0},	// 86
-		new short[]{0, 0},	// 87
-		new short[]{0, 0},	// 88
-		new short[]{0, 0},	// 89
-		new short[]{7},	// 90
-		new short[]{0, 0},	// 91
-		new short[]{7},	// 92
-		new short[]{0, 0},	// 93
-		new short[]{0, 0},	// 94
-		new short[]{0, 0},	// 95
-		new short[]{0, 0},	// 96
-		new short[]{0, 0},	// 97
-		new short[]{0, 0},	// 98
-		new short[]{0, 0},	// 99
+		new short[]{30, 31, 30, 31, 1, 3, -1, -1},	// 0
+		new short[]{30, 32, 31, 34, 2, 3, 34, 1},	// 1
+		new short[]{33, 32, 33, 35, 1, 3, 35, 1},	// 2
+		new short[]{36, 33, 33, 36, 2, 3, 36, 1},	// 3
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 4
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 5
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 6
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 7
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 8
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 9
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 10
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 11
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 12
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 13
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 14
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 15
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 16
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 17
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 18
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 19
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 20
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 21
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 22
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 23
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 24
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 25
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 26
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 27
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 28
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 29
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 30
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 31
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 32
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 33
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 34
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 35
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 36
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 37
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 38
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 39
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 40
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 41
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 42
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 43
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 44
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 45
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 46
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 47
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 48
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 49
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 50
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 51
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 52
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 53
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 54
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 55
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 56
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 57
+		new short[]{30, -1, -1, -1, 1, 1, -1, -1},	// 58
+		new short[]{37, -1, -1, -1, 1, 1, -1, -1},	// 59
+		new short[]{36, 33, 33},	// 60
+		new short[]{30, 30},	// 61
+		new short[]{30, 30},	// 62
+		new short[]{30, 30},	// 63
+		new short[]{37},	// 64
+		new short[]{30, 30},	// 65
+		new short[]{30, 30},	// 66
+		new short[]{30, 30},	// 67
+		new short[]{30, 30},	// 68
+		new short[]{30, 30},	// 69
+		new short[]{30, 30},	// 70
+		new short[]{30, 30},	// 71
+		new short[]{30, 30},	// 72
+		new short[]{30, 30},	// 73
+		new short[]{30, 30},	// 74
+		new short[]{30, 30},	// 75
+		new short[]{30, 30},	// 76
+		new short[]{30, 30},	// 77
+		new short[]{37},	// 78
+		new short[]{37},	// 79
+		new short[]{30, 30},	// 80
+		new short[]{30, 30},	// 81
+		new short[]{30, 30},	// 82
+		new short[]{30, 30},	// 83
+		new short[]{30, 30},	// 84
+		new short[]{30, 30},	// 85
+		new short[]{30, 30},	// 86
+		new short[]{30, 30},	// 87
+		new short[]{30, 30},	// 88
+		new short[]{30, 30},	// 89
+		new short[]{37},	// 90
+		new short[]{30, 30},	// 91
+		new short[]{37},	// 92
+		new short[]{30, 30},	// 93
+		new short[]{30, 30},	// 94
+		new short[]{30, 30},	// 95
+		new short[]{30, 30},	// 96
+		new short[]{30, 30},	// 97
+		new short[]{30, 30},	// 98
+		new short[]{30, 30},	// 99
 	};
 
 	// レベルごとの基本能力 {HP, EP, 力, 守, 知, 魔防}

@@ -494,13 +494,13 @@ public partial class gameSystem {
 		"", "",
 	};
 
-	// モンスター名（160 種、138-149 は宝箱のモンスター）
+	// モンスター名（160 種、30-37 が普通のモンスター、138-149 は宝箱のモンスター）
 	public static readonly string[] monster_name_tbl = {
-		"スライム", "コウモリ", "オオカミ", "ゴブリン", "ドクガエル", "スケルトン", "オーク", "ゴーレム",
+		"モンスター0", "モンスター1", "モンスター2", "モンスター3", "モンスター4", "モンスター5", "モンスター6", "モンスター7",
 		"モンスター8", "モンスター9", "モンスター10", "モンスター11", "モンスター12", "モンスター13", "モンスター14", "モンスター15",
 		"モンスター16", "モンスター17", "モンスター18", "モンスター19", "モンスター20", "モンスター21", "モンスター22", "モンスター23",
-		"モンスター24", "モンスター25", "モンスター26", "モンスター27", "モンスター28", "モンスター29", "モンスター30", "モンスター31",
-		"モンスター32", "モンスター33", "モンスター34", "モンスター35", "モンスター36", "モンスター37", "モンスター38", "モンスター39",
+		"モンスター24", "モンスター25", "モンスター26", "モンスター27", "モンスター28", "モンスター29", "スライム", "コウモリ",
+		"オオカミ", "ゴブリン", "ドクガエル", "スケルトン", "オーク", "ゴーレム", "モンスター38", "モンスター39",
 		"モンスター40", "モンスター41", "モンスター42", "モンスター43", "モンスター44", "モンスター45", "モンスター46", "モンスター47",
 		"モンスター48", "モンスター49", "モンスター50", "モンスター51", "モンスター52", "モンスター53", "モンスター54", "モンスター55",
 		"モンスター56", "モンスター57", "モンスター58", "モンスター59", "モンスター60", "モンスター61", "モンスター62", "モンスター63",
@@ -519,11 +519,11 @@ public partial class gameSystem {
 	};
 
 	public static readonly string[] e_monster_name_tbl = {
-		"Slime", "Bat", "Wolf", "Goblin", "Poison Toad", "Skeleton", "Orc", "Golem",
+		"Monster 0", "Monster 1", "Monster 2", "Monster 3", "Monster 4", "Monster 5", "Monster 6", "Monster 7",
 		"Monster 8", "Monster 9", "Monster 10", "Monster 11", "Monster 12", "Monster 13", "Monster 14", "Monster 15",
 		"Monster 16", "Monster 17", "Monster 18", "Monster 19", "Monster 20", "Monster 21", "Monster 22", "Monster 23",
-		"Monster 24", "Monster 25", "Monster 26", "Monster 27", "Monster 28", "Monster 29", "Monster 30", "Monster 31",
-		"Monster 32", "Monster 33", "Monster 34", "Monster 35", "Monster 36", "Monster 37", "Monster 38", "Monster 39",
+		"Monster 24", "Monster 25", "Monster 26", "Monster 27", "Monster 28", "Monster 29", "Slime", "Bat",
+		"Wolf", "Goblin", "Poison Toad", "Skeleton", "Orc", "Golem", "Monster 38", "Monster 39",
 		"Monster 40", "Monster 41", "Monster 42", "Monster 43", "Monster 44", "Monster 45", "Monster 46", "Monster 47",
 		"Monster 48", "Monster 49", "Monster 50", "Monster 51", "Monster 52", "Monster 53", "Monster 54", "Monster 55",
 		"Monster 56", "Monster 57", "Monster 58", "Monster 59", "Monster 60", "Monster 61", "Monster 62", "Monster 63",
