@@ -746,6 +746,8 @@ public partial class gameSystem
         app.btl_exp_up_flg = false;
         app.btl_gold_up_flg = false;
         app.btl_sp_up_flg = false;
+        // The reward rates start at their base of 1; skills raise them for this battle.
+        app.get_exp_late = app.get_gold_late = app.get_exp_late2 = app.get_gold_late2 = 1;
         app.btl_emy_efe_idx = -1;
         app.emy_draw_add_cnt = 0;
         app.linesrotor_flg = false;
