@@ -183,7 +183,6 @@ public partial class gameSystem
 					app.btl_com_roll = (sbyte)((sel / 3) & 1);
 					app.selBtlBk = (short)(sel % 3);
 				}
-				app.sftKeyChg2 = 6;
 				app.btl_pha = 2;
 				chr_ani_chg_chk(app);
 			}
@@ -341,8 +340,9 @@ public partial class gameSystem
 
 	/// <summary>
 	/// Phase 2, the command ring of btl_cock_draw. Its three buttons (keys KEY_DIR_1, 14, KEY_DIR_3)
-	/// show page btl_com_roll: page 0 attack, skill and Energi, page 1 item, guard and auto. Up and
-	/// down turn the page, left and right move selBtlBk, SELECT confirms; the escape button (key
+	/// show page btl_com_roll: page 0 attack, skill and Energi, page 1 item, guard and auto. Up,
+	/// down and the page button (key KEY_DIR_10) turn the page, left and right move selBtlBk,
+	/// SELECT confirms; the escape button (key
 	/// KEY_DIR_7) is there while btl_esc_flg allows it.
 	/// </summary>
 	private void btl_main_pha_command(GameLib app)
@@ -377,8 +377,9 @@ public partial class gameSystem
 			} else if ((app.joyCnt & (1L << 6)) != 0) {
 				snd_req_sub(app, KEY_DIR_3, 1);
 				app.selBtlBk = (short)((app.selBtlBk + 1) % 3);
-			} else if ((app.joyCnt & ((1L << 0) | (1L << 3))) != 0) {
-				// The other page rolls in over five frames.
+			} else if ((app.joyCnt & ((1L << 0) | (1L << 3))) != 0 || (trg & (1L << KEY_DIR_10)) != 0) {
+				// Up, down or the page button beside the ring (pattern 291): the other page
+				// rolls in over five frames.
 				snd_req_sub(app, KEY_DIR_3, 1);
 				app.btl_com_roll ^= 1;
 				app.btl_com_roll_time = 5;

@@ -58,7 +58,9 @@ public partial class gameSystem
         // Icons appear only in phase 2, with no combo or opening movement playing, when the front
         // of the action queue is a party member whose btl_chr_flg bit 4 is clear. The && order
         // checks the index against btl_ply_max before it indexes btl_chr_flg.
-        if (app.btl_pha == 2 && !app.bcombo_ply_flg && !app.btl_start_mov && (int)this.shared_data.btl_act_que_tbl[0] < this.shared_data.btl_ply_max && ((int)app.btl_chr_flg[(int)this.shared_data.btl_act_que_tbl[0]] & 4) == 0)
+        // While the skill or item list is open (mnuFlg bit 4) the ring is neither drawn nor
+        // registered, so a tap there reaches the list.
+        if (app.btl_pha == 2 && (this.shared_data.mnuFlg & 4) == 0 && !app.bcombo_ply_flg && !app.btl_start_mov && (int)this.shared_data.btl_act_que_tbl[0] < this.shared_data.btl_ply_max && ((int)app.btl_chr_flg[(int)this.shared_data.btl_act_que_tbl[0]] & 4) == 0)
         {
             for (int slot = 0; slot < 3; slot++)
             {
