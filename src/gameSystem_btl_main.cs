@@ -753,10 +753,11 @@ public partial class gameSystem
 			trg = 2;
 			app.btl_effect = 14;
 			item_no = app.have_item_list[app.itemIdx];
-			// Recovery items carry their amount in column 3 of the effect table; -1 marks an
-			// item without a number, which btl_efe_draw handles by its effect bits.
+			// Recovery items carry their amount in column 3 of the effect table, as btl_efe_draw
+			// reads it: effect bit 1 heals HP, bit 2 EP (both: the HP part from
+			// item_heal_hmp_add_tbl). -1 marks an item without a number, handled by its other bits.
 			app.btl_damage_point = -1;
-			if ((item_effect_no_tbl[item_no][2] & 2) != 0) {
+			if ((item_effect_no_tbl[item_no][2] & 3) != 0) {
 				app.btl_damage_point = item_effect_no_tbl[item_no][3];
 			}
 			if (item_dat_tbl[item_no][2] == KEY_DIR_15) {
