@@ -994,6 +994,11 @@ public partial class gameSystem
 		{
 			result = 1;
 		}
+		// Fighters that a battle script keeps from falling (ND).
+		if ((app.btl_chr_no_death & (1 << idx)) != 0)
+		{
+			result = 1;
+		}
 		return result;
 	}
 	/// <summary>

@@ -168,7 +168,10 @@ public partial class gameSystem
 		}
 
 		if (act < shared_data.btl_ply_max) {
-			if (app.btl_auto_flg || (app.btl_chr_stat[act] & 0x2000) != 0 || (app.btl_chr_flg[act] & (1 << 18)) != 0) {
+			// A battle script that names the members who choose (SC) leaves the others to the
+			// auto brain.
+			if (app.btl_auto_flg || (app.btl_chr_stat[act] & 0x2000) != 0 || (app.btl_chr_flg[act] & (1 << 18)) != 0 ||
+				(app.btl_menu_sel_chr != 0 && (app.btl_menu_sel_chr & (1 << act)) == 0)) {
 				btl_main_auto_decide(app, act);
 			} else {
 				// The command ring: btl_cock_draw shows it in phase 2 for a party member without
@@ -259,18 +262,23 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// The enemy brain for fighter act: a target from the party by the monster's target habit
-	/// (btl_mst_tag_thk 1 the weakest, 2 the front row, otherwise any), and a skill from its list
-	/// (btl_emy_skill, entries of 0 and below are empty) about one turn in three, else a normal
-	/// attack. Recovery and support skills (column 2 of 9 and up) go on its own side.
+	/// The enemy brain for fighter act. The target (btl_emy_atk_tag) is the party member that a
+	/// battle script named (TGT), else one chosen by the monster's target habit (btl_mst_tag_thk 1
+	/// the weakest, 2 the front row, otherwise any). Its think number (btl_mst_thk, monster file
+	/// column 15) gives in btl_mon_thk_tbl column 1 how often it uses a skill; the skills of its
+	/// list (btl_emy_skill, entries of 0 and below are empty) take turns, btl_mst_skl_tbl_no
+	/// naming the next, and it passes over those its EP can't pay. After a skill turn
+	/// (skill_fore_use_flg) it attacks. Recovery and support skills (column 2 of 9 and up) go on
+	/// its own side.
 	/// </summary>
 	private void btl_main_emy_brain(GameLib app, int act)
 	{
 		int e = act - shared_data.btl_ply_max;
 		int i, tag, skl, num;
-		int[] cand = new int[5];
 		tag = -1;
-		if (app.btl_mst_tag_thk[e] == 1) {
+		if (app.btl_eve_target >= 0 && app.btl_eve_target < shared_data.btl_ply_max && app.btl_chr_hp[app.btl_eve_target] > 0) {
+			tag = app.btl_eve_target;
+		} else if (app.btl_mst_tag_thk[e] == 1) {
 			for (i = 0; i < shared_data.btl_ply_max; i++) {
 				if (app.btl_chr_hp[i] > 0 && (tag == -1 || app.btl_chr_hp[i] < app.btl_chr_hp[tag])) {
 					tag = i;
@@ -285,12 +293,7 @@ public partial class gameSystem
 		}
 		if (tag == -1) {
 			// Any living party member, each as likely.
-			num = 0;
-			for (i = 0; i < shared_data.btl_ply_max; i++) {
-				if (app.btl_chr_hp[i] > 0) {
-					num++;
-				}
-			}
+			num = living_chr_get(app, 0);
 			skl = num > 0 ? srnd(app) % num : 0;
 			tag = 0;
 			for (i = 0; i < shared_data.btl_ply_max; i++) {
@@ -305,18 +308,21 @@ public partial class gameSystem
 		}
 		app.btl_emy_atk_tag[e] = tag;
 
-		num = 0;
-		for (i = 0; i < 5; i++) {
-			skl = app.btl_emy_skill[e][i];
-			if (skl > 0 && skl < skill_data_tbl.Length) {
-				cand[num++] = skl;
+		// The next skill of the list that the EP pays for.
+		skl = -1;
+		for (i = 0; i < 5 && skl == -1; i++) {
+			num = app.btl_emy_skill[e][(app.btl_mst_skl_tbl_no[e] + i) % 5];
+			if (num > 0 && num < skill_data_tbl.Length && skill_data_tbl[num][0] <= app.btl_chr_sp[act]) {
+				skl = num;
+				app.btl_mst_skl_tbl_no[e] = (app.btl_mst_skl_tbl_no[e] + i + 1) % 5;
 			}
 		}
 		btl_target_reset(app);
-		if (num > 0 && srnd(app) % 100 < 35) {
-			skl = cand[srnd(app) % num];
+		if (skl != -1 && app.skill_fore_use_flg[e] == 0 && srnd(app) % 100 < btl_mon_thk_tbl[app.btl_mst_thk[e]][1]) {
+			app.skill_fore_use_flg[e] = 1;
 			app.skillIdxSta = skl;
 			app.k_skl_idx = skl;
+			tag = app.btl_emy_atk_tag[e];
 			if (skill_data_tbl[skl][2] >= 9) {
 				// Recovery goes to the ally with the least HP left, by share of its maximum.
 				tag = act;
@@ -328,8 +334,9 @@ public partial class gameSystem
 			}
 			btl_skill_use_dat_set(app, -1, tag);
 		} else {
+			app.skill_fore_use_flg[e] = 0;
 			btl_attack_dat_set(app);
-			app.Attack_Target = target_reset(app, tag, 0);
+			app.Attack_Target = target_reset(app, app.btl_emy_atk_tag[e], 0);
 			app.Attack_Target = (short)nor_atk_tag_set(app, act, app.Attack_Target);
 		}
 	}
@@ -408,6 +415,10 @@ public partial class gameSystem
 		}
 		// A battle script can leave one command open (btl_act_ring_ico, the tutorial's "I").
 		if (app.btl_act_ring_ico != 0 && cmd != btl_cmd_sel_get(app)) {
+			ng = true;
+		}
+		// While a battle script locks the strategy (COM 2 and 4), auto battle can't be chosen.
+		if (cmd == 5 && app.scr_btl_sakusen_lock != 0) {
 			ng = true;
 		}
 		if (ng) {
@@ -553,6 +564,17 @@ public partial class gameSystem
 				}
 			}
 		}
+		// A target that a battle script set (TGT) on this side is the only choice.
+		i = app.btl_pha == 7 ? shared_data.btl_ply_max : 0;
+		if (app.btl_eve_target >= i && app.btl_eve_target < i + max && (app.btl_chr_hp[app.btl_eve_target] > 0 || i == 0)) {
+			if (sel >= 0 && sel != app.btl_eve_target - i) {
+				snd_req_sub(app, KEY_DIR_3, 1);
+				return;
+			}
+			app.selUse = app.btl_eve_target - i;
+			// The cursor stays on it.
+			max = 0;
+		}
 		if (sel >= 0) {
 			if (sel == app.selUse || touch_mode != 0) {
 				app.selUse = sel;
@@ -680,7 +702,7 @@ public partial class gameSystem
 	/// (ace_shouhi_sp_get), plays the user's motion and its effects, and resolves per target in
 	/// skill_effect_draw_end once the effect is over. An item resolves in btl_efe_draw with the
 	/// item's value in btl_damage_point. A script condition on the attack or the skill (triggers 1
-	/// and 2) may start an event first.
+	/// and 2) or on a party member's decided command (trigger 9) may start an event first.
 	/// </summary>
 	private void btl_main_act_start(GameLib app)
 	{
@@ -776,7 +798,8 @@ public partial class gameSystem
 			break;
 		}
 		app.btl_pha = 4;
-		if (btl_wait_jyoken_chk(app, trg) != 0) {
+		// Trigger 9: a party member's command is decided.
+		if (btl_wait_jyoken_chk(app, trg) != 0 || (act < shared_data.btl_ply_max && btl_wait_jyoken_chk(app, 9) != 0)) {
 			btl_main_eve_start(app);
 		}
 	}
@@ -949,11 +972,14 @@ public partial class gameSystem
 			btl_main_eve_start(app);
 			return;
 		}
-		if (app.btl_mst_max - app.takara_num <= 0 || living_chr_get(app, 1) == 0) {
+		// The fall of the fighter that a battle script named (EC) ends the battle: won when it
+		// is an enemy, lost when it is a party member.
+		i = app.btl_end_chr >= 0 && app.btl_end_chr < app.btl_chr_max && app.btl_chr_hp[app.btl_end_chr] <= 0 ? app.btl_end_chr : -1;
+		if (app.btl_mst_max - app.takara_num <= 0 || living_chr_get(app, 1) == 0 || i >= shared_data.btl_ply_max) {
 			btl_main_victory(app);
 			return;
 		}
-		if (living_chr_get(app, 0) == 0) {
+		if (living_chr_get(app, 0) == 0 || (i >= 0 && i < shared_data.btl_ply_max)) {
 			btl_main_defeat(app);
 			return;
 		}
@@ -1001,7 +1027,13 @@ public partial class gameSystem
 				break;
 			}
 		}
-		if (pos >= 0) {
+		if (pos >= 0 && app.que_irekae_lock != 0) {
+			// A battle script that locks the order (COM 7) keeps it: the actor goes to the end.
+			for (i = pos; i < live - 1; i++) {
+				shared_data.btl_act_que_tbl[i] = shared_data.btl_act_que_tbl[i + 1];
+			}
+			shared_data.btl_act_que_tbl[live - 1] = (short)act;
+		} else if (pos >= 0) {
 			k = app.btl_act_que_time_cnt[act] - app.btl_act_stn_time * live;
 			app.btl_act_que_time_cnt[act] = (short)(k < -30000 ? -30000 : k);
 			for (i = pos; i < live - 1; i++) {
@@ -1083,10 +1115,18 @@ public partial class gameSystem
 	/// <summary>
 	/// Defeat: the party is down. The models are lifted out of view (btl_end_fbx_mov, undone by
 	/// q_select's retry), and the game over screen (gamPha 38) offers to resume for AGP, retry the
-	/// battle from its start (btl_retry) or go back to the title.
+	/// battle from its start (btl_retry) or go back to the title. A lost event battle with
+	/// btl_last_flg goes back to the map instead.
 	/// </summary>
 	private void btl_main_defeat(GameLib app)
 	{
+		if (app.btl_last_flg != 0) {
+			// An event battle that a battle script marks (COM 5, 6) goes on with the story when
+			// it is lost: it ends as an escape does, and the map comes back.
+			btl_eve_work_init(app);
+			btl_main_pha_escaped(app);
+			return;
+		}
 		app.zenmetu_flg = true;
 		app.battle_end_flg = true;
 		app.btl_menu_flg = false;

@@ -1759,9 +1759,9 @@ public partial class gameSystem {
 		80, 90, 100, 110, 120,
 	};
 
-	// モンスターの思考番号 → btl_mon_tag_thk_tbl の行
+	// モンスターの思考番号 → {btl_mon_tag_thk_tbl の行, スキルを使う確率％}
 	public static readonly int[][] btl_mon_thk_tbl = {
-		new int[]{0, 0},	// 0
+		new int[]{0, 35},	// 0
 		new int[]{0, 0},	// 1
 		new int[]{0, 0},	// 2
 		new int[]{0, 0},	// 3
