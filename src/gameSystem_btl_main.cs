@@ -458,6 +458,8 @@ public partial class gameSystem
 					mask |= 1 << (app.scr_hensu[874 + chr * 3] & 0x1f);
 				}
 				use_skill_list_set(app, mask, chr, cmd == 1 ? 3 : 1);
+				// The first soft key closes the list, as menu_item_init labels it for items.
+				app.sftKeyChg = 3;
 				shared_data.mnuFlg |= 4;
 				app.btl_menu_flg = false;
 			}
@@ -518,6 +520,7 @@ public partial class gameSystem
 		if (delegate_idx == 0) {
 			shared_data.mnuFlg &= ~4;
 			app.cptDrw &= ~4;
+			app.sftKeyChg = 0;
 			app.btl_menu_flg = true;
 			app.item_show_mode = 0;
 			shared_data.joyTrg &= ~256L;
@@ -688,6 +691,7 @@ public partial class gameSystem
 		}
 		shared_data.mnuFlg &= ~4;
 		app.cptDrw &= ~4;
+		app.sftKeyChg = 0;
 		app.item_show_mode = 0;
 		btl_main_act_start(app);
 	}
