@@ -168,7 +168,10 @@ public partial class gameSystem
 		}
 
 		if (act < shared_data.btl_ply_max) {
-			if (app.btl_auto_flg || (app.btl_chr_stat[act] & 0x2000) != 0 || (app.btl_chr_flg[act] & (1 << 18)) != 0) {
+			// A battle script that names the members who choose (SC) leaves the others to the
+			// auto brain.
+			if (app.btl_auto_flg || (app.btl_chr_stat[act] & 0x2000) != 0 || (app.btl_chr_flg[act] & (1 << 18)) != 0 ||
+				(app.btl_menu_sel_chr != 0 && (app.btl_menu_sel_chr & (1 << act)) == 0)) {
 				btl_main_auto_decide(app, act);
 			} else {
 				// The command ring: btl_cock_draw shows it in phase 2 for a party member without
@@ -183,7 +186,6 @@ public partial class gameSystem
 					app.btl_com_roll = (sbyte)((sel / 3) & 1);
 					app.selBtlBk = (short)(sel % 3);
 				}
-				app.sftKeyChg2 = 6;
 				app.btl_pha = 2;
 				chr_ani_chg_chk(app);
 			}
@@ -260,18 +262,23 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// The enemy brain for fighter act: a target from the party by the monster's target habit
-	/// (btl_mst_tag_thk 1 the weakest, 2 the front row, otherwise any), and a skill from its list
-	/// (btl_emy_skill, entries of 0 and below are empty) about one turn in three, else a normal
-	/// attack. Recovery and support skills (column 2 of 9 and up) go on its own side.
+	/// The enemy brain for fighter act. The target (btl_emy_atk_tag) is the party member that a
+	/// battle script named (TGT), else one chosen by the monster's target habit (btl_mst_tag_thk 1
+	/// the weakest, 2 the front row, otherwise any). Its think number (btl_mst_thk, monster file
+	/// column 15) gives in btl_mon_thk_tbl column 1 how often it uses a skill; the skills of its
+	/// list (btl_emy_skill, entries of 0 and below are empty) take turns, btl_mst_skl_tbl_no
+	/// naming the next, and it passes over those its EP can't pay. After a skill turn
+	/// (skill_fore_use_flg) it attacks. Recovery and support skills (column 2 of 9 and up) go on
+	/// its own side.
 	/// </summary>
 	private void btl_main_emy_brain(GameLib app, int act)
 	{
 		int e = act - shared_data.btl_ply_max;
 		int i, tag, skl, num;
-		int[] cand = new int[5];
 		tag = -1;
-		if (app.btl_mst_tag_thk[e] == 1) {
+		if (app.btl_eve_target >= 0 && app.btl_eve_target < shared_data.btl_ply_max && app.btl_chr_hp[app.btl_eve_target] > 0) {
+			tag = app.btl_eve_target;
+		} else if (app.btl_mst_tag_thk[e] == 1) {
 			for (i = 0; i < shared_data.btl_ply_max; i++) {
 				if (app.btl_chr_hp[i] > 0 && (tag == -1 || app.btl_chr_hp[i] < app.btl_chr_hp[tag])) {
 					tag = i;
@@ -286,12 +293,7 @@ public partial class gameSystem
 		}
 		if (tag == -1) {
 			// Any living party member, each as likely.
-			num = 0;
-			for (i = 0; i < shared_data.btl_ply_max; i++) {
-				if (app.btl_chr_hp[i] > 0) {
-					num++;
-				}
-			}
+			num = living_chr_get(app, 0);
 			skl = num > 0 ? srnd(app) % num : 0;
 			tag = 0;
 			for (i = 0; i < shared_data.btl_ply_max; i++) {
@@ -306,18 +308,21 @@ public partial class gameSystem
 		}
 		app.btl_emy_atk_tag[e] = tag;
 
-		num = 0;
-		for (i = 0; i < 5; i++) {
-			skl = app.btl_emy_skill[e][i];
-			if (skl > 0 && skl < skill_data_tbl.Length) {
-				cand[num++] = skl;
+		// The next skill of the list that the EP pays for.
+		skl = -1;
+		for (i = 0; i < 5 && skl == -1; i++) {
+			num = app.btl_emy_skill[e][(app.btl_mst_skl_tbl_no[e] + i) % 5];
+			if (num > 0 && num < skill_data_tbl.Length && skill_data_tbl[num][0] <= app.btl_chr_sp[act]) {
+				skl = num;
+				app.btl_mst_skl_tbl_no[e] = (app.btl_mst_skl_tbl_no[e] + i + 1) % 5;
 			}
 		}
 		btl_target_reset(app);
-		if (num > 0 && srnd(app) % 100 < 35) {
-			skl = cand[srnd(app) % num];
+		if (skl != -1 && app.skill_fore_use_flg[e] == 0 && srnd(app) % 100 < btl_mon_thk_tbl[app.btl_mst_thk[e]][1]) {
+			app.skill_fore_use_flg[e] = 1;
 			app.skillIdxSta = skl;
 			app.k_skl_idx = skl;
+			tag = app.btl_emy_atk_tag[e];
 			if (skill_data_tbl[skl][2] >= 9) {
 				// Recovery goes to the ally with the least HP left, by share of its maximum.
 				tag = act;
@@ -329,8 +334,9 @@ public partial class gameSystem
 			}
 			btl_skill_use_dat_set(app, -1, tag);
 		} else {
+			app.skill_fore_use_flg[e] = 0;
 			btl_attack_dat_set(app);
-			app.Attack_Target = target_reset(app, tag, 0);
+			app.Attack_Target = target_reset(app, app.btl_emy_atk_tag[e], 0);
 			app.Attack_Target = (short)nor_atk_tag_set(app, act, app.Attack_Target);
 		}
 	}
@@ -341,8 +347,9 @@ public partial class gameSystem
 
 	/// <summary>
 	/// Phase 2, the command ring of btl_cock_draw. Its three buttons (keys KEY_DIR_1, 14, KEY_DIR_3)
-	/// show page btl_com_roll: page 0 attack, skill and Energi, page 1 item, guard and auto. Up and
-	/// down turn the page, left and right move selBtlBk, SELECT confirms; the escape button (key
+	/// show page btl_com_roll: page 0 attack, skill and Energi, page 1 item, guard and auto. Up,
+	/// down and the page button (key KEY_DIR_10) turn the page, left and right move selBtlBk,
+	/// SELECT confirms; the escape button (key
 	/// KEY_DIR_7) is there while btl_esc_flg allows it.
 	/// </summary>
 	private void btl_main_pha_command(GameLib app)
@@ -377,8 +384,9 @@ public partial class gameSystem
 			} else if ((app.joyCnt & (1L << 6)) != 0) {
 				snd_req_sub(app, KEY_DIR_3, 1);
 				app.selBtlBk = (short)((app.selBtlBk + 1) % 3);
-			} else if ((app.joyCnt & ((1L << 0) | (1L << 3))) != 0) {
-				// The other page rolls in over five frames.
+			} else if ((app.joyCnt & ((1L << 0) | (1L << 3))) != 0 || (trg & (1L << KEY_DIR_10)) != 0) {
+				// Up, down or the page button beside the ring (pattern 291): the other page
+				// rolls in over five frames.
 				snd_req_sub(app, KEY_DIR_3, 1);
 				app.btl_com_roll ^= 1;
 				app.btl_com_roll_time = 5;
@@ -407,6 +415,10 @@ public partial class gameSystem
 		}
 		// A battle script can leave one command open (btl_act_ring_ico, the tutorial's "I").
 		if (app.btl_act_ring_ico != 0 && cmd != btl_cmd_sel_get(app)) {
+			ng = true;
+		}
+		// While a battle script locks the strategy (COM 2 and 4), auto battle can't be chosen.
+		if (cmd == 5 && app.scr_btl_sakusen_lock != 0) {
 			ng = true;
 		}
 		if (ng) {
@@ -446,6 +458,8 @@ public partial class gameSystem
 					mask |= 1 << (app.scr_hensu[874 + chr * 3] & 0x1f);
 				}
 				use_skill_list_set(app, mask, chr, cmd == 1 ? 3 : 1);
+				// The first soft key closes the list, as menu_item_init labels it for items.
+				app.sftKeyChg = 3;
 				shared_data.mnuFlg |= 4;
 				app.btl_menu_flg = false;
 			}
@@ -506,6 +520,7 @@ public partial class gameSystem
 		if (delegate_idx == 0) {
 			shared_data.mnuFlg &= ~4;
 			app.cptDrw &= ~4;
+			app.sftKeyChg = 0;
 			app.btl_menu_flg = true;
 			app.item_show_mode = 0;
 			shared_data.joyTrg &= ~256L;
@@ -551,6 +566,17 @@ public partial class gameSystem
 					break;
 				}
 			}
+		}
+		// A target that a battle script set (TGT) on this side is the only choice.
+		i = app.btl_pha == 7 ? shared_data.btl_ply_max : 0;
+		if (app.btl_eve_target >= i && app.btl_eve_target < i + max && (app.btl_chr_hp[app.btl_eve_target] > 0 || i == 0)) {
+			if (sel >= 0 && sel != app.btl_eve_target - i) {
+				snd_req_sub(app, KEY_DIR_3, 1);
+				return;
+			}
+			app.selUse = app.btl_eve_target - i;
+			// The cursor stays on it.
+			max = 0;
 		}
 		if (sel >= 0) {
 			if (sel == app.selUse || touch_mode != 0) {
@@ -665,6 +691,7 @@ public partial class gameSystem
 		}
 		shared_data.mnuFlg &= ~4;
 		app.cptDrw &= ~4;
+		app.sftKeyChg = 0;
 		app.item_show_mode = 0;
 		btl_main_act_start(app);
 	}
@@ -679,7 +706,7 @@ public partial class gameSystem
 	/// (ace_shouhi_sp_get), plays the user's motion and its effects, and resolves per target in
 	/// skill_effect_draw_end once the effect is over. An item resolves in btl_efe_draw with the
 	/// item's value in btl_damage_point. A script condition on the attack or the skill (triggers 1
-	/// and 2) may start an event first.
+	/// and 2) or on a party member's decided command (trigger 9) may start an event first.
 	/// </summary>
 	private void btl_main_act_start(GameLib app)
 	{
@@ -752,10 +779,11 @@ public partial class gameSystem
 			trg = 2;
 			app.btl_effect = 14;
 			item_no = app.have_item_list[app.itemIdx];
-			// Recovery items carry their amount in column 3 of the effect table; -1 marks an
-			// item without a number, which btl_efe_draw handles by its effect bits.
+			// Recovery items carry their amount in column 3 of the effect table, as btl_efe_draw
+			// reads it: effect bit 1 heals HP, bit 2 EP (both: the HP part from
+			// item_heal_hmp_add_tbl). -1 marks an item without a number, handled by its other bits.
 			app.btl_damage_point = -1;
-			if ((item_effect_no_tbl[item_no][2] & 2) != 0) {
+			if ((item_effect_no_tbl[item_no][2] & 3) != 0) {
 				app.btl_damage_point = item_effect_no_tbl[item_no][3];
 			}
 			if (item_dat_tbl[item_no][2] == KEY_DIR_15) {
@@ -774,7 +802,8 @@ public partial class gameSystem
 			break;
 		}
 		app.btl_pha = 4;
-		if (btl_wait_jyoken_chk(app, trg) != 0) {
+		// Trigger 9: a party member's command is decided.
+		if (btl_wait_jyoken_chk(app, trg) != 0 || (act < shared_data.btl_ply_max && btl_wait_jyoken_chk(app, 9) != 0)) {
 			btl_main_eve_start(app);
 		}
 	}
@@ -947,11 +976,14 @@ public partial class gameSystem
 			btl_main_eve_start(app);
 			return;
 		}
-		if (app.btl_mst_max - app.takara_num <= 0 || living_chr_get(app, 1) == 0) {
+		// The fall of the fighter that a battle script named (EC) ends the battle: won when it
+		// is an enemy, lost when it is a party member.
+		i = app.btl_end_chr >= 0 && app.btl_end_chr < app.btl_chr_max && app.btl_chr_hp[app.btl_end_chr] <= 0 ? app.btl_end_chr : -1;
+		if (app.btl_mst_max - app.takara_num <= 0 || living_chr_get(app, 1) == 0 || i >= shared_data.btl_ply_max) {
 			btl_main_victory(app);
 			return;
 		}
-		if (living_chr_get(app, 0) == 0) {
+		if (living_chr_get(app, 0) == 0 || (i >= 0 && i < shared_data.btl_ply_max)) {
 			btl_main_defeat(app);
 			return;
 		}
@@ -999,7 +1031,13 @@ public partial class gameSystem
 				break;
 			}
 		}
-		if (pos >= 0) {
+		if (pos >= 0 && app.que_irekae_lock != 0) {
+			// A battle script that locks the order (COM 7) keeps it: the actor goes to the end.
+			for (i = pos; i < live - 1; i++) {
+				shared_data.btl_act_que_tbl[i] = shared_data.btl_act_que_tbl[i + 1];
+			}
+			shared_data.btl_act_que_tbl[live - 1] = (short)act;
+		} else if (pos >= 0) {
 			k = app.btl_act_que_time_cnt[act] - app.btl_act_stn_time * live;
 			app.btl_act_que_time_cnt[act] = (short)(k < -30000 ? -30000 : k);
 			for (i = pos; i < live - 1; i++) {
@@ -1081,10 +1119,18 @@ public partial class gameSystem
 	/// <summary>
 	/// Defeat: the party is down. The models are lifted out of view (btl_end_fbx_mov, undone by
 	/// q_select's retry), and the game over screen (gamPha 38) offers to resume for AGP, retry the
-	/// battle from its start (btl_retry) or go back to the title.
+	/// battle from its start (btl_retry) or go back to the title. A lost event battle with
+	/// btl_last_flg goes back to the map instead.
 	/// </summary>
 	private void btl_main_defeat(GameLib app)
 	{
+		if (app.btl_last_flg != 0) {
+			// An event battle that a battle script marks (COM 5, 6) goes on with the story when
+			// it is lost: it ends as an escape does, and the map comes back.
+			btl_eve_work_init(app);
+			btl_main_pha_escaped(app);
+			return;
+		}
 		app.zenmetu_flg = true;
 		app.battle_end_flg = true;
 		app.btl_menu_flg = false;
