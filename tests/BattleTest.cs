@@ -26,19 +26,15 @@ public class BattleTest
 	/// <summary>A new game from the title, then the encounter with the group ends: the battle runs to the command ring.</summary>
 	void Encounter(short group, Action<gameSystem.GameLib> party = null)
 	{
-		game.Run(30);
-		game.host.Tap(223, 411);
-		game.Run(40);
-		game.host.Tap(543, 411);
-		game.RunUntil(() => game.host.Phase == 13);
-		game.Run(10);
+		game.NewGame();
+		game.Run(60);
+		game.host.Tap(480, 320);
+		game.Run(20);
 		party?.Invoke(app);
 		app.scr_hensu[317] = group;
 		app.scr_hensu[276] = 0;
 		app.scr_hensu[277] = 0;
 		GameAtTitle.SetShared("gamPha", 32);
-		// The field's script may have stopped paint_sub (the field is another issue's work).
-		app.paint_sub_flg = 0;
 		Until(() => Ring());
 		Assert.True(Ring());
 	}
