@@ -274,8 +274,8 @@ public partial class gameSystem
 									{
 										if(app.shop_mode == 0 || app.shop_mode == 4 || app.shop_mode == 8)
 										{
-											// カウントリセット	shop_all_priceで判定
-											app.shop_all_price = 0;
+											// A buy spends the total: it settles as a negative amount.
+											app.shop_all_price = -app.shop_all_price;
 										}
 										
 										// item_chk_cnt carries the quantity into item_chk. Modes

@@ -233,7 +233,7 @@ public partial class gameSystem {
 	// マップの場所ごとの宝箱数
 	public static readonly int[][] map_item_max_tbl = {
 		new int[]{0},	// 0
-		new int[]{0},	// 1
+		new int[]{2},	// 1
 	};
 
 	// 階数表示 [行][0-8]:階 [9]:名前
@@ -1594,10 +1594,10 @@ public partial class gameSystem {
 
 	// 4 方向の当たり判定の点
 	public static readonly int[][] move_point_tbl2 = {
-		new int[]{0, 1, 0},	// 0
-		new int[]{1, 3, 1},	// 1
-		new int[]{2, 3, 2},	// 2
-		new int[]{0, 2, 0},	// 3
+		new int[]{0, 1, 0, 1},	// 0
+		new int[]{1, 3, 1, 3},	// 1
+		new int[]{2, 3, 2, 3},	// 2
+		new int[]{0, 2, 0, 2},	// 3
 	};
 
 	// 二つの点が当たったときの補正 [点0][点1]

@@ -12,8 +12,8 @@ public partial class gameSystem
 	/// Opens shop number shop (1-based: 1 buy, 2 sell, 3 ring upgrade, 4 ring making,
 	/// 5 coin exchange, ... 9 the point shop) and builds its rows: shop_item_list,
 	/// shop_price_list, shop_buy_num_list and the names in menu_one_page_data, mnuMax rows.
-	/// Buy and exchange shops sell the items of the shop event's parameters (makParDat, when
-	/// par is its first entry), else the items of item category par that have a price.
+	/// Buy and exchange shops sell goods list par of shop_goods_tbl (the shop event's first
+	/// parameter, 0 for a message's shop).
 	/// </summary>
 	private void shop_menu_make(GameLib app, int shop, int par)
 	{
@@ -81,33 +81,23 @@ public partial class gameSystem
 			}
 			break;
 		default:
-			if (app.makParCnt > 0 && app.makParDat[0] == par)
+			// The goods of list par of shop_goods_tbl.
+			if (par >= 0 && par < shop_goods_tbl.Length)
 			{
-				for (i = 0; i < app.makParCnt; i++)
+				foreach (short no in shop_goods_tbl[par])
 				{
-					int no = app.makParDat[i] & 0xff;
-					if (no < item_price_tbl.Length)
-					{
-						shop_row_add(app, no, item_price_tbl[no]);
-					}
-				}
-			}
-			else if (par >= 0 && par < item_base_tbl.Length)
-			{
-				// Category par runs from its base up to the next category's base.
-				int top = item_base_tbl[par];
-				int end = (par + 1 < item_base_tbl.Length) ? item_base_tbl[par + 1] : item_price_tbl.Length;
-				for (i = top; i < end && i < item_price_tbl.Length; i++)
-				{
-					if (item_price_tbl[i] > 0)
-					{
-						shop_row_add(app, i, item_price_tbl[i]);
-					}
+					shop_row_add(app, no, item_price_tbl[no]);
 				}
 			}
 			break;
 		}
 	}
+
+	// The goods lists of the buy shops: herb, potion, antidote; sword, spear, leather armour, shield.
+	public static readonly short[][] shop_goods_tbl = {
+		new short[] { 0, 1, 21 },
+		new short[] { 70, 71, 190, 191 },
+	};
 
 	private void shop_row_add(GameLib app, int no, int price)
 	{

@@ -89,8 +89,12 @@ def common(lang):
     s.op(0x1C, ref(5), 15)
     s.op(0x18, 2, ref(5))
     s.op(0x07, ref(101))
-    # An event: the message the field's table 2 holds for it, then the event is over.
+    # An event: its act (scr_hensu[3]) runs, then the message the field's table 2 holds for it,
+    # then the event is over.
     s.label(2)
+    for act, lab in ((BOX, 20), (SHOP, 21), (ARENA, 22), (ENDING, 23)):
+        s.op(0x1A, EQ, 3, act, ref(lab))
+    s.label(24)
     s.op(0x08, ref(102))
     s.label(3)
     s.op(0x18, 3, 0)
@@ -99,22 +103,85 @@ def common(lang):
     s.op(0x01, ref(1))
     s.label(5)  # a cell
     s.b += w(0)
+    events(s)
     return s.done()
 
 
-def field(base, lang, people, opening, seen_flag):
+# Event acts (table 1), handled in the common file's label 2: 1 talk (the message only), 2 a box,
+# 3 the arena, 4 the shop of the event's first parameter, 5 the story text.
+TALK, BOX, ARENA, SHOP, ENDING = 1, 2, 3, 4, 5
+
+
+def events(s):
+    # A box: open the box hit (its EC kind id amount), then its message.
+    s.label(20)
+    s.op(0x27, ref(5))
+    s.op(0x01, ref(24))
+    # A shop opened by the script: buy shop (1), goods list of the event's first parameter.
+    s.label(21)
+    s.op(0x18, 301, 1)
+    s.op(0x01, ref(3))
+    # The arena: its entry, then while a cup is entered, a round a battle; the cup's prize and the
+    # next level at the end.
+    s.label(22)
+    s.op(0x02, ref(30))
+    s.op(0x1A, EQ, 18, 99, ref(29))
+    s.label(25)
+    s.op(0x1C, ref(5), 18)          # the cup's group: 65 + cup * 4 + round
+    s.op(0x11, ref(5), 4)
+    s.op(0x0F, ref(5), 65)
+    s.op(0x1C, ref(26), 28)
+    s.op(0x0F, ref(5), ref(26))
+    s.op(0x18, 317, ref(5))
+    s.op(0x02, ref(31))
+    s.op(0x19, 137, 0, ref(3))      # lost: the arena mode is over
+    s.op(0x1C, ref(5), 28)
+    s.op(0x0F, ref(5), 1)
+    s.op(0x18, 28, ref(5))
+    s.op(0x1A, 0xFA, 28, 3, ref(25))  # rounds 0..3
+    s.op(0x1C, ref(5), 18)          # the next level: scr_flg[120 + cup * 3 + level]
+    s.op(0x11, ref(5), 3)
+    s.op(0x0F, ref(5), 120)
+    s.op(0x1C, ref(26), 19)
+    s.op(0x0F, ref(5), ref(26))
+    s.op(0x17, ref(5), 1)
+    s.op(0x24, 1, 1, 1)             # the prize: a potion
+    s.op(0x02, ref(32))
+    s.label(29)
+    s.op(0x17, 137, 0)
+    s.op(0x01, ref(3))
+    s.label(26)
+    s.b += w(0)
+    # The story text: the ending (scr_hensu[6] = 10).
+    s.label(23)
+    s.op(0x18, 6, 10)
+    s.op(0x01, ref(3))
+    s.text(30, '\\G(G=5)\\E', '\\G(G=5)\\E')
+    s.text(31, '第%n89%戦！\\G(G=0)\\E', 'Next: %n89%!\\G(G=0)\\E')
+    s.text(32, '優勝！　賞品を　どうぞ。\\E', 'You won the cup! Here is your prize.\\E')
+
+
+def field(base, lang, people, opening, seen_flag, acts=()):
     """A field's file: its characters (slot 0 the player), the people's words, and the map-load
     code that makes the characters, fades the map in and shows the opening message once.
-    A person: (image, dir, char_type, move_type, x, y, words_ja, words_en); words None: no talk."""
+    A person: (image, dir, char_type, move_type, x, y, words_ja, words_en); words None: no talk.
+    An act (after the people): (image, dir, char_type, move_type, x, y, act, [table 1 codes],
+    [(conditions, words_ja, words_en), ...]): the first message whose conditions hold is shown."""
     s = Script(base, lang)
-    s.chars(103, [p[:6] for p in people])
+    s.chars(103, [p[:6] for p in people] + [a[:6] for a in acts])
     talk = [(slot, p[6:]) for slot, p in enumerate(people) if len(p) > 6]
+    slots = [(len(people) + i, a) for i, a in enumerate(acts)]
     # Table 1: the event of each person talked to (scr_hensu[10]): act 1, talk.
-    s.blocks(101, [(1, [0xED, slot]) for slot, _ in talk], lambda r: bytes([r[0]]))
+    s.blocks(101, [(1, [0xED, slot]) for slot, _ in talk] +
+             [(a[6], [0xED, slot], *a[7]) for slot, a in slots], lambda r: bytes([r[0]]))
     # Table 2: the words of each person talked to.
-    s.blocks(102, [(110 + i, [0xED, slot]) for i, (slot, _) in enumerate(talk)], lambda r: ref(r[0]), 0xE6)
+    said = [(slot, m) for slot, a in slots for m in a[8]]
+    s.blocks(102, [(110 + i, [0xED, slot]) for i, (slot, _) in enumerate(talk)] +
+             [(150 + i, m[0], [0xED, slot]) for i, (slot, m) in enumerate(said)], lambda r: ref(r[0]), 0xE6)
     for i, (_, words) in enumerate(talk):
         s.text(110 + i, *words)
+    for i, (_, m) in enumerate(said):
+        s.text(150 + i, *m[1:])
     s.label(100)
     s.op(0x18, 1, s.addr[103])
     s.op(0x18, 15, s.addr[101])
@@ -140,7 +207,27 @@ def town(base, lang):
     return field(base, lang, [
         (1, 3, 0, 0, 5, 6),
         (2, 3, 8, 0, 5, 3, '町の人「ようこそ。\\E', 'Townsman: Welcome.\\E'),
-    ], ('町に　着いた。\\E', 'You reached the town.\\E'), 401)
+    ], ('町に　着いた。\\E', 'You reached the town.\\E'), 401, TOWN_ACTS)
+
+
+# The town's events: a question, a flag that changes words, two shops and a seller, the arena, a
+# battle, the story text, and two boxes (image 56; EC kind id amount, kind 5 gold).
+MAYOR = 200
+TOWN_ACTS = [
+    (2, 3, 8, 0, 2, 6, TALK, [], [([], '娘「この町は　好き？\\K\\Pはい\n\\Pいいえ\\U\\4000\n娘「うれしい！\\E\\4001\n娘「残念……。\\E',
+                                   'Girl: Do you like this town?\\K\\PYes\n\\PNo\\U\\4000\nGirl: I am glad!\\E\\4001\nGirl: What a pity.\\E')]),
+    (2, 3, 8, 0, 8, 6, TALK, [[0xEB, MAYOR, 1]], [([], '町長「東の門を　通って　よい。\\E', 'Mayor: You may pass the east gate.\\E')]),
+    (2, 3, 8, 0, 8, 3, TALK, [], [([0xFD, MAYOR], '門番「町長の　許しが　出たか。通れ。\\E', 'Guard: The mayor allows it. Pass.\\E'),
+                                  ([], '門番「ここは　通せない。\\E', 'Guard: You may not pass.\\E')]),
+    (2, 3, 8, 0, 2, 9, TALK, [], [([], '道具屋「いらっしゃい。\\G(G=1,P=1)\\E', 'Item shop: Welcome.\\G(G=1,P=1)\\E')]),
+    (2, 3, 8, 0, 4, 9, SHOP, [[0xEC, 1]], []),
+    (2, 3, 8, 0, 6, 9, TALK, [], [([], '買取屋「何を　売る？\\G(G=1,P=2)\\E', 'Buyer: What will you sell?\\G(G=1,P=2)\\E')]),
+    (2, 3, 8, 0, 8, 9, ARENA, [], []),
+    (2, 3, 8, 0, 10, 9, TALK, [], [([], '兵士「勝負だ！\\G(G=0,P=60)\\E', 'Soldier: Fight me!\\G(G=0,P=60)\\E')]),
+    (2, 3, 8, 0, 12, 9, ENDING, [], []),
+    (56, 3, 8, 0, 10, 3, BOX, [[0xEC, 0, 1, 1]], [([], '宝箱を　開けた。\\E', 'You opened the box.\\E')]),
+    (56, 3, 8, 0, 12, 3, BOX, [[0xEC, 5, 1, 100]], [([], '宝箱を　開けた。\\E', 'You opened the box.\\E')]),
+]
 
 
 def main():
