@@ -113,9 +113,12 @@ TALK, BOX, ARENA, SHOP, ENDING = 1, 2, 3, 4, 5
 
 
 def events(s):
-    # A box: open the box hit (its EC kind id amount), then its message.
+    # A box: open the box hit (its EC kind id amount; the cell gets the item, -1 for gold), add the
+    # item, then its message.
     s.label(20)
     s.op(0x27, ref(5))
+    s.op(0x1C, ref(26), 318)
+    s.op(0x24, ref(5), 1, ref(26))
     s.op(0x01, ref(24))
     # A shop opened by the script: buy shop (1), goods list of the event's first parameter.
     s.label(21)

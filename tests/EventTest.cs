@@ -1,0 +1,169 @@
+using System.Reflection;
+using Xunit;
+
+/// <summary>The town's events through the shipped script: talking and a choice, a flag, boxes,
+/// shops, the arena and the story text.</summary>
+[Collection("game")]
+public class EventTest
+{
+	readonly GameAtTitle game;
+	public EventTest(GameAtTitle game) { this.game = game; }
+
+	static gameSystem Sys { get { return Glb.Wk.game_system; } }
+	static gameSystem.GameLib App { get { return Sys.gameLibWork; } }
+	const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+	/// <summary>A new game, then the warp to the town (field 1) as the game makes it.</summary>
+	void ToTown()
+	{
+		game.NewGame();
+		game.host.Tap(480, 320);
+		game.Run(30);
+		App.worpMap = 4;
+		App.scr_hensu[6] = 6;
+		game.RunUntil(() => game.host.Phase == 13 && App.scr_hensu[299] == 1 && App.scr_msg[0] != "");
+		game.Run(60);
+		game.host.Tap(480, 320);
+		game.Run(30);
+	}
+
+	/// <summary>The character made at cell (x, y).</summary>
+	static short At(int x, int y)
+	{
+		for (short i = 0; i < App.eveChrCnt; i++)
+			if (App.gchr_x[i] == x * 60 && App.gchr_y[i] == y * 60) return i;
+		return -1;
+	}
+
+	/// <summary>The event of the person at (x, y), started as the select key starts it; its message shows.</summary>
+	bool Talk(int x, int y)
+	{
+		bool go = (bool)typeof(gameSystem).GetMethod("Scr_event_go_chk", Any).Invoke(Sys, new object[] { App, At(x, y) });
+		game.Run(60);
+		return go;
+	}
+
+	void Close()
+	{
+		game.host.Tap(480, 320);
+		game.Run(30);
+	}
+
+	/// <summary>One pass of the shop menu with the given key bits.</summary>
+	void ShopKey(long key)
+	{
+		GameAtTitle.SetShared("joyTrg", key);
+		typeof(gameSystem).GetMethod("select_shop_item", Any).Invoke(Sys, new object[] { App, (int)App.scr_hensu[301] });
+		GameAtTitle.SetShared("joyTrg", 0L);
+	}
+
+	/// <summary>A tap on the item's row opens its count at one, then "OK" settles.</summary>
+	void ShopOne(short item)
+	{
+		int row = System.Array.IndexOf(App.shop_item_list[..App.mnuMax], item);
+		App.menu_csr = 0;
+		ShopKey(1L << (12 + row));
+		if (App.shop_sel_flg == 0) ShopKey(1L << (12 + row));
+		Assert.Equal(1, App.shop_buy_num_list[row]);
+		ShopKey(1L << 17);
+		ShopKey(1L << 17);
+	}
+
+	static int Gold { get { return App.scr_hensu[308]; } }
+
+	[Fact]
+	public void APersonAsksAndAnswersEachChoiceAndAFlagChangesAnothersWords()
+	{
+		try {
+			ToTown();
+			foreach (int answer in new[] { 0, 1 }) {
+				Assert.True(Talk(2, 6));
+				Assert.Equal("Girl: Do you like this town?", App.scr_msg[0]);
+				Close();
+				Assert.Equal(2, App.scr_msg_wait);
+				Assert.Equal("%@Yes", App.scr_msg[0]);
+				App.sel_idx = (short)answer;
+				GameAtTitle.SetShared("joyTrg", gameSystem._KEY_DIR_SELECT);
+				typeof(gameSystem).GetMethod("scr_go", Any).Invoke(Sys, new object[] { App, 0 });
+				GameAtTitle.SetShared("joyTrg", 0L);
+				game.Run(30);
+				Assert.Equal(answer, App.scr_hensu[4]);
+				Assert.Equal(answer == 0 ? "Girl: I am glad!" : "Girl: What a pity.", App.scr_msg[0]);
+				Close();
+				Assert.Equal("", App.scr_msg[0]);
+			}
+			Talk(8, 3);
+			Assert.Equal("Guard: You may not pass.", App.scr_msg[0]);
+			Close();
+			Talk(8, 6);
+			Close();
+			Assert.Equal(1, App.scr_flg[200]);
+			Talk(8, 3);
+			Assert.Equal("Guard: The mayor allows it. Pass.", App.scr_msg[0]);
+			Close();
+		} finally {
+			game.ToTitle();
+		}
+	}
+
+	[Fact]
+	public void EachBoxOpensOnceAndStaysOpen()
+	{
+		try {
+			ToTown();
+			int gold = Gold, potions = App.scr_flg[591];
+			Assert.True(Talk(10, 3));
+			Close();
+			Assert.Equal(potions + 1, App.scr_flg[591]);
+			Assert.True(Talk(12, 3));
+			Close();
+			Assert.Equal(gold + 100, Gold);
+			Assert.False(Talk(12, 3));
+			App.worpMap = 4;
+			App.scr_hensu[6] = 6;
+			App.map_reload_flg = 1;
+			game.RunUntil(() => game.host.Phase != 13);
+			game.RunUntil(() => game.host.Phase == 13 && App.eveChrCnt > 12);
+			game.Run(60);
+			Assert.Equal(57, App.gchr_image_num[At(10, 3)]);
+			Assert.False(Talk(10, 3));
+			Assert.False(Talk(12, 3));
+			Assert.Equal(gold + 100, Gold);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
+	[Fact]
+	public void ShopsSellTheirOwnGoodsAndASellerBuys()
+	{
+		try {
+			ToTown();
+			int gold = Gold, potions = App.scr_flg[591];
+			Talk(2, 9);
+			Close();
+			Assert.Equal(1, App.scr_hensu[301]);
+			Assert.Equal(new short[] { 0, 1, 21 }, App.shop_item_list[..3]);
+			ShopOne(1);
+			Assert.Equal(gold - 50, Gold);
+			Assert.Equal(potions + 1, App.scr_flg[591]);
+			ShopKey(gameSystem._KEY_DIR_SOFT1);
+			game.Run(30);
+			Assert.Equal(0, App.scr_hensu[301]);
+			Talk(6, 9);
+			Close();
+			Assert.Equal(2, App.scr_hensu[301]);
+			ShopOne(1);
+			Assert.Equal(gold - 25, Gold);
+			Assert.Equal(potions, App.scr_flg[591]);
+			ShopKey(gameSystem._KEY_DIR_SOFT1);
+			game.Run(30);
+			Talk(4, 9);
+			Assert.Equal(1, App.scr_hensu[301]);
+			Assert.Equal(4, App.mnuMax);
+			Assert.Equal(new short[] { 70, 71, 190, 191 }, App.shop_item_list[..4]);
+		} finally {
+			game.ToTitle();
+		}
+	}
+}
