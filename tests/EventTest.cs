@@ -166,4 +166,44 @@ public class EventTest
 			game.ToTitle();
 		}
 	}
+
+	[Fact]
+	public void TheArenaTakesItsFeeRunsItsRoundsAndGivesThePrizeAndTheNextLevel()
+	{
+		try {
+			ToTown();
+			App.scr_hensu[308] = 1000;
+			int potions = App.scr_flg[591];
+			Talk(8, 9);
+			Assert.Equal(5, App.scr_hensu[277]);
+			MethodInfo arena = typeof(gameSystem).GetMethod("tougijyou_ctrl", Any);
+			for (int i = 0; i < 3; i++) {
+				GameAtTitle.SetShared("joyTrg", gameSystem._KEY_DIR_SELECT);
+				arena.Invoke(Sys, new object[] { App });
+			}
+			GameAtTitle.SetShared("joyTrg", 0L);
+			Assert.Equal(900, Gold);
+			Assert.Equal(1, App.scr_flg[137]);
+			string[] teams = { "Slime Team", "Bat Team", "Wolf Team", "Goblin Team" };
+			for (int round = 0; round < 4; round++) {
+				game.RunUntil(() => game.host.Phase == 34 && App.btl_pha == 2);
+				Assert.Equal(round, App.scr_hensu[28]);
+				Assert.Equal(65 + round, App.scr_hensu[317]);
+				Assert.Equal("Next: " + teams[round] + "!", App.scr_msg[0]);
+				// The round's battle is won (the battle itself is the battle code's).
+				typeof(gameSystem).GetMethod("btl_main_victory", Any).Invoke(Sys, new object[] { App });
+				game.Run(100);
+				game.host.Tap(480, 320);
+				game.Run(100);
+				game.host.Tap(480, 320);
+				game.Run(100);
+			}
+			Assert.Equal(13L, game.host.Phase);
+			Assert.Equal(1, App.scr_flg[120]);
+			Assert.Equal(potions + 1, App.scr_flg[591]);
+			Assert.Equal(0, App.scr_flg[137]);
+		} finally {
+			game.ToTitle();
+		}
+	}
 }
