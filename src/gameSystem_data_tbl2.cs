@@ -10,16 +10,17 @@ public partial class gameSystem {
 	public static readonly string[][] map_ptn_file_tbl = {
 		new string[]{"map/map00_0", "map/map00_1", "map/map00_2", "map/map00_3", "map/map00_4", "map/map00_5"},	// 0
 		new string[]{"map/map01_0", "map/map01_1", "map/map01_2", "map/map01_3", "", "map/map01_5"},	// 1
+		new string[]{"map/map01_0", "map/map01_1", "map/map01_2", "map/map01_3", "", "map/map01_5"},	// 2 マップ 8（物語の後、町の地図）
 	};
 
 	// マップ番号 → 場所ファイルの先頭番号（下位8ビット）
 	public static readonly int[] map_dat_tbl = {
-		0, 1,
+		0, 1, 0, 0, 0, 0, 0, 0, 2,
 	};
 
 	// マップごとの場所の数（先頭 32 マップ）
 	public readonly int[] map_pla_cnt_tbl = {
-		1, 1, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
+		1, 1, 0, 0, 0, 0, 0, 0, 1, 0, 0, 0, 0, 0, 0, 0,
 		0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0,
 	};
 
@@ -32,6 +33,13 @@ public partial class gameSystem {
 	public static readonly int[][] map_png_tbl = {
 		new int[]{1, 0},	// 0
 		new int[]{1, 0},	// 1
+		new int[]{1, 0},	// 2
+		new int[]{1, 0},	// 3
+		new int[]{1, 0},	// 4
+		new int[]{1, 0},	// 5
+		new int[]{1, 0},	// 6
+		new int[]{1, 0},	// 7
+		new int[]{1, 0},	// 8 マップ 8
 	};
 
 	// パーツ画像ごとの当たり判定の境界
@@ -47,18 +55,25 @@ public partial class gameSystem {
 
 	// ダンジョン（マップ番号-1）ごとの BGM（町）
 	public static readonly int[] map_bgm_tbl = {
-		2,
+		2, 2, 2, 2, 2, 2, 2, 2,
 	};
 
 	// マップごとの戦闘背景
 	public static readonly int[] btl_btbg_tbl = {
-		0, 1,
+		0, 1, 1, 1, 1, 1, 1, 1, 1,
 	};
 
 	// 戦闘背景の差し替え {背景, エリア..., -1}（先頭 -1 はなし）
 	public static readonly int[][] btl_btbg_chg_tbl = {
 		new int[]{-1},	// 0
 		new int[]{-1},	// 1
+		new int[]{-1},	// 2
+		new int[]{-1},	// 3
+		new int[]{-1},	// 4
+		new int[]{-1},	// 5
+		new int[]{-1},	// 6
+		new int[]{-1},	// 7
+		new int[]{-1},	// 8 マップ 8
 	};
 
 	// 脱出先 [scr_hensu[260]]: {マップ, X, Y, 次の番号}（9999 は場所で分岐、-1 は脱出不可）
@@ -156,16 +171,37 @@ public partial class gameSystem {
 	public static readonly short[][] map_mon_png_tbl = {
 		new short[]{-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1},	// 0
 		new short[]{-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1},	// 1
+		new short[]{-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1},	// 2
+		new short[]{-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1},	// 3
+		new short[]{-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1},	// 4
+		new short[]{-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1},	// 5
+		new short[]{-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1},	// 6
+		new short[]{-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1},	// 7
+		new short[]{-1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1},	// 8 マップ 8
 	};
 
 	// ダンジョンごとのズーム制限 {エリア, 値}...
 	public static readonly int[][] map_zoom_limit_tbl = {
 		new int[]{-1, 10},	// 0
+		new int[]{-1, 10},	// 1
+		new int[]{-1, 10},	// 2
+		new int[]{-1, 10},	// 3
+		new int[]{-1, 10},	// 4
+		new int[]{-1, 10},	// 5
+		new int[]{-1, 10},	// 6
+		new int[]{-1, 10},	// 7 マップ 8
 	};
 
 	// ダンジョンごとの上物 {種類, エリア...}
 	public static readonly short[][] top_obj_make_area_tbl = {
 		new short[]{0},	// 0
+		new short[]{0},	// 1
+		new short[]{0},	// 2
+		new short[]{0},	// 3
+		new short[]{0},	// 4
+		new short[]{0},	// 5
+		new short[]{0},	// 6
+		new short[]{0},	// 7 マップ 8
 	};
 
 	// 上物（雪・雲）の発生 8 行 {X, パターン, 2, 3}
@@ -182,7 +218,7 @@ public partial class gameSystem {
 
 	// ダンジョンごとの雲の濃さ％
 	public static readonly int[] kumo2_col_tbl = {
-		100,
+		100, 100, 100, 100, 100, 100, 100, 100,
 	};
 
 	// 雲の揺れ [パターン 0-7][0:透明度 1:縦 2:横] {値0, 値1, 周期}（％）
@@ -201,39 +237,67 @@ public partial class gameSystem {
 	public readonly int[][] map_over_ptn_tbl = {
 		new int[]{},	// 0
 		new int[]{},	// 1
+		new int[]{},	// 2
+		new int[]{},	// 3
+		new int[]{},	// 4
+		new int[]{},	// 5
+		new int[]{},	// 6
+		new int[]{},	// 7
+		new int[]{},	// 8 マップ 8
 	};
 
 	// マップごとの動く床のパーツ範囲（-1 なし）
 	public readonly int[][] MyukaTbl = {
 		new int[]{-1, -1},	// 0
 		new int[]{-1, -1},	// 1
+		new int[]{-1, -1},	// 2
+		new int[]{-1, -1},	// 3
+		new int[]{-1, -1},	// 4
+		new int[]{-1, -1},	// 5
+		new int[]{-1, -1},	// 6
+		new int[]{-1, -1},	// 7
+		new int[]{-1, -1},	// 8 マップ 8
 	};
 
 	// マップごとの止まる床のパーツ（-1 なし）
 	public readonly int[] KyukaTbl = {
-		-1, -1,
+		-1, -1, -1, -1, -1, -1, -1, -1, -1,
 	};
 
 	// かぶせパーツの開始行
 	public readonly int[] map_kabuse_start_tbl = {
-		99, 99,
+		99, 99, 99, 99, 99, 99, 99, 99, 99,
 	};
 
 	// 空きパーツ番号
 	public readonly int[] map_null_parts_idx_tbl = {
-		0, 0,
+		0, 0, 0, 0, 0, 0, 0, 0, 0,
 	};
 
 	// マップの場所ごとの階数
 	public readonly int[][] map_flo_max_tbl = {
 		new int[]{1},	// 0
 		new int[]{1},	// 1
+		new int[]{1},	// 2
+		new int[]{1},	// 3
+		new int[]{1},	// 4
+		new int[]{1},	// 5
+		new int[]{1},	// 6
+		new int[]{1},	// 7
+		new int[]{1},	// 8 マップ 8
 	};
 
 	// マップの場所ごとの宝箱数
 	public static readonly int[][] map_item_max_tbl = {
 		new int[]{0},	// 0
 		new int[]{2},	// 1
+		new int[]{0},	// 2
+		new int[]{0},	// 3
+		new int[]{0},	// 4
+		new int[]{0},	// 5
+		new int[]{0},	// 6
+		new int[]{0},	// 7
+		new int[]{0},	// 8 マップ 8
 	};
 
 	// 階数表示 [行][0-8]:階 [9]:名前

@@ -133,6 +133,13 @@ public partial class gameSystem {
 	public readonly string[][] map_atr_file_table = {
 		new string[]{"map/atr01", "map/parts01", "map/parts01"},	// 0 フィールド
 		new string[]{"map/atr01", "map/parts01", "map/parts01"},	// 1 町
+		new string[]{"map/atr01", "map/parts01", "map/parts01"},	// 2
+		new string[]{"map/atr01", "map/parts01", "map/parts01"},	// 3
+		new string[]{"map/atr01", "map/parts01", "map/parts01"},	// 4
+		new string[]{"map/atr01", "map/parts01", "map/parts01"},	// 5
+		new string[]{"map/atr01", "map/parts01", "map/parts01"},	// 6
+		new string[]{"map/atr01", "map/parts01", "map/parts01"},	// 7
+		new string[]{"map/atr01", "map/parts01", "map/parts01"},	// 8 物語の後
 	};
 
 	// 階の表示の差し替え [map_floor_num_sp_tbl の番号][{階, 名前}...]（99 で終わり）

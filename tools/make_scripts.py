@@ -233,12 +233,21 @@ TOWN_ACTS = [
 ]
 
 
+def after_ending(base, lang):
+    """Field 8, where play goes on after the story text (the town's map)."""
+    return field(base, lang, [
+        (1, 3, 0, 0, 5, 6),
+        (2, 3, 8, 0, 5, 3, '老人「よくぞ　戻った。\\E', 'Old man: Welcome back, hero.\\E'),
+    ], ('物語の　その後……。\\E', 'After the story...\\E'), 402)
+
+
 def main():
     for lang, prefix in (('ja', 'mstr'), ('en', 'emstr')):
         c = common(lang)
         files = {0: c}
         files[1] = world(len(c), lang)
         files[2] = town(len(c), lang)
+        files[9] = after_ending(len(c), lang)
         for n, data in files.items():
             with open(os.path.join(OUT, '%s_%03d.bytes' % (prefix, n)), 'wb') as f:
                 f.write(data)
