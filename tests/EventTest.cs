@@ -206,4 +206,69 @@ public class EventTest
 			game.ToTitle();
 		}
 	}
+
+	void MenuKey(string menu, long key)
+	{
+		GameAtTitle.SetShared("joyTrg", key);
+		typeof(gameSystem).GetMethod(menu, Any).Invoke(Sys, new object[] { App });
+		GameAtTitle.SetShared("joyTrg", 0L);
+		game.Run(10);
+	}
+
+	/// <summary>Row 0 of a save or load list, then "Yes" (a tap picks it, a second tap confirms).</summary>
+	void MenuFirstSlot(string menu)
+	{
+		MenuKey(menu, gameSystem._KEY_DIR_SELECT);
+		MenuKey(menu, 1L << 16);
+		MenuKey(menu, 1L << 16);
+	}
+
+	void Ending()
+	{
+		ToTown();
+		Talk(12, 9);
+		Assert.StartsWith("Storyteller: And so the journey ended.", App.scr_msg[0]);
+		Close();
+		game.RunUntil(() => game.host.Phase == 43);
+		Assert.Equal(8, App.scr_hensu[299]);
+	}
+
+	[Fact]
+	public void TheStoryTextLeadsIntoPlayOnField8OrToTheClearDataThatLoadsThere()
+	{
+		try {
+			Ending();
+			App.scr_hensu[90] = 1;
+			App.scr_flg[141] = 1;
+			game.RunUntil(() => game.host.Phase == 13 && App.scr_msg[0] != "");
+			Assert.Equal(8, App.scr_hensu[299]);
+			Assert.Equal("After the story...", App.scr_msg[0]);
+
+			Ending();
+			game.RunUntil(() => game.host.Phase == 44);
+			game.Run(30);
+			game.host.Tap(480, 320);
+			game.RunUntil(() => game.host.Phase == 25);
+			game.Run(30);
+			MenuFirstSlot("menu_save_ctrl");
+			MenuKey("menu_save_ctrl", gameSystem._KEY_DIR_SELECT);
+			MenuKey("menu_save_ctrl", gameSystem._KEY_DIR_SOFT1);
+			MenuKey("menu_save_ctrl", 1L << 16);
+			MenuKey("menu_save_ctrl", 1L << 16);
+			game.RunUntil(() => game.host.Phase == 7);
+			game.Run(60);
+			game.host.Tap(679, 411);
+			game.Run(20);
+			game.host.Tap(679, 411);
+			game.RunUntil(() => game.host.Phase == 21);
+			game.Run(30);
+			MenuFirstSlot("menu_load_ctrl");
+			game.RunUntil(() => game.host.Phase == 13 && App.scr_msg[0] != "");
+			Assert.Equal(8, App.scr_hensu[299]);
+			Assert.Equal(1, App.scr_hensu[90]);
+			Assert.Equal("After the story...", App.scr_msg[0]);
+		} finally {
+			game.ToTitle();
+		}
+	}
 }

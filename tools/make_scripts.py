@@ -155,8 +155,12 @@ def events(s):
     s.op(0x01, ref(3))
     s.label(26)
     s.b += w(0)
-    # The story text: the ending (scr_hensu[6] = 10).
+    # The story text: its words snapshot the clear data (CLRSAV) as on field 8, where the story
+    # goes on; then the ending (scr_hensu[6] = 10).
     s.label(23)
+    s.op(0x18, 299, 8)
+    s.op(0x18, 300, 0)
+    s.op(0x08, ref(102))
     s.op(0x18, 6, 10)
     s.op(0x01, ref(3))
     s.text(30, '\\G(G=5)\\E', '\\G(G=5)\\E')
@@ -227,7 +231,7 @@ TOWN_ACTS = [
     (2, 3, 8, 0, 6, 9, TALK, [], [([], '買取屋「何を　売る？\\G(G=1,P=2)\\E', 'Buyer: What will you sell?\\G(G=1,P=2)\\E')]),
     (2, 3, 8, 0, 8, 9, ARENA, [], []),
     (2, 3, 8, 0, 10, 9, TALK, [], [([], '兵士「勝負だ！\\G(G=0,P=60)\\E', 'Soldier: Fight me!\\G(G=0,P=60)\\E')]),
-    (2, 3, 8, 0, 12, 9, ENDING, [], []),
+    (2, 3, 8, 0, 12, 9, ENDING, [], [([], '語り部「こうして　旅は　終わった。%c(CLRSAV1)%\\E', 'Storyteller: And so the journey ended.%c(CLRSAV1)%\\E')]),
     (56, 3, 8, 0, 10, 3, BOX, [[0xEC, 0, 1, 1]], [([], '宝箱を　開けた。\\E', 'You opened the box.\\E')]),
     (56, 3, 8, 0, 12, 3, BOX, [[0xEC, 5, 1, 100]], [([], '宝箱を　開けた。\\E', 'You opened the box.\\E')]),
 ]
