@@ -72,7 +72,7 @@ public class EventTest
 	static int Gold { get { return App.scr_hensu[308]; } }
 
 	[Fact]
-	public void APersonAsksAndAnswersEachChoiceAndAFlagChangesAnothersWords()
+	public void PeopleTalkAskAChoiceChangeTheirWordsByAFlagAndStartABattle()
 	{
 		try {
 			ToTown();
@@ -101,6 +101,12 @@ public class EventTest
 			Talk(8, 3);
 			Assert.Equal("Guard: The mayor allows it. Pass.", App.scr_msg[0]);
 			Close();
+			// A person who starts a battle with his group.
+			Talk(10, 9);
+			Close();
+			game.RunUntil(() => game.host.Phase == 34);
+			Assert.Equal(34L, game.host.Phase);
+			Assert.Equal(60, App.scr_hensu[317]);
 		} finally {
 			game.ToTitle();
 		}
