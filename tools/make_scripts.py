@@ -137,7 +137,6 @@ def events(s):
     s.op(0x0F, ref(5), ref(26))
     s.op(0x18, 317, ref(5))
     s.op(0x02, ref(31))
-    s.op(0x19, 137, 0, ref(3))      # lost: the arena mode is over
     s.op(0x1C, ref(5), 28)
     s.op(0x0F, ref(5), 1)
     s.op(0x18, 28, ref(5))
