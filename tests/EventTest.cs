@@ -1,0 +1,280 @@
+using System.Reflection;
+using Xunit;
+
+/// <summary>The town's events through the shipped script: talking and a choice, a flag, boxes,
+/// shops, the arena and the story text.</summary>
+[Collection("game")]
+public class EventTest
+{
+	readonly GameAtTitle game;
+	public EventTest(GameAtTitle game) { this.game = game; }
+
+	static gameSystem Sys { get { return Glb.Wk.game_system; } }
+	static gameSystem.GameLib App { get { return Sys.gameLibWork; } }
+	const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+	/// <summary>A new game, then the warp to the town (field 1) as the game makes it.</summary>
+	void ToTown()
+	{
+		game.NewGame();
+		game.host.Tap(480, 320);
+		game.Run(30);
+		App.worpMap = 4;
+		App.scr_hensu[6] = 6;
+		game.RunUntil(() => game.host.Phase == 13 && App.scr_hensu[299] == 1 && App.scr_msg[0] != "");
+		game.Run(60);
+		game.host.Tap(480, 320);
+		game.Run(30);
+	}
+
+	/// <summary>The character made at cell (x, y).</summary>
+	static short At(int x, int y)
+	{
+		for (short i = 0; i < App.eveChrCnt; i++)
+			if (App.gchr_x[i] == x * 60 && App.gchr_y[i] == y * 60) return i;
+		return -1;
+	}
+
+	/// <summary>The event of the person at (x, y), started as the select key starts it; its message shows.</summary>
+	bool Talk(int x, int y)
+	{
+		bool go = (bool)typeof(gameSystem).GetMethod("Scr_event_go_chk", Any).Invoke(Sys, new object[] { App, At(x, y) });
+		game.Run(60);
+		return go;
+	}
+
+	void Close()
+	{
+		game.host.Tap(480, 320);
+		game.Run(30);
+	}
+
+	/// <summary>One pass of the shop menu with the given key bits.</summary>
+	void ShopKey(long key)
+	{
+		GameAtTitle.SetShared("joyTrg", key);
+		typeof(gameSystem).GetMethod("select_shop_item", Any).Invoke(Sys, new object[] { App, (int)App.scr_hensu[301] });
+		GameAtTitle.SetShared("joyTrg", 0L);
+	}
+
+	/// <summary>A tap on the item's row opens its count at one, then "OK" settles.</summary>
+	void ShopOne(short item)
+	{
+		int row = System.Array.IndexOf(App.shop_item_list[..App.mnuMax], item);
+		App.menu_csr = 0;
+		ShopKey(1L << (12 + row));
+		if (App.shop_sel_flg == 0) ShopKey(1L << (12 + row));
+		Assert.Equal(1, App.shop_buy_num_list[row]);
+		ShopKey(1L << 17);
+		ShopKey(1L << 17);
+	}
+
+	static int Gold { get { return App.scr_hensu[308]; } }
+
+	[Fact]
+	public void PeopleTalkAskAChoiceChangeTheirWordsByAFlagAndStartABattle()
+	{
+		try {
+			ToTown();
+			foreach (int answer in new[] { 0, 1 }) {
+				Assert.True(Talk(2, 6));
+				Assert.Equal("Girl: Do you like this town?", App.scr_msg[0]);
+				Close();
+				Assert.Equal(2, App.scr_msg_wait);
+				Assert.Equal("%@Yes", App.scr_msg[0]);
+				App.sel_idx = (short)answer;
+				GameAtTitle.SetShared("joyTrg", gameSystem._KEY_DIR_SELECT);
+				typeof(gameSystem).GetMethod("scr_go", Any).Invoke(Sys, new object[] { App, 0 });
+				GameAtTitle.SetShared("joyTrg", 0L);
+				game.Run(30);
+				Assert.Equal(answer, App.scr_hensu[4]);
+				Assert.Equal(answer == 0 ? "Girl: I am glad!" : "Girl: What a pity.", App.scr_msg[0]);
+				Close();
+				Assert.Equal("", App.scr_msg[0]);
+			}
+			Talk(8, 3);
+			Assert.Equal("Guard: You may not pass.", App.scr_msg[0]);
+			Close();
+			Talk(8, 6);
+			Close();
+			Assert.Equal(1, App.scr_flg[200]);
+			Talk(8, 3);
+			Assert.Equal("Guard: The mayor allows it. Pass.", App.scr_msg[0]);
+			Close();
+			// A person who starts a battle with his group.
+			Talk(10, 9);
+			Close();
+			game.RunUntil(() => game.host.Phase == 34);
+			Assert.Equal(34L, game.host.Phase);
+			Assert.Equal(60, App.scr_hensu[317]);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
+	[Fact]
+	public void EachBoxOpensOnceAndStaysOpen()
+	{
+		try {
+			ToTown();
+			int gold = Gold, potions = App.scr_flg[591];
+			Assert.True(Talk(10, 3));
+			Close();
+			Assert.Equal(potions + 1, App.scr_flg[591]);
+			Assert.True(Talk(12, 3));
+			Close();
+			Assert.Equal(gold + 100, Gold);
+			Assert.False(Talk(12, 3));
+			App.worpMap = 4;
+			App.scr_hensu[6] = 6;
+			App.map_reload_flg = 1;
+			game.RunUntil(() => game.host.Phase != 13);
+			game.RunUntil(() => game.host.Phase == 13 && App.eveChrCnt > 12);
+			game.Run(60);
+			Assert.Equal(57, App.gchr_image_num[At(10, 3)]);
+			Assert.False(Talk(10, 3));
+			Assert.False(Talk(12, 3));
+			Assert.Equal(gold + 100, Gold);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
+	[Fact]
+	public void ShopsSellTheirOwnGoodsAndASellerBuys()
+	{
+		try {
+			ToTown();
+			int gold = Gold, potions = App.scr_flg[591];
+			Talk(2, 9);
+			Close();
+			Assert.Equal(1, App.scr_hensu[301]);
+			Assert.Equal(new short[] { 0, 1, 21 }, App.shop_item_list[..3]);
+			ShopOne(1);
+			Assert.Equal(gold - 50, Gold);
+			Assert.Equal(potions + 1, App.scr_flg[591]);
+			ShopKey(gameSystem._KEY_DIR_SOFT1);
+			game.Run(30);
+			Assert.Equal(0, App.scr_hensu[301]);
+			Talk(6, 9);
+			Close();
+			Assert.Equal(2, App.scr_hensu[301]);
+			ShopOne(1);
+			Assert.Equal(gold - 25, Gold);
+			Assert.Equal(potions, App.scr_flg[591]);
+			ShopKey(gameSystem._KEY_DIR_SOFT1);
+			game.Run(30);
+			Talk(4, 9);
+			Assert.Equal(1, App.scr_hensu[301]);
+			Assert.Equal(4, App.mnuMax);
+			Assert.Equal(new short[] { 70, 71, 190, 191 }, App.shop_item_list[..4]);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
+	[Fact]
+	public void TheArenaTakesItsFeeRunsItsRoundsAndGivesThePrizeAndTheNextLevel()
+	{
+		try {
+			ToTown();
+			App.scr_hensu[308] = 1000;
+			int potions = App.scr_flg[591];
+			Talk(8, 9);
+			Assert.Equal(5, App.scr_hensu[277]);
+			MethodInfo arena = typeof(gameSystem).GetMethod("tougijyou_ctrl", Any);
+			for (int i = 0; i < 3; i++) {
+				GameAtTitle.SetShared("joyTrg", gameSystem._KEY_DIR_SELECT);
+				arena.Invoke(Sys, new object[] { App });
+			}
+			GameAtTitle.SetShared("joyTrg", 0L);
+			Assert.Equal(900, Gold);
+			Assert.Equal(1, App.scr_flg[137]);
+			string[] teams = { "Slime Team", "Bat Team", "Wolf Team", "Goblin Team" };
+			for (int round = 0; round < 4; round++) {
+				game.RunUntil(() => game.host.Phase == 34 && App.btl_pha == 2);
+				Assert.Equal(round, App.scr_hensu[28]);
+				Assert.Equal(65 + round, App.scr_hensu[317]);
+				Assert.Equal("Next: " + teams[round] + "!", App.scr_msg[0]);
+				// The round's battle is won (the battle itself is the battle code's).
+				typeof(gameSystem).GetMethod("btl_main_victory", Any).Invoke(Sys, new object[] { App });
+				game.Run(100);
+				game.host.Tap(480, 320);
+				game.Run(100);
+				game.host.Tap(480, 320);
+				game.Run(100);
+			}
+			Assert.Equal(13L, game.host.Phase);
+			Assert.Equal(1, App.scr_flg[120]);
+			Assert.Equal(potions + 1, App.scr_flg[591]);
+			Assert.Equal(0, App.scr_flg[137]);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
+	void MenuKey(string menu, long key)
+	{
+		GameAtTitle.SetShared("joyTrg", key);
+		typeof(gameSystem).GetMethod(menu, Any).Invoke(Sys, new object[] { App });
+		GameAtTitle.SetShared("joyTrg", 0L);
+		game.Run(10);
+	}
+
+	/// <summary>Row 0 of a save or load list, then "Yes" (a tap picks it, a second tap confirms).</summary>
+	void MenuFirstSlot(string menu)
+	{
+		MenuKey(menu, gameSystem._KEY_DIR_SELECT);
+		MenuKey(menu, 1L << 16);
+		MenuKey(menu, 1L << 16);
+	}
+
+	void Ending()
+	{
+		ToTown();
+		Talk(12, 9);
+		Assert.StartsWith("Storyteller: And so the journey ended.", App.scr_msg[0]);
+		Close();
+		game.RunUntil(() => game.host.Phase == 43);
+		Assert.Equal(8, App.scr_hensu[299]);
+	}
+
+	[Fact]
+	public void TheStoryTextLeadsIntoPlayOnField8OrToTheClearDataThatLoadsThere()
+	{
+		try {
+			Ending();
+			App.scr_hensu[90] = 1;
+			App.scr_flg[141] = 1;
+			game.RunUntil(() => game.host.Phase == 13 && App.scr_msg[0] != "");
+			Assert.Equal(8, App.scr_hensu[299]);
+			Assert.Equal("After the story...", App.scr_msg[0]);
+
+			Ending();
+			game.RunUntil(() => game.host.Phase == 44);
+			game.Run(30);
+			game.host.Tap(480, 320);
+			game.RunUntil(() => game.host.Phase == 25);
+			game.Run(30);
+			MenuFirstSlot("menu_save_ctrl");
+			MenuKey("menu_save_ctrl", gameSystem._KEY_DIR_SELECT);
+			MenuKey("menu_save_ctrl", gameSystem._KEY_DIR_SOFT1);
+			MenuKey("menu_save_ctrl", 1L << 16);
+			MenuKey("menu_save_ctrl", 1L << 16);
+			game.RunUntil(() => game.host.Phase == 7);
+			game.Run(60);
+			game.host.Tap(679, 411);
+			game.Run(20);
+			game.host.Tap(679, 411);
+			game.RunUntil(() => game.host.Phase == 21);
+			game.Run(30);
+			MenuFirstSlot("menu_load_ctrl");
+			game.RunUntil(() => game.host.Phase == 13 && App.scr_msg[0] != "");
+			Assert.Equal(8, App.scr_hensu[299]);
+			Assert.Equal(1, App.scr_hensu[90]);
+			Assert.Equal("After the story...", App.scr_msg[0]);
+		} finally {
+			game.ToTitle();
+		}
+	}
+}
