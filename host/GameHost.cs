@@ -78,6 +78,13 @@ public class GameHost
 		releaseIn = 1;
 	}
 
+	/// <summary>A touch at (x, y) held for the next n frames, then let go (a tap holds for 1).</summary>
+	public void Press(float x, float y, int n)
+	{
+		Tap(x, y);
+		releaseIn = n;
+	}
+
 	/// <summary>The application goes to the background (true) or comes back (false).</summary>
 	public void Pause(bool paused)
 	{

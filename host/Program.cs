@@ -1,5 +1,6 @@
 // The start command: boots the scene, then reads lines from standard input:
 //   tap X Y    a tap at screen pixel X,Y (origin top left)
+//   press X Y N  a touch at X,Y held for the next N frames
 //   key NAME   a key press (a KeyCode name: Return, UpArrow, Z ...)
 //   N          run N frames (at the game's frame rate)
 //   pause      the application goes to the background: no frame runs until
@@ -26,6 +27,7 @@ public static class Program
 			if (w.Length == 0) continue;
 			any = true;
 			if (w[0] == "tap" && w.Length == 3) host.Tap(float.Parse(w[1]), float.Parse(w[2]));
+			else if (w[0] == "press" && w.Length == 4) host.Press(float.Parse(w[1]), float.Parse(w[2]), int.Parse(w[3]));
 			else if (w[0] == "key" && w.Length == 2 && Enum.TryParse(w[1], out KeyCode k)) host.Key(k);
 			else if (w[0] == "pause" || w[0] == "resume") host.Pause(paused = w[0] == "pause");
 			else if (int.TryParse(w[0], out int n)) { if (!paused) for (int i = 0; i < n; i++) PacedFrame(host); }

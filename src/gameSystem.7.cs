@@ -3819,6 +3819,8 @@ public partial class gameSystem
             case 37:
                 app.sync_time = KEY_DIR_ALL;
                 snd_stop(app, 1);
+                // The map arms the encounter counters again once it runs (encounter_init).
+                app.encounter_init_flg = 1;
                 app.result_start_flg = false;
                 app.snow_btl_map_flg = false;
                 if (app.scr_hensu[276] == 0)
