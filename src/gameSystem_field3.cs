@@ -491,6 +491,36 @@ public partial class gameSystem
 		lift_chr_flg_set(app, num);
 	}
 
+	/// <summary>
+	/// Once per map load, the map's warp records (map_worp, from its file 3) become the warps that
+	/// the hit checks read: x, y, w, h in cells to a pixel rectangle, the direction, the height and
+	/// up to 4 parameters (1: a map; 3: x, y, direction; 4: x, y, direction, map; x and y in cells
+	/// to pixels). A warp is off until the map's character table turns it on.
+	/// </summary>
+	private void gctrl_map_worp_make(GameLib app)
+	{
+		app.worp_chr_cnt = app.map_worp_cnt;
+		for (int i = 0; i < app.worp_chr_cnt; i++)
+		{
+			sbyte[] w = app.map_worp[i];
+			app.worp_x[i] = (short)((w[0] & 0xff) * 60);
+			app.worp_y[i] = (short)((w[1] & 0xff) * 60);
+			app.worp_atr_size_x[i] = (w[2] & 0xff) * 60;
+			app.worp_atr_size_y[i] = (w[3] & 0xff) * 60;
+			app.worp_muki[i] = w[4];
+			app.worp_height[i] = w[5];
+			app.worp_para_cnt[i] = w[6];
+			for (int j = 0; j < 4; j++)
+			{
+				app.worp_para[i][j] = (w[7 + j] & 0xff) * (j < 2 && w[6] >= 3 ? 60 : 1);
+			}
+			app.worp_flg[i] = 0;
+			app.worp_map_name[i] = app.worp_bit_num[i] = 0;
+			app.worp_x_ofs[i] = app.worp_y_ofs[i] = 0;
+		}
+		app.map_worp_make_flg = 1;
+	}
+
 	//--------------------------------
 	// マップキャラクター作成
 	//--------------------------------
@@ -503,6 +533,10 @@ public partial class gameSystem
 	/// </summary>
 	private void char_make_ctrl(GameLib app)
 	{
+		if (app.map_worp_make_flg == 0)
+		{
+			gctrl_map_worp_make(app);
+		}
 		app.eveChrCnt = app.makFlgCnt;
 		for (int i = 0; i < app.makFlgCnt; i++)
 		{

@@ -42,14 +42,17 @@ class Script:
         for i, line in enumerate(t.split('\n')):
             self.b += line.encode('cp932') + (b'' if line.endswith('\\K') or line.endswith('\\E') else b'\0')
 
-    def chars(self, n, rows):
+    def chars(self, n, rows, warps=0):
         """Table 0 at label n: one 13-byte header a character, lead FF, ended by FE.
-        A row: (image, dir, char_type, move_type, x, y, [codes])."""
+        A row: (image, dir, char_type, move_type, x, y, [codes]).
+        Then one E6 block of char_type 13 for each of the map's warps, which turns it on."""
         self.label(n)
         for img, d, ct, mt, x, y, *codes in rows:
             self.b += bytes([0xFF, img, d, ct << 4 | mt, x, y, 1, 1, 1, 0, 0, 0, 0])
             for c in codes:
                 self.b += bytes(c)
+        for _ in range(warps):
+            self.b += bytes([0xE6, 0, 0, 13 << 4, 0, 0, 1, 1, 1, 0, 0, 0, 0])
         self.b.append(0xFE)
 
     def blocks(self, n, rows, head, lead=0xFF):
@@ -72,6 +75,7 @@ class Script:
 # 103 its characters.
 MAP_LOADED, EVENT, PLAYER_EVENT, NPC_REQUEST = 3, 2, 1, 4
 EQ = 0xF7
+WARP = 20  # the act of a warp stand-in's event
 
 
 def common(lang):
@@ -91,26 +95,32 @@ def common(lang):
     s.op(0x07, ref(101))
     # An event: the message the field's table 2 holds for it, then the event is over.
     s.label(2)
+    s.op(0x1A, EQ, 3, WARP, ref(30))
     s.op(0x08, ref(102))
     s.label(3)
     s.op(0x18, 3, 0)
     s.op(0x17, 36, 0)
     s.op(0x18, 0, 0)
     s.op(0x01, ref(1))
+    s.label(30)  # a warp: to where the warp stand-in's parameters say
+    s.op(0x21, 0)
+    s.op(0x01, ref(3))
     s.label(5)  # a cell
     s.b += w(0)
     return s.done()
 
 
-def field(base, lang, people, opening, seen_flag):
+def field(base, lang, people, opening, seen_flag, warps=0):
     """A field's file: its characters (slot 0 the player), the people's words, and the map-load
     code that makes the characters, fades the map in and shows the opening message once.
-    A person: (image, dir, char_type, move_type, x, y, words_ja, words_en); words None: no talk."""
+    A person: (image, dir, char_type, move_type, x, y, words_ja, words_en); words None: no talk.
+    With warps (the count of the map's warp records), the last person is the warp stand-in."""
     s = Script(base, lang)
-    s.chars(103, [p[:6] for p in people])
+    s.chars(103, [p[:6] for p in people], warps)
     talk = [(slot, p[6:]) for slot, p in enumerate(people) if len(p) > 6]
-    # Table 1: the event of each person talked to (scr_hensu[10]): act 1, talk.
-    s.blocks(101, [(1, [0xED, slot]) for slot, _ in talk], lambda r: bytes([r[0]]))
+    # Table 1: the event of each person talked to (scr_hensu[10]): act 1, talk; the warp stand-in's.
+    s.blocks(101, [(1, [0xED, slot]) for slot, _ in talk] + [(WARP, [0xED, len(people) - 1])] * (warps > 0),
+             lambda r: bytes([r[0]]))
     # Table 2: the words of each person talked to.
     s.blocks(102, [(110 + i, [0xED, slot]) for i, (slot, _) in enumerate(talk)], lambda r: ref(r[0]), 0xE6)
     for i, (_, words) in enumerate(talk):
@@ -131,16 +141,20 @@ def field(base, lang, people, opening, seen_flag):
 
 def world(base, lang):
     return field(base, lang, [
-        (1, 3, 0, 0, 10, 10),
-        (2, 3, 8, 0, 12, 10, '旅人「町は　北にある。\\E', 'Traveller: The town is to the north.\\E'),
-    ], ('広い　世界に　旅立つ　時が　来た。\\E', 'The time has come to set out into the wide world.\\E'), 400)
+        (1, 3, 0, 0, 20, 20),
+        (2, 3, 8, 0, 33, 20),  # slot 1 the ship, at the sea's edge
+        (2, 3, 8, 0, 16, 22),  # slot 2 the airship
+        (2, 3, 8, 0, 22, 18, '旅人「町は　北にある。\\E', 'Traveller: The town is to the north.\\E'),
+        (0, 3, 13, 0, 0, 0),
+    ], ('広い　世界に　旅立つ　時が　来た。\\E', 'The time has come to set out into the wide world.\\E'), 400, 1)
 
 
 def town(base, lang):
     return field(base, lang, [
         (1, 3, 0, 0, 5, 6),
         (2, 3, 8, 0, 5, 3, '町の人「ようこそ。\\E', 'Townsman: Welcome.\\E'),
-    ], ('町に　着いた。\\E', 'You reached the town.\\E'), 401)
+        (0, 3, 13, 0, 0, 0),
+    ], ('町に　着いた。\\E', 'You reached the town.\\E'), 401, 1)
 
 
 def main():
