@@ -67,7 +67,7 @@ public class FieldTest
 	}
 
 	[Fact]
-	public void AHeldTouchWalksOnAndAnEncounterComesAfterTheCountedSteps()
+	public void AHeldTouchWalksOnAnEncounterComesAfterTheCountedStepsAndTheyAreCountedAnewAfterTheBattle()
 	{
 		try {
 			OnTheWorldMap();
@@ -81,6 +81,12 @@ public class FieldTest
 			game.RunUntil(() => App.map_effect_mode != 0);
 			Assert.Equal(-1, App.scr_hensu[1106]);
 			Assert.Contains(App.scr_hensu[317], gameSystem.map_monster_group_tbl[0]);
+			// The battle ends as an escape ends it (phase 37): back on the map the steps are counted anew.
+			game.RunUntil(() => game.host.Phase == 34);
+			GameAtTitle.SetShared("gamPha", 37);
+			game.RunUntil(() => game.host.Phase == 13);
+			game.Run(10);
+			Assert.True(App.scr_hensu[1106] > 0);
 		} finally {
 			game.host.Press(480, 500, 1);
 			game.Run(2);
