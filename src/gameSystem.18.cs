@@ -1181,7 +1181,7 @@ public partial class gameSystem
 				}
 			}
 		}
-		else if ((shared_data.mnuFlg & 4u) != 0u)
+		else if ((shared_data.mnuFlg & 16u) != 0u)
 		{
 			app.cptDrw |= 2;
 			if (gameSystem.disable_key_flg_old == 0 && gameSystem.disable_key_flg == 0 && ((shared_data.joyTrg & 256L) != 0L || (app.scut_save_flg != 0 && gameSystem.save_st_select_key != 0)))
@@ -1362,7 +1362,7 @@ public partial class gameSystem
 					{
 						this.snd_req_sub(app, 4, 1);
 						app.cptDrw &= -9;
-						shared_data.mnuFlg |= 4u;
+						shared_data.mnuFlg |= 16u;
 						app.itemIdxSta = 0;
 						app.itemIdx = 0;
 						app.show_stat_sel = 0;
@@ -1414,7 +1414,7 @@ public partial class gameSystem
 				else if (app.show_chr_sel != 0)
 				{
 					this.snd_req_sub(app, 4, 1);
-					shared_data.mnuFlg |= 4u;
+					shared_data.mnuFlg |= 16u;
 					array5[app.selMnu](app);
 				}
 			}

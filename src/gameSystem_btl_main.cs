@@ -45,9 +45,9 @@ public partial class gameSystem
 			}
 		}
 		// A skill or item list opened from the command ring.
-		if ((shared_data.mnuFlg & 4) != 0) {
+		if ((shared_data.mnuFlg & 16) != 0) {
 			btl_main_menu(app);
-			if ((shared_data.mnuFlg & 4) != 0) {
+			if ((shared_data.mnuFlg & 16) != 0) {
 				return;
 			}
 		}
@@ -446,7 +446,7 @@ public partial class gameSystem
 					mask |= 1 << (app.scr_hensu[874 + chr * 3] & 0x1f);
 				}
 				use_skill_list_set(app, mask, chr, cmd == 1 ? 3 : 1);
-				shared_data.mnuFlg |= 4;
+				shared_data.mnuFlg |= 16;
 				app.btl_menu_flg = false;
 			}
 			break;
@@ -455,7 +455,7 @@ public partial class gameSystem
 			snd_req_sub(app, KEY_DIR_4, 1);
 			app.item_show_mode = 1;
 			menu_item_init(app);
-			shared_data.mnuFlg |= 4;
+			shared_data.mnuFlg |= 16;
 			app.btl_menu_flg = false;
 			break;
 		case 4:
@@ -493,7 +493,7 @@ public partial class gameSystem
 	{
 		if (app.btl_pha != 2) {
 			// A choice was made: the list stays on the stack, hidden, for a cancelled target.
-			shared_data.mnuFlg &= ~4;
+			shared_data.mnuFlg &= ~16;
 			return;
 		}
 		app.cptDrw |= 4;
@@ -504,7 +504,7 @@ public partial class gameSystem
 			menu_exec(app, 0);
 		}
 		if (delegate_idx == 0) {
-			shared_data.mnuFlg &= ~4;
+			shared_data.mnuFlg &= ~16;
 			app.cptDrw &= ~4;
 			app.btl_menu_flg = true;
 			app.item_show_mode = 0;
@@ -612,7 +612,7 @@ public partial class gameSystem
 		}
 		app.btl_com_dat = 0;
 		if (delegate_idx > 0) {
-			shared_data.mnuFlg |= 4;
+			shared_data.mnuFlg |= 16;
 		} else {
 			app.btl_menu_flg = true;
 		}
@@ -663,7 +663,7 @@ public partial class gameSystem
 		if (delegate_idx > 0) {
 			kill_menu_ret_all(app);
 		}
-		shared_data.mnuFlg &= ~4;
+		shared_data.mnuFlg &= ~16;
 		app.cptDrw &= ~4;
 		app.item_show_mode = 0;
 		btl_main_act_start(app);

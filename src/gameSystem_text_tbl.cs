@@ -1120,22 +1120,22 @@ public partial class gameSystem {
 		"Download again", "Quit",
 	};
 
-	// ソフトキーの表示（KEY_DIR_29 = 41 個を名前で引く。同じ文字列は置かない）
+	// ソフトキーの表示（KEY_DIR_29 = 41 個を名前で引く。同じ文字列は置かない。2 メニュー、3 と 4 と 9 は戻るボタン（menu_ckpt_item_draw）、key_ctrl は 戻る・やめる を戻るキーに、終了 を終了にする）
 	public static readonly string[] sftKeyTbl = {
-		"", "決定", "閉じる", "メニュー", "戻る", "次へ", "スキップ", "キャンセル",
-		"はい", "いいえ", "選択", "使う", "装備", "外す", "並び替え", "詳細",
-		"切替", "ページ送り", "終わる", "タイトル", "セーブ", "ロード", "オート", "ログ",
+		"", "決定", "メニュー", "戻る", "やめる", "次へ", "スキップ", "キャンセル",
+		"はい", "終了", "選択", "使う", "装備", "外す", "並び替え", "詳細",
+		"切替", "ページ送り", "閉じる", "タイトル", "セーブ", "ロード", "オート", "ログ",
 		"早送り", "再開", "購入", "売却", "設定", "ヘルプ", "マップ", "完了",
-		"ラベル32", "ラベル33", "ラベル34", "ラベル35", "ラベル36", "ラベル37", "ラベル38", "ラベル39",
+		"いいえ", "ラベル33", "ラベル34", "ラベル35", "ラベル36", "ラベル37", "ラベル38", "ラベル39",
 		"ラベル40",
 	};
 
 	public static readonly string[] e_sftKeyTbl = {
-		"", "OK", "Close", "Menu", "Back", "Next", "Skip", "Cancel",
-		"Yes", "No", "Select", "Use", "Equip", "Remove", "Sort", "Details",
-		"Switch", "Page", "End", "Title", "Save", "Load", "Auto", "Log",
+		"", "OK", "Menu", "Return", "Leave", "Next", "Skip", "Cancel",
+		"Yes", "End", "Select", "Use", "Equip", "Remove", "Sort", "Details",
+		"Switch", "Page", "Close", "Title", "Save", "Load", "Auto", "Log",
 		"Fast", "Resume", "Buy", "Sell", "Settings", "Help", "Map", "Done",
-		"Label 32", "Label 33", "Label 34", "Label 35", "Label 36", "Label 37", "Label 38", "Label 39",
+		"No", "Label 33", "Label 34", "Label 35", "Label 36", "Label 37", "Label 38", "Label 39",
 		"Label 40",
 	};
 
