@@ -1,0 +1,190 @@
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The field menu, save and load, continue, and the title's options and help, as a user
+/// reaches them: the menu key, taps on the buttons the menus register, the back key (Escape).</summary>
+[Collection("game")]
+public class MenuTest
+{
+	readonly GameAtTitle game;
+	public MenuTest(GameAtTitle game) { this.game = game; }
+
+	static gameSystem.GameLib App { get { return Glb.Wk.game_system.gameLibWork; } }
+	static long MnuFlg { get { return (long)GameAtTitle.Shared("mnuFlg"); } }
+	const BindingFlags Own = BindingFlags.Instance | BindingFlags.NonPublic;
+
+	void Tap(int x, int y)
+	{
+		game.host.Tap(x, y);
+		game.Run(30);
+	}
+
+	void Key(KeyCode key)
+	{
+		game.host.Key(key);
+		game.Run(30);
+	}
+
+	/// <summary>A field menu entry (two rows of five buttons): the first tap moves the cursor there, the second opens it.</summary>
+	void Entry(int i)
+	{
+		Tap(70 + i % 5 * 180, 122 + i / 5 * 180);
+		Tap(70 + i % 5 * 180, 122 + i / 5 * 180);
+	}
+
+	/// <summary>A new game with its opening message closed, the gold set to a mark.</summary>
+	void OnTheField(int gold)
+	{
+		game.NewGame();
+		game.Run(60);
+		Tap(480, 320);
+		App.scr_hensu[308] = (short)gold;
+	}
+
+	/// <summary>Menu key, System, Save, the first slot, Yes; then a tap and the back key out of the
+	/// save list, the system menu and the field menu.</summary>
+	void SaveToTheFirstSlot()
+	{
+		Key(KeyCode.Menu);
+		Entry(9);
+		Tap(62, 176);
+		Tap(480, 160);
+		Tap(296, 276);
+		Tap(296, 276);
+		Assert.Equal(27, (int)App.sys_menu_pha);
+		Tap(480, 320);
+		Key(KeyCode.Escape);
+		Key(KeyCode.Escape);
+		Key(KeyCode.Escape);
+		Assert.Equal(0L, MnuFlg);
+	}
+
+	void AssertBackOnTheField(int gold, int x, int y)
+	{
+		game.RunUntil(() => game.host.Phase == 13 && App.eveChrCnt > 0);
+		game.Run(30);
+		Assert.Equal(13L, game.host.Phase);
+		Assert.Equal(gold, (int)App.scr_hensu[308]);
+		Assert.Equal(x, (int)App.gchr_object_x[App.plyIdx]);
+		Assert.Equal(y, (int)App.gchr_object_y[App.plyIdx]);
+		Assert.Equal(0L, MnuFlg);
+	}
+
+	[Fact]
+	public void TheMenuKeyOpensTheFieldMenuAndASubMenuThatTheBackKeyCloses()
+	{
+		try {
+			OnTheField(0);
+			Key(KeyCode.Menu);
+			Assert.Equal(32L, MnuFlg);
+			Entry(0);
+			Assert.Equal(48L, MnuFlg);
+			Assert.Equal(1, gameSystem.delegate_idx);
+			Key(KeyCode.Escape);
+			Assert.Equal(32L, MnuFlg);
+			Assert.Equal(0, gameSystem.delegate_idx);
+			Key(KeyCode.Escape);
+			Assert.Equal(0L, MnuFlg);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
+	[Fact]
+	public void ASlotSavedFromTheSystemMenuLoadsFromTheTitle()
+	{
+		try {
+			OnTheField(1234);
+			int x = App.gchr_object_x[App.plyIdx], y = App.gchr_object_y[App.plyIdx];
+			SaveToTheFirstSlot();
+			App.scr_hensu[308] = 0;
+			game.ToTitle();
+			// LOAD GAME: a first tap moves the cursor there, a second opens the slots.
+			for (int i = 0; i < 3 && game.host.Phase == 7; i++) Tap(695, 411);
+			Tap(480, 160);
+			Tap(296, 276);
+			AssertBackOnTheField(1234, x, y);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
+	[Fact]
+	public void ContinueFromTheTitleLandsWhereTheQuickSaveWas()
+	{
+		try {
+			OnTheField(4321);
+			int x = App.gchr_object_x[App.plyIdx], y = App.gchr_object_y[App.plyIdx];
+			SaveToTheFirstSlot();
+			App.scr_hensu[308] = 0;
+			game.ToTitle();
+			Assert.Equal(5, App.selNum);
+			Tap(55, 411);
+			AssertBackOnTheField(4321, x, y);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
+	/// <summary>The soft-key labels, in both languages: 2 draws the Menu button, and the back key
+	/// (key_ctrl) returns on 3 and 4 and ends on 9.</summary>
+	[Fact]
+	public void TheBackKeyReturnsOnTheReturnLabelsAndEndsOnEnd()
+	{
+		gameSystem g = Glb.Wk.game_system;
+		MethodInfo label = typeof(gameSystem).GetMethod("_setSoftLabel", Own);
+		MethodInfo keys = typeof(gameSystem).GetMethod("key_ctrl", Own);
+		bool japan = gameSystem.japan;
+		try {
+			foreach (bool j in new[] { true, false }) {
+				gameSystem.japan = j;
+				string[] tbl = j ? gameSystem.sftKeyTbl : gameSystem.e_sftKeyTbl;
+				Assert.Equal(j ? "メニュー" : "Menu", tbl[2]);
+				foreach (int i in new[] { 3, 4, 9 }) {
+					label.Invoke(g, new object[] { App, 0, tbl[i] });
+					keys.Invoke(g, null);
+					Assert.Equal(i, (int)App.c_menu_return[0]);
+					Assert.Equal(i == 9 ? 0 : 1, App.menu_return[0]);
+					Assert.Equal(i == 9 ? 1 : 0, App.menu_end[0]);
+				}
+			}
+		} finally {
+			gameSystem.japan = japan;
+			game.ToTitle();
+		}
+	}
+
+	[Fact]
+	public void OptionsAndHelpOpenFromTheTitleAndAChangedOptionIsKept()
+	{
+		try {
+			game.ToTitle();
+			// Option: the control type row (sys_save[6]), chosen, then changed.
+			Tap(375, 531);
+			Tap(375, 531);
+			Assert.Equal(19L, game.host.Phase);
+			Tap(480, 465);
+			Assert.Equal(4, App.selOpt);
+			sbyte[] sys = (sbyte[])GameAtTitle.Shared("sys_save");
+			int type = sys[6];
+			Tap(480, 465);
+			Assert.Equal((type + 1) % 3, (int)sys[6]);
+			sbyte[] kept = new sbyte[256];
+			typeof(gameSystem).GetMethod("data_idx_load", Own).Invoke(Glb.Wk.game_system, new object[] { App, kept, 0, 256 });
+			Assert.Equal(sys[6], kept[6]);
+			Key(KeyCode.Escape);
+			game.Run(30);
+			Assert.Equal(7L, game.host.Phase);
+			// Help, and back.
+			Tap(55, 531);
+			Tap(55, 531);
+			Assert.Equal(18L, game.host.Phase);
+			Key(KeyCode.Escape);
+			game.Run(30);
+			Assert.Equal(7L, game.host.Phase);
+		} finally {
+			game.ToTitle();
+		}
+	}
+}
