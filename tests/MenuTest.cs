@@ -91,6 +91,26 @@ public class MenuTest
 		}
 	}
 
+	/// <summary>By touch, the field menu opens on a flick up from the bottom edge.</summary>
+	[Fact]
+	public void AFlickUpFromTheBottomOpensTheFieldMenu()
+	{
+		try {
+			OnTheField(0);
+			for (int y = 620; y >= 480; y -= 28) {
+				Input.SetPointer(480, Screen.height - y, true);
+				game.host.Frame();
+			}
+			Input.SetPointer(480, Screen.height - 480, false);
+			game.Run(30);
+			Assert.Equal(32L, MnuFlg);
+			Key(KeyCode.Escape);
+			Assert.Equal(0L, MnuFlg);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
 	[Fact]
 	public void ASlotSavedFromTheSystemMenuLoadsFromTheTitle()
 	{
