@@ -85,6 +85,17 @@ public class GameHost
 		releaseIn = n;
 	}
 
+	/// <summary>A finger put down at (x1, y1), moved to (x2, y2) over the next n frames and lifted: a
+	/// flick.</summary>
+	public void Swipe(float x1, float y1, float x2, float y2, int n)
+	{
+		for (int i = 0; i <= n; i++) {
+			Input.SetPointer(x1 + (x2 - x1) * i / n, Screen.height - (y1 + (y2 - y1) * i / n), true);
+			Frame();
+		}
+		Input.SetPointer(x2, Screen.height - y2, false);
+	}
+
 	/// <summary>The application goes to the background (true) or comes back (false).</summary>
 	public void Pause(bool paused)
 	{

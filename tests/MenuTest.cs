@@ -97,11 +97,7 @@ public class MenuTest
 	{
 		try {
 			OnTheField(0);
-			for (int y = 620; y >= 480; y -= 28) {
-				Input.SetPointer(480, Screen.height - y, true);
-				game.host.Frame();
-			}
-			Input.SetPointer(480, Screen.height - 480, false);
+			game.host.Swipe(480, 620, 480, 480, 5);
 			game.Run(30);
 			Assert.Equal(32L, MnuFlg);
 			Key(KeyCode.Escape);
