@@ -2139,11 +2139,11 @@ public partial class gameSystem {
 		new short[]{91, 91},	// 91
 		new short[]{92, 92},	// 92
 		new short[]{93, 93},	// 93
-		new short[]{94, 94},	// 94
-		new short[]{95, 95},	// 95
-		new short[]{96, 96},	// 96
-		new short[]{97, 97},	// 97
-		new short[]{98, 98},	// 98
+		new short[]{94, 11},	// 94
+		new short[]{95, 11},	// 95
+		new short[]{96, 11},	// 96
+		new short[]{97, 11},	// 97
+		new short[]{98, 11},	// 98
 		new short[]{99, 99},	// 99
 		new short[]{100, 100},	// 100
 		new short[]{101, 101},	// 101

@@ -1,6 +1,8 @@
 #!/usr/bin/env python3
 # Writes the map files that gctrl_map_png_set and the map-load code read (Assets/Resources/map):
-# atr01, the part attributes (from byte 123, one byte a part: 0 floor, 1 wall, 3 sea), and for
+# atr01, the part attributes (from byte 123, one byte a part: 0 floor, 21 wall, 3 sea; with no
+# attribute-1 part the last part below the sea blocks, and the sea blocks on foot, gameSystem.47.cs),
+# and for
 # each place NN (00 the world map, 01 the town) mapNN_0 parts (u16 width, u16 height, u16 a cell),
 # _1 overlay (u16 width, height, a byte a cell; 255 none), _2 scroll stops (count 0), _3 warps
 # (count, then 11 bytes: x y w h in cells, direction, height, parameter count, 4 parameters),
@@ -11,7 +13,7 @@ import os
 import struct
 
 OUT = os.path.join(os.path.dirname(os.path.abspath(__file__)), '..', 'Assets', 'Resources', 'map')
-FLOOR, WALL, SEA = 0, 1, 2  # part numbers; part 3 is a second sea part, so the sea range spans two
+FLOOR, WALL, SEA = 0, 1, 2  # part numbers; the ship passes the parts from the wall to the sea
 LOOP, P = 10, 40  # the world map loops: a 600 px (10 cell) band at each edge repeats the other side
 TOWN_GATE = (18, 14)  # world cell of the town entrance
 WORLD, TOWN = 0, 4  # packed maps (field * 4 + place)
@@ -39,8 +41,7 @@ def place(name, w, h, cell, warps, area):
         1: struct.pack('<HH', w, h) + bytes([255]) * (w * h),
         2: b'\0',
         3: bytes([len(warps)]) + b''.join(bytes(r) for r in warps),
-        5: bytes([w, h]) + bytes(((2 if a == SEA else 1) << 4) | (2 if b == SEA else 1)
-                                 for a, b in zip(*[iter(sum(cells, []) + [FLOOR])] * 2)),
+        5: bytes([w, h]) + bytes([0x11]) * ((w * h + 1) // 2),
     }
     if area is not None:
         files[4] = struct.pack('<HH', w, h) + bytes((area if c != WALL else 255) for r in cells for c in r)
@@ -51,7 +52,7 @@ def place(name, w, h, cell, warps, area):
 
 def main():
     with open(os.path.join(OUT, 'atr01.bytes'), 'wb') as f:
-        f.write(bytes(123) + bytes([0, 1, 3, 3]))
+        f.write(bytes(123) + bytes([0, 21, 3]))
     gx, gy = TOWN_GATE
     # The town entrance takes the player to the town's gate facing up; the gate back to the world
     # map, just below the entrance, facing down.

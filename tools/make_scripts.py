@@ -74,7 +74,7 @@ class Script:
 # Each field file holds 100 its map-load code, 101 its event table, 102 its message table,
 # 103 its characters.
 MAP_LOADED, EVENT, PLAYER_EVENT, NPC_REQUEST = 3, 2, 1, 4
-EQ = 0xF7
+EQ, NE = 0xF7, 0xF6
 WARP = 20  # the act of a warp stand-in's event
 
 
@@ -100,11 +100,39 @@ def common(lang):
         s.op(0x1A, EQ, 3, act, ref(lab))
     s.label(24)
     s.op(0x08, ref(102))
+    # A player event (gameSystem.13.cs, .55.cs; scr_flg[37] 0 on foot, 1 the ship, 2 the airship):
+    # 27 leave the ship, 28 board the airship, 29 the airship landed. Talking to the world map's
+    # slot 1 (the ship) boards it. Move codes 85 / 86 walk to or off the ship / airship (.39.cs).
     s.label(3)
+    for ev, lab in ((27, 31), (28, 32), (29, 33), (TALK, 34)):
+        s.op(0x1A, EQ, 3, ev, ref(lab))
+    s.label(6)
     s.op(0x18, 3, 0)
     s.op(0x17, 36, 0)
     s.op(0x18, 0, 0)
     s.op(0x01, ref(1))
+    s.label(34)
+    s.op(0x1A, NE, 299, 0, ref(6))
+    s.op(0x1A, NE, 10, 1, ref(6))
+    s.op(0x22, ref(35))
+    s.op(0x17, 37, 1)
+    s.op(0x01, ref(6))
+    s.label(31)
+    s.op(0x17, 37, 0)
+    s.op(0x22, ref(35))
+    s.op(0x01, ref(6))
+    s.label(32)
+    s.op(0x22, ref(36))
+    s.op(0x17, 37, 2)
+    s.op(0x01, ref(6))
+    s.label(33)
+    s.op(0x17, 37, 0)
+    s.op(0x22, ref(36))
+    s.op(0x01, ref(6))
+    s.label(35)
+    s.b += bytes([0x85, 0x80])
+    s.label(36)
+    s.b += bytes([0x86, 0x80])
     s.label(40)  # a warp: to where the warp stand-in's parameters say
     s.op(0x21, 0)
     s.op(0x01, ref(3))
@@ -174,13 +202,15 @@ def events(s):
     s.text(32, '優勝！　賞品を　どうぞ。\\E', 'You won the cup! Here is your prize.\\E')
 
 
-def field(base, lang, people, opening, seen_flag, bgm, acts=(), warps=0):
+def field(base, lang, people, opening, seen_flag, bgm, acts=(), warps=0, first=()):
     """A field's file: its characters (slot 0 the player), the people's words, and the map-load
     code that makes the characters, fades the map in and shows the opening message once.
     A person: (image, dir, char_type, move_type, x, y, words_ja, words_en); words None: no talk.
     An act (after the people): (image, dir, char_type, move_type, x, y, act, [table 1 codes],
     [(conditions, words_ja, words_en), ...]): the first message whose conditions hold is shown.
-    With warps (the count of the map's warp records), the last person is the warp stand-in."""
+    With warps (the count of the map's warp records), the last person is the warp stand-in.
+    first: operations run on the first load only, before the characters are made; an operand whose
+    low byte is FC to FE would read as a label reference, so it stands in a cell (label 106 on)."""
     s = Script(base, lang)
     s.chars(103, [p[:6] for p in people] + [a[:6] for a in acts], warps)
     talk = [(slot, p[6:]) for slot, p in enumerate(people) if len(p) > 6]
@@ -197,6 +227,12 @@ def field(base, lang, people, opening, seen_flag, bgm, acts=(), warps=0):
     for i, (_, m) in enumerate(said):
         s.text(150 + i, *m[1:])
     s.label(100)
+    if first:
+        s.op(0x19, seen_flag, 1, ref(105))
+        big = [v for o in first for v in o[1:] if v & 0xFF >= 0xFC]
+        for o in first:
+            s.op(o[0], *[ref(106 + big.index(v)) if v in big else v for v in o[1:]])
+        s.label(105)
     s.op(0x18, 1, s.addr[103])
     s.op(0x18, 15, s.addr[101])
     s.op(0x06, ref(103))
@@ -208,17 +244,25 @@ def field(base, lang, people, opening, seen_flag, bgm, acts=(), warps=0):
     s.op(0x02, ref(104))
     s.op(0x01, ref(1))
     s.text(104, *opening)
+    for i, v in enumerate(big if first else []):
+        s.label(106 + i)
+        s.b += w(v)
     return s.done()
 
 
 def world(base, lang):
     return field(base, lang, [
         (1, 3, 0, 0, 20, 20),
-        (2, 3, 8, 0, 33, 20),  # slot 1 the ship, at the sea's edge
-        (2, 3, 8, 0, 16, 22),  # slot 2 the airship
+        # Slot 1 the ship and slot 2 the airship, placed where scr_hensu[253], [254] and [93], [94]
+        # say (gchr_Chara); talking to the ship boards it. Image 94 is the airship's landing pad.
+        (95, 3, 8, 0, 0, 0, '船に　乗った。\\E', 'You board the ship.\\E'),
+        (96, 3, 2, 0, 0, 0),
         (2, 3, 8, 0, 22, 18, '旅人「町は　北にある。\\E', 'Traveller: The town is to the north.\\E'),
+        (94, 3, 2, 0, 16, 22),
         (0, 3, 13, 0, 0, 0),
-    ], ('広い　世界に　旅立つ　時が　来た。\\E', 'The time has come to set out into the wide world.\\E'), 400, 0, warps=1)
+    ], ('広い　世界に　旅立つ　時が　来た。\\E', 'The time has come to set out into the wide world.\\E'), 400, 0, warps=1,
+        # The ship at the sea's edge, the airship on its pad; scr_flg[58]: the airship can be boarded.
+        first=[(0x18, 253, 34 * 60), (0x18, 254, 26 * 60), (0x18, 93, 16 * 60), (0x18, 94, 22 * 60), (0x17, 58, 1)])
 
 
 def town(base, lang):
