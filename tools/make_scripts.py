@@ -104,34 +104,34 @@ def common(lang):
     # 27 leave the ship, 28 board the airship, 29 the airship landed. Talking to the world map's
     # slot 1 (the ship) boards it. Move codes 85 / 86 walk to or off the ship / airship (.39.cs).
     s.label(3)
-    for ev, lab in ((27, 31), (28, 32), (29, 33), (TALK, 34)):
+    for ev, lab in ((27, 41), (28, 42), (29, 43), (TALK, 44)):
         s.op(0x1A, EQ, 3, ev, ref(lab))
     s.label(6)
     s.op(0x18, 3, 0)
     s.op(0x17, 36, 0)
     s.op(0x18, 0, 0)
     s.op(0x01, ref(1))
-    s.label(34)
+    s.label(44)
     s.op(0x1A, NE, 299, 0, ref(6))
     s.op(0x1A, NE, 10, 1, ref(6))
-    s.op(0x22, ref(35))
+    s.op(0x22, ref(45))
     s.op(0x17, 37, 1)
     s.op(0x01, ref(6))
-    s.label(31)
+    s.label(41)
     s.op(0x17, 37, 0)
-    s.op(0x22, ref(35))
+    s.op(0x22, ref(45))
     s.op(0x01, ref(6))
-    s.label(32)
-    s.op(0x22, ref(36))
+    s.label(42)
+    s.op(0x22, ref(46))
     s.op(0x17, 37, 2)
     s.op(0x01, ref(6))
-    s.label(33)
+    s.label(43)
     s.op(0x17, 37, 0)
-    s.op(0x22, ref(36))
+    s.op(0x22, ref(46))
     s.op(0x01, ref(6))
-    s.label(35)
+    s.label(45)
     s.b += bytes([0x85, 0x80])
-    s.label(36)
+    s.label(46)
     s.b += bytes([0x86, 0x80])
     s.label(40)  # a warp: to where the warp stand-in's parameters say
     s.op(0x21, 0)
@@ -205,15 +205,15 @@ def events(s):
 def field(base, lang, people, opening, seen_flag, bgm, acts=(), warps=0, first=()):
     """A field's file: its characters (slot 0 the player), the people's words, and the map-load
     code that makes the characters, fades the map in and shows the opening message once.
-    A person: (image, dir, char_type, move_type, x, y, words_ja, words_en); words None: no talk.
+    A person: (image, dir, char_type, move_type, x, y[, table 0 codes][, words_ja, words_en]).
     An act (after the people): (image, dir, char_type, move_type, x, y, act, [table 1 codes],
     [(conditions, words_ja, words_en), ...]): the first message whose conditions hold is shown.
     With warps (the count of the map's warp records), the last person is the warp stand-in.
     first: operations run on the first load only, before the characters are made; an operand whose
     low byte is FC to FE would read as a label reference, so it stands in a cell (label 106 on)."""
     s = Script(base, lang)
-    s.chars(103, [p[:6] for p in people] + [a[:6] for a in acts], warps)
-    talk = [(slot, p[6:]) for slot, p in enumerate(people) if len(p) > 6]
+    s.chars(103, [p[:6] + tuple(c for c in p[6:] if isinstance(c, list)) for p in people] + [a[:6] for a in acts], warps)
+    talk = [(slot, [c for c in p[6:] if isinstance(c, str)]) for slot, p in enumerate(people) if isinstance(p[-1], str)]
     slots = [(len(people) + i, a) for i, a in enumerate(acts)]
     # Table 1: the event of each person talked to (scr_hensu[10]): act 1, talk; the warp stand-in's.
     s.blocks(101, [(1, [0xED, slot]) for slot, _ in talk] + [(WARP, [0xED, len(people) - 1])] * (warps > 0) +
@@ -254,9 +254,9 @@ def world(base, lang):
     return field(base, lang, [
         (1, 3, 0, 0, 20, 20),
         # Slot 1 the ship and slot 2 the airship, placed where scr_hensu[253], [254] and [93], [94]
-        # say (gchr_Chara); talking to the ship boards it. Image 94 is the airship's landing pad.
-        (95, 3, 8, 0, 0, 0, '船に　乗った。\\E', 'You board the ship.\\E'),
-        (96, 3, 2, 0, 0, 0),
+        # say (gchr_Chara), while not aboard; talking to the ship boards it. Image 94 is the airship's landing pad.
+        (95, 3, 8, 0, 0, 0, [0xF0, 37, 1], '船に　乗った。\\E', 'You board the ship.\\E'),
+        (96, 3, 2, 0, 0, 0, [0xF0, 37, 2]),
         (2, 3, 8, 0, 22, 18, '旅人「町は　北にある。\\E', 'Traveller: The town is to the north.\\E'),
         (94, 3, 2, 0, 16, 22),
         (0, 3, 13, 0, 0, 0),
