@@ -1,6 +1,6 @@
 using Xunit;
 
-/// <summary>The ship on the world map, from a new game, through the game's own field code and the shipped script.</summary>
+/// <summary>The ship and the airship on the world map, from a new game, through the game's own field code and the shipped script.</summary>
 [Collection("game")]
 public class ShipTest
 {
@@ -21,15 +21,20 @@ public class ShipTest
 		}
 	}
 
+	void OnTheWorldMap()
+	{
+		game.NewGame();
+		game.Run(60);
+		game.host.Tap(480, 320);
+		game.Run(20);
+		App.scr_hensu[1106] = 9999;  // no encounter on the way
+	}
+
 	[Fact]
 	public void TheShipIsBoardedByTalkingCrossesTheSeaAndLandsOnTheFarShore()
 	{
 		try {
-			game.NewGame();
-			game.Run(60);
-			game.host.Tap(480, 320);
-			game.Run(20);
-			App.scr_hensu[1106] = 9999;  // no encounter on the way
+			OnTheWorldMap();
 			Assert.Equal(95, App.gchr_image_num[1]);
 			Assert.Equal(96, App.gchr_image_num[2]);
 			Assert.Equal(34 * 60, App.gchr_x[1]);
@@ -50,6 +55,33 @@ public class ShipTest
 			Assert.Equal(44 * 60, App.gchr_x[0]);
 			Assert.Equal(43 * 60, App.gchr_x[1]);
 			Assert.Equal(43 * 60, App.scr_hensu[253]);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
+	[Fact]
+	public void TheAirshipTakesOffFromItsPadFliesOverTheWallAndLandsOnThePadAgain()
+	{
+		try {
+			OnTheWorldMap();
+			Touch(16, 23);
+			Touch(16, 22);  // talk to the airship on its pad (image 94): its words, then aboard
+			game.host.Tap(480, 320);
+			game.Run(120);
+			Assert.Equal(2, App.scr_flg[37]);
+			Assert.Equal(16 * 60, App.gchr_x[0]);
+			Assert.Equal(22 * 60, App.gchr_y[0]);
+			Assert.True(App.air_ship_ofy > 0);
+			Touch(26, 22);  // over the wall in column 24
+			Assert.Equal(26 * 60, App.gchr_x[0]);
+			Touch(16, 22);
+			game.host.Tap(800, 480);  // the select button: down onto the pad, then off it
+			game.Run(150);
+			Assert.Equal(0, App.scr_flg[37]);
+			Assert.Equal(0, App.air_ship_ofy);
+			Assert.Equal(23 * 60, App.gchr_y[0]);
+			Assert.Equal(22 * 60, App.gchr_y[2]);
 		} finally {
 			game.ToTitle();
 		}

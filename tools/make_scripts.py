@@ -102,7 +102,7 @@ def common(lang):
     s.op(0x08, ref(102))
     # A player event (gameSystem.13.cs, .55.cs; scr_flg[37] 0 on foot, 1 the ship, 2 the airship):
     # 27 leave the ship, 28 board the airship, 29 the airship landed. Talking to the world map's
-    # slot 1 (the ship) boards it. Move codes 85 / 86 walk to or off the ship / airship (.39.cs).
+    # slot 1 or 2 boards the ship or the airship. Move codes 85 / 86 walk to or off the ship / airship (.39.cs).
     s.label(3)
     for ev, lab in ((27, 41), (28, 42), (29, 43), (TALK, 44)):
         s.op(0x1A, EQ, 3, ev, ref(lab))
@@ -113,6 +113,7 @@ def common(lang):
     s.op(0x01, ref(1))
     s.label(44)
     s.op(0x1A, NE, 299, 0, ref(6))
+    s.op(0x1A, EQ, 10, 2, ref(42))
     s.op(0x1A, NE, 10, 1, ref(6))
     s.op(0x22, ref(45))
     s.op(0x17, 37, 1)
@@ -254,15 +255,15 @@ def world(base, lang):
     return field(base, lang, [
         (1, 3, 0, 0, 20, 20),
         # Slot 1 the ship and slot 2 the airship, placed where scr_hensu[253], [254] and [93], [94]
-        # say (gchr_Chara), while not aboard; talking to the ship boards it. Image 94 is the airship's landing pad.
+        # say (gchr_Chara), while not aboard; talking to them boards them. Image 94 is the airship's landing pad.
         (95, 3, 8, 0, 0, 0, [0xF0, 37, 1], '船に　乗った。\\E', 'You board the ship.\\E'),
-        (96, 3, 2, 0, 0, 0, [0xF0, 37, 2]),
+        (96, 3, 8, 0, 0, 0, [0xF0, 37, 2], '飛行船に　乗った。\\E', 'You board the airship.\\E'),
         (2, 3, 8, 0, 22, 18, '旅人「町は　北にある。\\E', 'Traveller: The town is to the north.\\E'),
-        (94, 3, 2, 0, 16, 22),
+        (94, 3, 11, 0, 16, 22),
         (0, 3, 13, 0, 0, 0),
     ], ('広い　世界に　旅立つ　時が　来た。\\E', 'The time has come to set out into the wide world.\\E'), 400, 0, warps=1,
-        # The ship at the sea's edge, the airship on its pad; scr_flg[58]: the airship can be boarded.
-        first=[(0x18, 253, 34 * 60), (0x18, 254, 26 * 60), (0x18, 93, 16 * 60), (0x18, 94, 22 * 60), (0x17, 58, 1)])
+        # The ship at the sea's edge, the airship on its pad.
+        first=[(0x18, 253, 34 * 60), (0x18, 254, 26 * 60), (0x18, 93, 16 * 60), (0x18, 94, 22 * 60)])
 
 
 def town(base, lang):
