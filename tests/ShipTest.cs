@@ -55,6 +55,8 @@ public class ShipTest
 			Assert.Equal(44 * 60, App.gchr_x[0]);
 			Assert.Equal(43 * 60, App.gchr_x[1]);
 			Assert.Equal(43 * 60, App.scr_hensu[253]);
+			Touch(41, 27);  // on foot the sea stops him
+			Assert.Equal(44 * 60, App.gchr_x[0]);
 		} finally {
 			game.ToTitle();
 		}
