@@ -1,11 +1,13 @@
 #!/usr/bin/env python3
 # Writes the map files that gctrl_map_png_set and the map-load code read (Assets/Resources/map):
 # atr01, the part attributes (from byte 123, one byte a part: 0 floor, 21 wall, 3 sea; with no
-# attribute-1 part the wall blocks and the sea blocks on foot, gameSystem.47.cs), and for each place NN (00 the world map, 01 the town) mapNN_0 parts (u16 width, u16 height, u16 a cell),
+# attribute-1 part the wall blocks and the sea blocks on foot, gameSystem.47.cs), and for each
+# place NN (00 the world map, 01 the town) mapNN_0 parts (u16 width, u16 height, u16 a cell),
 # _1 overlay (u16 width, height, a byte a cell; 255 none), _2 scroll stops (count 0), _3 warps
 # (count, then 11 bytes: x y w h in cells, direction, height, parameter count, 4 parameters),
 # _4 monster areas (u16 width, height, a byte a cell: map_monster_group_tbl row, -1 none),
-# _5 heights (byte width, height, a nibble a cell; all 1, so ship and airship go where the parts say). Rows run top to bottom, x fastest.
+# _5 heights (byte width, height, a nibble a cell; all 1, so the ship and the airship go where the
+# parts let them). Rows run top to bottom, x fastest.
 # Run from the repository root: python3 tools/make_maps.py
 import os
 import struct
