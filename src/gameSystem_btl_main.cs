@@ -704,9 +704,10 @@ public partial class gameSystem
 	/// The decided action of the queue head starts; phase 4 plays it. An attack already queued its
 	/// motion in nor_atk_tag_set and resolves when btlaniTime has run out. A skill spends its EP
 	/// (ace_shouhi_sp_get), plays the user's motion and its effects, and resolves per target in
-	/// skill_effect_draw_end once the effect is over. An item resolves in btl_efe_draw with the
-	/// item's value in btl_damage_point. A script condition on the attack or the skill (triggers 1
-	/// and 2) or on a party member's decided command (trigger 9) may start an event first.
+	/// skill_effect_draw_end once the effect is over. An item shows its effect on its targets and
+	/// resolves in btl_efe_draw, once that is over, with the item's value in btl_damage_point. A
+	/// script condition on the attack or the skill (triggers 1 and 2) or on a party member's
+	/// decided command (trigger 9) may start an event first.
 	/// </summary>
 	private void btl_main_act_start(GameLib app)
 	{
@@ -798,6 +799,18 @@ public partial class gameSystem
 				btl_animation_req(app.scr_hensu[269 + act], 1, 0f, 2);
 			}
 			app.battle_efe_idx = -1;
+			if (!app.btl_auto_flg && shared_data.sys_save[22] == 1) {
+				// The effect of the skill in column 4 on each target, as drain_heal_efe_get gives
+				// a heal; btl_efe_draw waits for it.
+				int[] pos = new int[3];
+				for (i = 0; i < app.tag_set_idx_max; i++) {
+					int t = app.btl_tag_set_tbl[i];
+					if (t != -1) {
+						efe_pos_set(app, t, 0, pos);
+						app.battle_efe_idx = (short)effect_request(drain_heal_efe_get(item_effect_no_tbl[item_no][4]), pos[0], pos[1], pos[2], t + 1, 10 + i * 6, btl_efe_size_get(app, t), new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 0f));
+					}
+				}
+			}
 			app.btlaniTime = app.startbtlaniTime = (sbyte)(10 / spa);
 			break;
 		}

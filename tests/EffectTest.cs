@@ -61,6 +61,44 @@ public class EffectTest
 		game.ToTitle();
 	}
 
+	/// <summary>Taps the centre of a battle key's area once it is shown (as BattleTest does).</summary>
+	void Tap(int key)
+	{
+		game.RunUntil(() => G.sys_button_key[key, 2] > 0);
+		long[,] k = G.sys_button_key;
+		game.host.Tap(k[key, 0] + k[key, 2] / 2, k[key, 1] + k[key, 3] / 2);
+		game.Run(3);
+	}
+
+	[Fact]
+	public void AHerbShowsItsEffectAndHealsOnlyOnceTheEffectIsGone()
+	{
+		ToBattle();
+		int markers = Markers;
+		G.gameLibWork.scr_flg[590] = 1;
+		G.gameLibWork.btl_chr_hp[0] = G.gameLibWork.btl_chr_hp_write[0] = 5;
+		// The ring's second page, its item button, the herb, the first party member.
+		Tap(22);
+		Tap(13);
+		Tap(12);
+		Tap(12);
+		int slot = -1;
+		game.RunUntil(() => (slot = G.gameLibWork.battle_efe_idx) >= 0 && ((GameObject[])Get("efe_buff_obj"))[slot] != null);
+		GameObject made = ((GameObject[])Get("efe_buff_obj"))[slot];
+		Assert.Equal(string.Format("pefe{0:D3}", SlotEffect[slot]), made.name);
+		// The herb's target owns it.
+		Assert.Equal(1, ((int[])Get("efe_buff_data_mode"))[slot]);
+		Assert.NotNull(made.GetComponent("star3"));
+		while (made != null) {
+			Assert.Equal(5, G.gameLibWork.btl_chr_hp[0]);
+			game.Run(1);
+		}
+		game.RunUntil(() => G.gameLibWork.btl_chr_hp[0] > 5);
+		Assert.Equal(G.gameLibWork.btl_chr_hp_max[0], G.gameLibWork.btl_chr_hp[0]);
+		Assert.Equal(markers, Markers);
+		game.ToTitle();
+	}
+
 	[Fact]
 	public void ALargeEffectShakesFlashesShrinksItsLightHoldsTheStatusAndEnds()
 	{
