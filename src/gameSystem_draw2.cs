@@ -244,6 +244,7 @@ public partial class gameSystem
 				app.end_idx = 1;
 				v = 1;
 			}
+			shared_data._selNum = app.end_idx;
 			if (touch_mode != 0 && v == 1) {
 				v = 0;
 			}
@@ -255,6 +256,7 @@ public partial class gameSystem
 					app.game_end_flg = 0;
 				}
 				app.end_idx = 0;
+				icade_key_csr_init();
 			}
 		}
 	}

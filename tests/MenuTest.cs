@@ -107,6 +107,28 @@ public class MenuTest
 		}
 	}
 
+	/// <summary>The back key on the field with no menu open asks to quit; No (a tap moves the
+	/// cursor there, a second confirms) goes back to the game, where the menu key opens the menu.</summary>
+	[Fact]
+	public void TheBackKeyOnTheFieldAsksToQuitAndNoGoesBackToTheGame()
+	{
+		try {
+			OnTheField(0);
+			Key(KeyCode.Escape);
+			Assert.Equal(2, (int)App.game_end_flg);
+			Tap(540, 410);
+			Tap(540, 410);
+			Assert.Equal(0, (int)App.game_end_flg);
+			Key(KeyCode.Menu);
+			Assert.Equal(32L, MnuFlg);
+			Key(KeyCode.Escape);
+			Assert.Equal(0L, MnuFlg);
+		} finally {
+			App.game_end_flg = 0;
+			game.ToTitle();
+		}
+	}
+
 	[Fact]
 	public void ASlotSavedFromTheSystemMenuLoadsFromTheTitle()
 	{
