@@ -662,9 +662,9 @@ public partial class gameSystem {
 		1L << 60, 1L << 61, 1L << 62, 1L << 63,
 	};
 
-	// オプション項目 → sys_save の番号（0-2 は BGM/効果音/ボイスの音量）
+	// オプション項目 → sys_save の番号（0-2 は BGM/効果音/ボイスの音量、-1 は値のない項目）
 	public static readonly int[] sys_sav_tbl = {
-		2, KEY_DIR_14, KEY_DIR_15, 4, 6, 22, 25, 26, 27, 3, 28, 29,
+		2, KEY_DIR_14, KEY_DIR_15, -1, KEY_DIR_16, -1, 6, KEY_DIR_10, 3, -1, KEY_DIR_13,
 	};
 
 	// iCade のキーコード（0-39）{コード, 0:押す 1:離す, ボタン（0x1000|n は sys_save[n]）, 0:押した瞬間 1:離した瞬間で判定, 種類}（-1 終わり）

@@ -198,19 +198,35 @@ public class MenuTest
 	{
 		try {
 			game.ToTitle();
-			// Option: the control type row (sys_save[6]), chosen, then changed.
+			// Option: the control type row (sys_save[28], the on-screen pad), chosen, then changed,
+			// and at the end turned back through its three values.
 			Tap(375, 531);
 			Tap(375, 531);
 			Assert.Equal(19L, game.host.Phase);
 			Tap(480, 465);
 			Assert.Equal(4, App.selOpt);
 			sbyte[] sys = (sbyte[])GameAtTitle.Shared("sys_save");
-			int type = sys[6];
+			int type = sys[28];
 			Tap(480, 465);
-			Assert.Equal((type + 1) % 3, (int)sys[6]);
+			Assert.Equal((type + 1) % 3, (int)sys[28]);
 			sbyte[] kept = new sbyte[256];
 			typeof(gameSystem).GetMethod("data_idx_load", Own).Invoke(Glb.Wk.game_system, new object[] { App, kept, 0, 256 });
-			Assert.Equal(sys[6], kept[6]);
+			Assert.Equal(sys[28], kept[28]);
+			Tap(480, 465);
+			Tap(480, 465);
+			Assert.Equal(type, (int)sys[28]);
+			// The second page (right, here the controller's D and C), whose rows show their values:
+			// vibration (sys_save[3]) on and off.
+			Tap(480, 390);
+			Key(KeyCode.D);
+			Key(KeyCode.C);
+			Assert.Equal(6, App.selOptSta);
+			int vib = sys[3];
+			Tap(480, 310);
+			Tap(480, 310);
+			Assert.Equal(1 - vib, (int)sys[3]);
+			Tap(480, 310);
+			Assert.Equal(vib, (int)sys[3]);
 			Key(KeyCode.Escape);
 			game.Run(30);
 			Assert.Equal(7L, game.host.Phase);
