@@ -129,6 +129,26 @@ public class MenuTest
 		}
 	}
 
+	/// <summary>A controller (iCade) walks with its letter keys: D holds right down, C lets it go.</summary>
+	[Fact]
+	public void TheControllersKeysWalkThePlayer()
+	{
+		try {
+			OnTheField(0);
+			int x = App.gchr_object_x[App.plyIdx], y = App.gchr_object_y[App.plyIdx];
+			Key(KeyCode.D);
+			int walked = App.gchr_object_x[App.plyIdx];
+			Assert.True(walked > x);
+			Key(KeyCode.C);
+			int stopped = App.gchr_object_x[App.plyIdx];
+			game.Run(30);
+			Assert.Equal(stopped, (int)App.gchr_object_x[App.plyIdx]);
+			Assert.Equal(y, (int)App.gchr_object_y[App.plyIdx]);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
 	[Fact]
 	public void ASlotSavedFromTheSystemMenuLoadsFromTheTitle()
 	{
