@@ -107,6 +107,48 @@ public class MenuTest
 		}
 	}
 
+	/// <summary>The back key on the field with no menu open asks to quit; No (a tap moves the
+	/// cursor there, a second confirms) goes back to the game, where the menu key opens the menu.</summary>
+	[Fact]
+	public void TheBackKeyOnTheFieldAsksToQuitAndNoGoesBackToTheGame()
+	{
+		try {
+			OnTheField(0);
+			Key(KeyCode.Escape);
+			Assert.Equal(2, (int)App.game_end_flg);
+			Tap(540, 410);
+			Tap(540, 410);
+			Assert.Equal(0, (int)App.game_end_flg);
+			Key(KeyCode.Menu);
+			Assert.Equal(32L, MnuFlg);
+			Key(KeyCode.Escape);
+			Assert.Equal(0L, MnuFlg);
+		} finally {
+			App.game_end_flg = 0;
+			game.ToTitle();
+		}
+	}
+
+	/// <summary>A controller (iCade) walks with its letter keys: D holds right down, C lets it go.</summary>
+	[Fact]
+	public void TheControllersKeysWalkThePlayer()
+	{
+		try {
+			OnTheField(0);
+			int x = App.gchr_object_x[App.plyIdx], y = App.gchr_object_y[App.plyIdx];
+			Key(KeyCode.D);
+			int walked = App.gchr_object_x[App.plyIdx];
+			Assert.True(walked > x);
+			Key(KeyCode.C);
+			int stopped = App.gchr_object_x[App.plyIdx];
+			game.Run(30);
+			Assert.Equal(stopped, (int)App.gchr_object_x[App.plyIdx]);
+			Assert.Equal(y, (int)App.gchr_object_y[App.plyIdx]);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
 	[Fact]
 	public void ASlotSavedFromTheSystemMenuLoadsFromTheTitle()
 	{
@@ -176,19 +218,35 @@ public class MenuTest
 	{
 		try {
 			game.ToTitle();
-			// Option: the control type row (sys_save[6]), chosen, then changed.
+			// Option: the control type row (sys_save[28], the on-screen pad), chosen, then changed,
+			// and at the end turned back through its three values.
 			Tap(375, 531);
 			Tap(375, 531);
 			Assert.Equal(19L, game.host.Phase);
 			Tap(480, 465);
 			Assert.Equal(4, App.selOpt);
 			sbyte[] sys = (sbyte[])GameAtTitle.Shared("sys_save");
-			int type = sys[6];
+			int type = sys[28];
 			Tap(480, 465);
-			Assert.Equal((type + 1) % 3, (int)sys[6]);
+			Assert.Equal((type + 1) % 3, (int)sys[28]);
 			sbyte[] kept = new sbyte[256];
 			typeof(gameSystem).GetMethod("data_idx_load", Own).Invoke(Glb.Wk.game_system, new object[] { App, kept, 0, 256 });
-			Assert.Equal(sys[6], kept[6]);
+			Assert.Equal(sys[28], kept[28]);
+			Tap(480, 465);
+			Tap(480, 465);
+			Assert.Equal(type, (int)sys[28]);
+			// The second page (right, here the controller's D and C), whose rows show their values:
+			// vibration (sys_save[3]) on and off.
+			Tap(480, 390);
+			Key(KeyCode.D);
+			Key(KeyCode.C);
+			Assert.Equal(6, App.selOptSta);
+			int vib = sys[3];
+			Tap(480, 310);
+			Tap(480, 310);
+			Assert.Equal(1 - vib, (int)sys[3]);
+			Tap(480, 310);
+			Assert.Equal(vib, (int)sys[3]);
 			Key(KeyCode.Escape);
 			game.Run(30);
 			Assert.Equal(7L, game.host.Phase);
