@@ -100,6 +100,34 @@ public class EffectTest
 	}
 
 	[Fact]
+	public void ASkillShowsItsCastingLightWhichShrinksWhileTheBattleWaits()
+	{
+		ToBattle();
+		// The ring's skill button, the first skill, the first enemy's area.
+		Tap(15);
+		Tap(12);
+		// A first tap on another enemy than the one chosen moves the choice, a second confirms.
+		for (int i = 0; i < 2 && G.gameLibWork.btl_pha == 7; i++)
+			Tap(16 + ((short[])GameAtTitle.Shared("btl_chr_area"))[Convert.ToInt32(GameAtTitle.Shared("btl_ply_max"))] - 4);
+		int slot = -1;
+		game.RunUntil(() => (slot = G.gameLibWork.battle_efe_idx) >= 0 && ((GameObject[])Get("efe_buff_obj"))[slot] != null);
+		GameObject made = ((GameObject[])Get("efe_buff_obj"))[slot];
+		Assert.Equal("pefe122", made.name);
+		Assert.NotNull(made.GetComponent("star2"));
+		Light light = made.GetComponentsInChildren<Light>().Single();
+		Assert.NotNull(light.GetComponent("light"));
+		float range = light.range;
+		bool shrunk = false;
+		while (made != null) {
+			Assert.Equal(4, G.gameLibWork.btl_pha);
+			shrunk |= light.range < range;
+			game.Run(1);
+		}
+		Assert.True(shrunk);
+		game.ToTitle();
+	}
+
+	[Fact]
 	public void ALargeEffectShakesFlashesShrinksItsLightHoldsTheStatusAndEnds()
 	{
 		ToBattle();

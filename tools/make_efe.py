@@ -21,8 +21,8 @@ LINKED = [0, 1, 3, 6, 10, 11, 12, 14, 15, 17, 31, 45, 60, 61, 62, 65, 67, 68, 69
 # 177, the target marker, stays a bare ParticleSystem: the battle keeps and reuses it.
 LIGHT_WAIT = [20, 60, 20, 100, 100, 70, 60, 40, 100, 60, 140, 110, 80]  # light, light1..light12
 
-small = set(ATTACK + WEAPON + CAST + DRAIN_HEAL)
-large = sorted(set(SKILL + DEATH_BOSS + LINKED) - small)
+small = set(ATTACK + WEAPON + DRAIN_HEAL)
+large = sorted(set(SKILL + DEATH_BOSS + LINKED) - small - set(CAST))
 life = [0] * 300
 
 
@@ -34,18 +34,25 @@ def write(no, lines, frames):
 
 for no in sorted(small):
     write(no, ["pefe%03d: ParticleSystem star3"], FPS)
-for k, no in enumerate(large):
-    # Each large effect carries one light script in turn, and lasts until its light has waited
-    # and shrunk; a shake or flash child plays over the first half.
-    n = k % len(LIGHT_WAIT)
+def write_large(no, n):
+    """A large effect with light script n: it lasts until its light has waited and shrunk; a shake
+    or flash child plays over the first half."""
     frames = LIGHT_WAIT[n] + 20
     lines = ["pefe%%03d: ParticleSystem duration=%g star2" % round(frames / FPS, 2)]
     if no in SKILL or no in DEATH_BOSS:
         lines.append("pefe%%03d/shake: ParticleSystem duration=%g" % round(frames / FPS / 2, 2))
-    if no in LINKED or no == 179:
+    if no in LINKED or no in CAST or no == 179:
         lines.append("pefe%%03d/flush: ParticleSystem duration=%g" % round(frames / FPS / 2, 2))
     lines.append("pefe%%03d/light: Light light%s" % (n or ""))
     write(no, lines, frames)
+
+
+# Each large effect carries one light script in turn; the casting light (a skill's first effect)
+# flashes and carries the plain light.
+for k, no in enumerate(large):
+    write_large(no, k % len(LIGHT_WAIT))
+for no in CAST:
+    write_large(no, 0)
 
 with open("Assets/Resources/set1_9999.bytes", "wb") as f:
     f.write(struct.pack("<%dH" % (len(life) + 1), len(life), *life))
