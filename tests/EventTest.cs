@@ -81,11 +81,15 @@ public class EventTest
 				Assert.Equal("Girl: Do you like this town?", App.scr_msg[0]);
 				Close();
 				Assert.Equal(2, App.scr_msg_wait);
-				Assert.Equal("%@Yes", App.scr_msg[0]);
-				App.sel_idx = (short)answer;
-				GameAtTitle.SetShared("joyTrg", gameSystem._KEY_DIR_SELECT);
-				typeof(gameSystem).GetMethod("scr_go", Any).Invoke(Sys, new object[] { App, 0 });
-				GameAtTitle.SetShared("joyTrg", 0L);
+				Assert.Equal("%@Yes%@", App.scr_msg[0]);
+				// A tap on a row picks it; a tap on the picked row answers ("Yes" starts picked).
+				game.host.Tap(480, 510 + 74 * answer);
+				game.Run(10);
+				Assert.Equal(answer, App.sel_idx);
+				if (answer == 1) {
+					Assert.Equal(2, App.scr_msg_wait);
+					game.host.Tap(480, 584);
+				}
 				game.Run(30);
 				Assert.Equal(answer, App.scr_hensu[4]);
 				Assert.Equal(answer == 0 ? "Girl: I am glad!" : "Girl: What a pity.", App.scr_msg[0]);

@@ -233,8 +233,8 @@ def town(base, lang):
 # battle, the story text, and two boxes (image 56; EC kind id amount, kind 5 gold).
 MAYOR = 200
 TOWN_ACTS = [
-    (2, 3, 8, 0, 2, 6, TALK, [], [([], '娘「この町は　好き？\\K\\Pはい\n\\Pいいえ\\U\\4000\n娘「うれしい！\\E\\4001\n娘「残念……。\\E',
-                                   'Girl: Do you like this town?\\K\\PYes\n\\PNo\\U\\4000\nGirl: I am glad!\\E\\4001\nGirl: What a pity.\\E')]),
+    (2, 3, 8, 0, 2, 6, TALK, [], [([], '娘「この町は　好き？\\K\\Pはい\\P\n\\Pいいえ\\P\\U\\4000\n娘「うれしい！\\E\\4001\n娘「残念……。\\E',
+                                   'Girl: Do you like this town?\\K\\PYes\\P\n\\PNo\\P\\U\\4000\nGirl: I am glad!\\E\\4001\nGirl: What a pity.\\E')]),
     (2, 3, 8, 0, 8, 6, TALK, [[0xEB, MAYOR, 1]], [([], '町長「東の門を　通って　よい。\\E', 'Mayor: You may pass the east gate.\\E')]),
     (2, 3, 8, 0, 8, 3, TALK, [], [([0xFD, MAYOR], '門番「町長の　許しが　出たか。通れ。\\E', 'Guard: The mayor allows it. Pass.\\E'),
                                   ([], '門番「ここは　通せない。\\E', 'Guard: You may not pass.\\E')]),
