@@ -10,7 +10,7 @@ public partial class gameSystem {
 	public static readonly string[][] map_ptn_file_tbl = {
 		new string[]{"map/map00_0", "map/map00_1", "map/map00_2", "map/map00_3", "map/map00_4", "map/map00_5"},	// 0
 		new string[]{"map/map01_0", "map/map01_1", "map/map01_2", "map/map01_3", "", "map/map01_5"},	// 1
-		new string[]{"map/map01_0", "map/map01_1", "map/map01_2", "map/map01_3", "", "map/map01_5"},	// 2 マップ 8（物語の後、町の地図）
+		new string[]{"map/map08_0", "map/map08_1", "map/map08_2", "map/map08_3", "", "map/map08_5"},	// 2 マップ 8（物語の後）
 	};
 
 	// マップ番号 → 場所ファイルの先頭番号（下位8ビット）

@@ -253,6 +253,7 @@ public class EventTest
 			game.RunUntil(() => game.host.Phase == 13 && App.scr_msg[0] != "");
 			Assert.Equal(8, App.scr_hensu[299]);
 			Assert.Equal("After the story...", App.scr_msg[0]);
+			Assert.Equal(new[] { 13680, 13560 }, new int[] { App.gchr_x[App.plyIdx], App.gchr_y[App.plyIdx] });
 
 			Ending();
 			game.RunUntil(() => game.host.Phase == 44);
@@ -277,6 +278,9 @@ public class EventTest
 			Assert.Equal(8, App.scr_hensu[299]);
 			Assert.Equal(1, App.scr_hensu[90]);
 			Assert.Equal("After the story...", App.scr_msg[0]);
+			// The clear data's cell lies on field 8's map.
+			Assert.Equal(new[] { 13680, 13560 }, new int[] { App.gchr_x[App.plyIdx], App.gchr_y[App.plyIdx] });
+			Assert.True(App.map_size_x > 228 && App.map_size_y > 226);
 		} finally {
 			game.ToTitle();
 		}

@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 # Writes the map files that gctrl_map_png_set and the map-load code read (Assets/Resources/map):
 # atr01, the part attributes (from byte 123, one byte a part: 0 floor, 1 wall, 3 sea), and for
-# each place NN (00 the world map, 01 the town) mapNN_0 parts (u16 width, u16 height, u16 a cell),
+# each place NN (00 the world map, 01 the town, 08 field 8) mapNN_0 parts (u16 width, u16 height, u16 a cell),
 # _1 overlay (u16 width, height, a byte a cell; 255 none), _2 scroll stops (count 0), _3 warps
 # (count, then 11 bytes: x y w h in cells, direction, height, parameter count, 4 parameters),
 # _4 monster areas (u16 width, height, a byte a cell: map_monster_group_tbl row, -1 none),
@@ -15,6 +15,7 @@ FLOOR, WALL, SEA = 0, 1, 2  # part numbers; part 3 is a second sea part, so the 
 LOOP, P = 10, 40  # the world map loops: a 600 px (10 cell) band at each edge repeats the other side
 TOWN_GATE = (18, 14)  # world cell of the town entrance
 WORLD, TOWN = 0, 4  # packed maps (field * 4 + place)
+CLEAR = (228, 226)  # field 8's cell where the clear data puts the player (clear_save_make: 13680, 13560)
 
 
 def world_cell(x, y):
@@ -30,6 +31,10 @@ def town_cell(x, y):
     if (x, y) == (5, 15):
         return FLOOR  # the way out
     return WALL if x in (0, 15) or y in (0, 15) else FLOOR
+
+
+def walled(w, h):
+    return lambda x, y: WALL if x in (0, w - 1) or y in (0, h - 1) else FLOOR
 
 
 def place(name, w, h, cell, warps, area):
@@ -57,6 +62,9 @@ def main():
     # map, just below the entrance, facing down.
     place('map00', P + 2 * LOOP, P + 2 * LOOP, world_cell, [(gx, gy, 1, 1, 1, 1, 4, 5, 14, 1, TOWN)], 0)
     place('map01', 16, 16, town_cell, [(5, 15, 1, 1, 3, 1, 4, gx, gy + 1, 3, WORLD)], None)
+    # Field 8, where play goes on after the story: a walled field that holds the clear data's cell.
+    w, h = CLEAR[0] + 2, CLEAR[1] + 2
+    place('map08', w, h, walled(w, h), [], None)
 
 
 if __name__ == '__main__':

@@ -250,10 +250,11 @@ TOWN_ACTS = [
 
 
 def after_ending(base, lang):
-    """Field 8, where play goes on after the story text (the town's map)."""
+    """Field 8, where play goes on after the story text; the player starts at the clear data's cell
+    (tools/make_maps.py CLEAR)."""
     return field(base, lang, [
-        (1, 3, 0, 0, 5, 6),
-        (2, 3, 8, 0, 5, 3, '老人「よくぞ　戻った。\\E', 'Old man: Welcome back, hero.\\E'),
+        (1, 3, 0, 0, 228, 226),
+        (2, 3, 8, 0, 228, 223, '老人「よくぞ　戻った。\\E', 'Old man: Welcome back, hero.\\E'),
     ], ('物語の　その後……。\\E', 'After the story...\\E'), 402, 2)
 
 
