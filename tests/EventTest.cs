@@ -278,9 +278,14 @@ public class EventTest
 			Assert.Equal(8, App.scr_hensu[299]);
 			Assert.Equal(1, App.scr_hensu[90]);
 			Assert.Equal("After the story...", App.scr_msg[0]);
-			// The clear data's cell lies on field 8's map.
+			// The clear data's cell lies on field 8's map, and the player walks from there.
 			Assert.Equal(new[] { 13680, 13560 }, new int[] { App.gchr_x[App.plyIdx], App.gchr_y[App.plyIdx] });
 			Assert.True(App.map_size_x > 228 && App.map_size_y > 226);
+			game.Run(60);
+			Close();
+			game.host.Tap(222 * 60 + 30 - App.scr_now_x, 226 * 60 + 30 - App.scr_now_y);
+			game.Run(60);
+			Assert.Equal(222 * 60, App.gchr_x[App.plyIdx]);
 		} finally {
 			game.ToTitle();
 		}
