@@ -25,6 +25,8 @@ public class EventTest
 		game.Run(60);
 		game.host.Tap(480, 320);
 		game.Run(30);
+		// The steps of walking in through a warp (worpWalk) end once the player walks in the town.
+		App.worpWalk = 0;
 	}
 
 	/// <summary>The character made at cell (x, y).</summary>
@@ -81,11 +83,15 @@ public class EventTest
 				Assert.Equal("Girl: Do you like this town?", App.scr_msg[0]);
 				Close();
 				Assert.Equal(2, App.scr_msg_wait);
-				Assert.Equal("%@Yes", App.scr_msg[0]);
-				App.sel_idx = (short)answer;
-				GameAtTitle.SetShared("joyTrg", gameSystem._KEY_DIR_SELECT);
-				typeof(gameSystem).GetMethod("scr_go", Any).Invoke(Sys, new object[] { App, 0 });
-				GameAtTitle.SetShared("joyTrg", 0L);
+				Assert.Equal("%@Yes%@", App.scr_msg[0]);
+				// A tap on a row picks it; a tap on the picked row answers ("Yes" starts picked).
+				game.host.Tap(480, 510 + 74 * answer);
+				game.Run(10);
+				Assert.Equal(answer, App.sel_idx);
+				if (answer == 1) {
+					Assert.Equal(2, App.scr_msg_wait);
+					game.host.Tap(480, 584);
+				}
 				game.Run(30);
 				Assert.Equal(answer, App.scr_hensu[4]);
 				Assert.Equal(answer == 0 ? "Girl: I am glad!" : "Girl: What a pity.", App.scr_msg[0]);
@@ -249,6 +255,7 @@ public class EventTest
 			game.RunUntil(() => game.host.Phase == 13 && App.scr_msg[0] != "");
 			Assert.Equal(8, App.scr_hensu[299]);
 			Assert.Equal("After the story...", App.scr_msg[0]);
+			Assert.Equal(new[] { 13680, 13560 }, new int[] { App.gchr_x[App.plyIdx], App.gchr_y[App.plyIdx] });
 
 			Ending();
 			game.RunUntil(() => game.host.Phase == 44);
@@ -273,6 +280,14 @@ public class EventTest
 			Assert.Equal(8, App.scr_hensu[299]);
 			Assert.Equal(1, App.scr_hensu[90]);
 			Assert.Equal("After the story...", App.scr_msg[0]);
+			// The clear data's cell lies on field 8's map, and the player walks from there.
+			Assert.Equal(new[] { 13680, 13560 }, new int[] { App.gchr_x[App.plyIdx], App.gchr_y[App.plyIdx] });
+			Assert.True(App.map_size_x > 228 && App.map_size_y > 226);
+			game.Run(60);
+			Close();
+			game.host.Tap(222 * 60 + 30 - App.scr_now_x, 226 * 60 + 30 - App.scr_now_y);
+			game.Run(60);
+			Assert.Equal(222 * 60, App.gchr_x[App.plyIdx]);
 		} finally {
 			game.ToTitle();
 		}
