@@ -364,6 +364,14 @@ public partial class gameSystem
 						{
 							flag = 1;
 						}
+						// On the second page the title button is the game pad one (drawn from the
+						// title only): its settings screen (58) comes back to these options.
+						if( flag != 0 && app.selOptSta != 0 ) {
+							snd_req_sub(app,KEY_DIR_4,1);
+							shared_data.gamPha = 58;
+							shared_data.joyTrg &= ~_KEY_DIR_SELECT;
+							flag = 0;
+						}
 						if( flag != 0 )
 						{
 							if( GSYS.get_opt_use_flg() == 0 ) {

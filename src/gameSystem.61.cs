@@ -243,6 +243,10 @@ public partial class gameSystem
 				draw_ptn_key3(app, "Cloud", 787, 569, 43, 1, app.menu_title_mode_csr);
 			}
 		}
+		else if (app.menu_title_mode != 0 && app.title_jump != 0 && app.selOptSta != 0)
+		{
+			draw_ptn_key3(app, japan ? "ｹﾞｰﾑﾊﾟｯﾄﾞ" : "Game Pad", 787, 569, 43, 1, app.menu_title_mode_csr);
+		}
 		// The gauges belong to options 0 to 2, which are on screen only while the list is
 		// unscrolled.
 		if (app.selOptSta == 0)

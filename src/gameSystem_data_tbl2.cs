@@ -696,14 +696,14 @@ public partial class gameSystem {
 		new int[]{-1, 0, 0, 0, 0},	// 24
 	};
 
-	// iCade ボタン → キーのビット [ボタン][動作]
+	// iCade ボタン → キーのビット [0-3 方向、4 から sys_save[102] からの割り当て順][動作]
 	public static readonly long[][] icade_joy_tbl = {
 		new long[]{1L << 0, 1L << 0, 1L << 0},	// 0
 		new long[]{1L << 6, 1L << 6, 1L << 6},	// 1
 		new long[]{1L << 3, 1L << 3, 1L << 3},	// 2
 		new long[]{1L << 7, 1L << 7, 1L << 7},	// 3
-		new long[]{1L << 4, 1L << 4, 1L << 4},	// 4
-		new long[]{1L << 5, 1L << 5, 1L << 5},	// 5
+		new long[]{_KEY_DIR_SELECT, _KEY_DIR_SELECT, _KEY_DIR_SELECT},	// 4 決定（sys_save[102]）
+		new long[]{-2, -2, -2},	// 5 キャンセル（sys_save[103]、-2 は戻るキー）
 		new long[]{1L << 6, 1L << 6, 1L << 6},	// 6
 		new long[]{1L << 7, 1L << 7, 1L << 7},	// 7
 		new long[]{1L << 8, 1L << 8, 1L << 8},	// 8
@@ -712,9 +712,9 @@ public partial class gameSystem {
 		new long[]{1L << 11, 1L << 11, 1L << 11},	// 11
 	};
 
-	// iCade オプション（3 項目）の種類（0: 値ごとのボタン）
+	// iCade オプション（3 項目）の種類（0: OFF/ON の値ごとのボタン 1: 押したボタンを割り当てる）
 	public readonly sbyte[] icade_opt_typ_tbl = {
-		0, 0, 0,
+		0, 1, 1,
 	};
 
 	// リソース読み込みの手順（1 タイマー 2/7/9 ゲージ 3 フォント 8 コルーチン待ち 4 終わり）

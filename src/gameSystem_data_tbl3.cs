@@ -211,12 +211,12 @@ public partial class gameSystem {
 		0, 0, 0, 0, 3, 0, 3, 2, 2, 0, 3,
 	};
 
-	// iCade 設定（3 項目、どれも OFF/ON）：値の数と sys_save の番号（0x65 から）
+	// iCade 設定（3 項目：OFF/ON、決定ボタン、キャンセルボタン）：値の数と sys_save の番号（0x65 から、0 で終わり）
 	public readonly sbyte[] icade_opt_idx_cnt = {
-		2, 2, 2,
+		2, 1, 1,
 	};
 	public readonly sbyte[] icade_opt_syssave_idx = {
-		0x65, 0x66, 0x67,
+		0x65, 0x66, 0x67, 0,
 	};
 
 	// 魔物が落とす物の絵 [item_get_tbl と同じ 9 つ] → chr_ptn のパターン

@@ -1077,11 +1077,11 @@ public partial class gameSystem {
 
 	// iCade 設定の項目（0-2）
 	public static readonly string[] icade_opt_str = {
-		"iCade", "連射", "決定ボタン",
+		"iCade", "決定ボタン", "キャンセルボタン",
 	};
 
 	public static readonly string[] e_icade_opt_str = {
-		"iCade", "Rapid Fire", "Confirm Button",
+		"iCade", "Confirm Button", "Cancel Button",
 	};
 
 	// iCade のボタン名（設定値 4-11）

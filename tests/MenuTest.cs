@@ -149,6 +149,47 @@ public class MenuTest
 		}
 	}
 
+	/// <summary>The controller's settings (the title's options, second page, Game Pad): K pressed on
+	/// the cancel row gives it K's button and the confirm row the other one; it is saved, K now leaves
+	/// the settings, and on the field it closes the menu while L (now confirm) does not.</summary>
+	[Fact]
+	public void AControllerButtonSetInItsSettingsCancelsOnTheField()
+	{
+		gameSystem g = Glb.Wk.game_system;
+		sbyte[] sys = (sbyte[])GameAtTitle.Shared("sys_save");
+		try {
+			game.ToTitle();
+			Tap(375, 531);
+			Tap(375, 531);
+			Tap(480, 390);
+			Key(KeyCode.D);
+			Key(KeyCode.C);
+			Tap(800, 580);
+			Assert.Equal(59L, game.host.Phase);
+			foreach (KeyCode k in new[] { KeyCode.X, KeyCode.Z, KeyCode.X, KeyCode.Z, KeyCode.K, KeyCode.P }) Key(k);
+			Assert.Equal(new sbyte[] { 11, 9 }, sys[102..104]);
+			sbyte[] kept = new sbyte[256];
+			typeof(gameSystem).GetMethod("data_idx_load", Own).Invoke(g, new object[] { App, kept, 0, 256 });
+			Assert.Equal(new sbyte[] { 11, 9 }, kept[102..104]);
+			foreach (KeyCode k in new[] { KeyCode.W, KeyCode.E, KeyCode.W, KeyCode.E, KeyCode.K, KeyCode.P }) Key(k);
+			Assert.Equal(19L, game.host.Phase);
+			OnTheField(0);
+			Key(KeyCode.Menu);
+			Key(KeyCode.L);
+			Key(KeyCode.V);
+			Assert.Equal(32L, MnuFlg);
+			Key(KeyCode.K);
+			Key(KeyCode.P);
+			Assert.Equal(0L, MnuFlg);
+		} finally {
+			sys[102] = 9;
+			sys[103] = 11;
+			typeof(gameSystem).GetMethod("icade_joy_data_work_set", Own).Invoke(g, null);
+			typeof(gameSystem).GetMethod("data_idx_save", Own).Invoke(g, new object[] { App, sys, 0, 0, 256 });
+			game.ToTitle();
+		}
+	}
+
 	[Fact]
 	public void ASlotSavedFromTheSystemMenuLoadsFromTheTitle()
 	{
