@@ -13,23 +13,28 @@ public partial class gameSystem  {
 		for( int i = 0; i < app.obj_chr_cnt; i++ ) {
 			int	wk = app.makObjIdx[i];
 			int	j  = i + app.obj_chr_idx;
-			// Bit 1 of gchr_flg2 marks a slot released here. Only a marked slot is rebuilt from
-			// its nonzero make record, which stops an active slot from being rebuilt every frame.
-			if( ( app.gchr_flg[j] & 1 ) != 0
-			  && ( app.gchr_flg2[j] & 2 ) == 0 ) {
-				if( wk == 0 ) {
-					app.gchr_flg[j]       = KEY_DIR_5;
-					app.gchr_flg2[j]      = 2;
-					app.gchr_char_type[j] = 2;
-					app.map_rewrite_flg   = 1;
-				}
+			gchr_make_release( app, j, wk );
+		}
+	}
+
+	/// Slot j from its make record wk: released while wk is 0, made again once wk is set.
+	private void gchr_make_release( GameLib app, int j, int wk ) {
+		// Bit 1 of gchr_flg2 marks a slot released here. Only a marked slot is rebuilt from
+		// its nonzero make record, which stops an active slot from being rebuilt every frame.
+		if( ( app.gchr_flg[j] & 1 ) != 0
+		  && ( app.gchr_flg2[j] & 2 ) == 0 ) {
+			if( wk == 0 ) {
+				app.gchr_flg[j]       = KEY_DIR_5;
+				app.gchr_flg2[j]      = 2;
+				app.gchr_char_type[j] = 2;
+				app.map_rewrite_flg   = 1;
 			}
-			else if( wk != 0 ) {
-				if( ( app.gchr_flg2[j] & 2 ) != 0 ) {
-					app.gchr_flg[j]  = 0;
-					app.gchr_flg2[j] = 0;
-					gchr_make_entry( app, j, wk );
-				}
+		}
+		else if( wk != 0 ) {
+			if( ( app.gchr_flg2[j] & 2 ) != 0 ) {
+				app.gchr_flg[j]  = 0;
+				app.gchr_flg2[j] = 0;
+				gchr_make_entry( app, j, wk );
 			}
 		}
 	}

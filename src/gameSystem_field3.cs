@@ -592,39 +592,20 @@ public partial class gameSystem
 	}
 
 	/// <summary>
-	/// Monster slots from mst_chr_idx, made and released from makMstIdx the same way
-	/// sub_obj_make_ctrl does the object slots.
+	/// Monster slots from mst_chr_idx, made and released from makMstIdx as sub_obj_make_ctrl
+	/// does the object slots.
 	/// </summary>
 	private void mst_make_ctrl(GameLib app)
 	{
 		app.mst_chr_cnt = app.makMstCnt;
 		for (int i = 0; i < app.mst_chr_cnt; i++)
 		{
-			int wk = app.makMstIdx[i];
 			int j = i + app.mst_chr_idx;
 			if (j >= 115)
 			{
 				break;
 			}
-			if ((app.gchr_flg[j] & 1) != 0 && (app.gchr_flg2[j] & 2) == 0)
-			{
-				if (wk == 0)
-				{
-					app.gchr_flg[j] = KEY_DIR_5;
-					app.gchr_flg2[j] = 2;
-					app.gchr_char_type[j] = 2;
-					app.map_rewrite_flg = 1;
-				}
-			}
-			else if (wk != 0)
-			{
-				if ((app.gchr_flg2[j] & 2) != 0)
-				{
-					app.gchr_flg[j] = 0;
-					app.gchr_flg2[j] = 0;
-					gchr_make_entry(app, j, wk);
-				}
-			}
+			gchr_make_release(app, j, app.makMstIdx[i]);
 		}
 	}
 }
