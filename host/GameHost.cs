@@ -102,11 +102,11 @@ public class GameHost
 		foreach (MonoBehaviour b in Live()) b.SendMessage("OnApplicationPause", paused);
 	}
 
-	/// <summary>A key pressed for one frame.</summary>
-	public void Key(KeyCode key)
+	/// <summary>A key pressed for one frame, or held down through n frames.</summary>
+	public void Key(KeyCode key, int n = 1)
 	{
 		Input.SetKey(key, true);
-		Frame();
+		for (int i = 0; i < n; i++) Frame();
 		Input.SetKey(key, false);
 	}
 }

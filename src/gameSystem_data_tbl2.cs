@@ -667,7 +667,7 @@ public partial class gameSystem {
 		2, KEY_DIR_14, KEY_DIR_15, -1, KEY_DIR_16, -1, 6, KEY_DIR_10, 3, -1, KEY_DIR_13,
 	};
 
-	// iCade のキーコード（0-39）{コード, 0:押す 1:離す, ボタン（0x1000|n は sys_save[n]）, 0:押した瞬間 1:離した瞬間で判定, 種類}（-1 終わり）
+	// iCade のキーコード（0-39）{コード, 0:押す 1:離す, ボタン（0x1000|n は sys_save[n]）, 0:押した瞬間 1:離した瞬間で判定, 種類 0:iCade の文字 1:矢印キー}（-1 終わり）
 	public static readonly int[][] icade_key_code_tbl = {
 		new int[]{0, 0, 0, 0, 0},	// 0
 		new int[]{12, 1, 0, 0, 0},	// 1
@@ -693,7 +693,15 @@ public partial class gameSystem {
 		new int[]{22, 1, 10, 0, 0},	// 21
 		new int[]{11, 0, 11, 0, 0},	// 22
 		new int[]{23, 1, 11, 0, 0},	// 23
-		new int[]{-1, 0, 0, 0, 0},	// 24
+		new int[]{24, 0, 0, 0, 1},	// 24
+		new int[]{24, 1, 0, 1, 1},	// 25
+		new int[]{25, 0, 1, 0, 1},	// 26
+		new int[]{25, 1, 1, 1, 1},	// 27
+		new int[]{26, 0, 2, 0, 1},	// 28
+		new int[]{26, 1, 2, 1, 1},	// 29
+		new int[]{27, 0, 3, 0, 1},	// 30
+		new int[]{27, 1, 3, 1, 1},	// 31
+		new int[]{-1, 0, 0, 0, 0},	// 32
 	};
 
 	// iCade ボタン → キーのビット [0-3 方向、4 から sys_save[102] からの割り当て順][動作]

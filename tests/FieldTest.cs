@@ -43,6 +43,22 @@ public class FieldTest
 	}
 
 	[Fact]
+	public void AHeldArrowKeyWalksThePlayerAndHeStopsWhenItIsLetGo()
+	{
+		try {
+			OnTheWorldMap();
+			game.host.Key(UnityEngine.KeyCode.DownArrow, 30);
+			int y = App.gchr_y[0];
+			Assert.True(y >= 1200 + 60);
+			game.Run(30);
+			Assert.Equal(y, App.gchr_y[0]);
+			Assert.Equal(1200, App.gchr_x[0]);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
+	[Fact]
 	public void TheTownEntranceAndTheTownGateWarpBothWays()
 	{
 		try {
