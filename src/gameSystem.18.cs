@@ -182,7 +182,7 @@ public partial class gameSystem
 				if ((shared_data.joyTrg & 1280L) != 0L || num != 0)
 				{
 					int num3 = 0;
-					if ((shared_data.joyTrg & 256L) != 0L || num != 0)
+					if ((shared_data.joyTrg & 1024L) != 0L || num != 0)
 					{
 						// num4 is 1 while the item should be spent. num5 counts members healed.
 						// num6 marks items that wait when stock runs out. num7 records a success
@@ -987,7 +987,7 @@ public partial class gameSystem
 				}
 				if ((shared_data.joyTrg & 1280L) != 0L || num != 0)
 				{
-					if ((shared_data.joyTrg & 256L) != 0L || num != 0)
+					if ((shared_data.joyTrg & 1024L) != 0L || num != 0)
 					{
 						int num25 = 0;
 						shared_data.joy_wait = 2L;
@@ -1163,8 +1163,8 @@ public partial class gameSystem
 							}
 						}
 					}
-					// A confirm that arrives on the 256 trigger casts once and then leaves target
-					// mode. A touch confirm (num set) casts and stays in the mode for more casts.
+					// The back key (256) leaves target mode. A confirm by the select key or by touch (num
+					// set) casts and stays in the mode for more casts.
 					if ((shared_data.joyTrg & 256L) != 0L)
 					{
 						this.snd_req_sub(app, 3, 1);

@@ -14,9 +14,9 @@ public partial class gameSystem {
 		public sbyte[] c_menu_return = new sbyte[2];
 		public int[] code_put_work = new int[1];
 		public string[] code_put_work_str = new string[2];
-		public string[] dia_sub_str = new string[2];
+		public string[] dia_sub_str = { "", "" };
 		public string diaStr;
-		public string diaSubStr;
+		public string diaSubStr = "";
 		public int[] e_pos = new int[2];
 		public short[] kakin_hensu = new short[20];
 		public short[] keep_msg_game = new short[3];

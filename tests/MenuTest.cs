@@ -129,6 +129,35 @@ public class MenuTest
 		}
 	}
 
+	/// <summary>Item, a herb, the member: a tap on him heals him, a second (at full HP) is refused
+	/// by a dialog that a tap closes; the back key leaves the member choice for the list, spending
+	/// nothing.</summary>
+	[Fact]
+	public void TheBackKeyLeavesAnItemsMemberChoice()
+	{
+		try {
+			OnTheField(0);
+			App.scr_flg[590] = 2;
+			App.scr_hensu[394] = 5;
+			Key(KeyCode.Menu);
+			Entry(0);
+			Tap(149, 139);
+			Assert.Equal(176L, MnuFlg);
+			Tap(95, 570);
+			Assert.True(App.scr_hensu[394] > 5);
+			Assert.Equal(1, (int)App.scr_flg[590]);
+			Tap(95, 570);
+			Assert.Equal(2, (int)GameAtTitle.Shared("dialogFlg"));
+			Tap(480, 320);
+			Assert.Equal(0, (int)GameAtTitle.Shared("dialogFlg"));
+			Key(KeyCode.Escape);
+			Assert.Equal(48L, MnuFlg);
+			Assert.Equal(1, (int)App.scr_flg[590]);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
 	/// <summary>A controller (iCade) walks with its letter keys: D holds right down, C lets it go.</summary>
 	[Fact]
 	public void TheControllersKeysWalkThePlayer()
