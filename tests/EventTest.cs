@@ -170,10 +170,15 @@ public class EventTest
 			Assert.Equal(potions, App.scr_flg[591]);
 			ShopKey(gameSystem._KEY_DIR_SOFT1);
 			game.Run(30);
+			// The weapon shop opens after its keeper's words; the back key closes it.
 			Talk(4, 9);
+			Close();
 			Assert.Equal(1, App.scr_hensu[301]);
 			Assert.Equal(4, App.mnuMax);
 			Assert.Equal(new short[] { 70, 71, 190, 191 }, App.shop_item_list[..4]);
+			game.host.Key(UnityEngine.KeyCode.Escape);
+			game.Run(30);
+			Assert.Equal(0, App.scr_hensu[301]);
 		} finally {
 			game.ToTitle();
 		}

@@ -103,8 +103,9 @@ def common(lang):
     # A player event (gameSystem.13.cs, .55.cs; scr_flg[37] 0 on foot, 1 the ship, 2 the airship):
     # 27 leave the ship, 28 board the airship, 29 the airship landed. Talking to the world map's
     # slot 1 or 2 boards the ship or the airship. Move codes 85 / 86 walk to or off the ship / airship (.39.cs).
+    # 25: a shop that a script opened is left (gameSystem.40.cs), and closes.
     s.label(3)
-    for ev, lab in ((27, 41), (28, 42), (29, 43), (TALK, 44)):
+    for ev, lab in ((27, 41), (28, 42), (29, 43), (TALK, 44), (25, 47)):
         s.op(0x1A, EQ, 3, ev, ref(lab))
     s.label(6)
     s.op(0x18, 3, 0)
@@ -134,6 +135,9 @@ def common(lang):
     s.b += bytes([0x85, 0x80])
     s.label(46)
     s.b += bytes([0x86, 0x80])
+    s.label(47)
+    s.op(0x18, 301, 0)
+    s.op(0x01, ref(6))
     s.label(40)  # a warp: to where the warp stand-in's parameters say
     s.op(0x21, 0)
     s.op(0x01, ref(3))
@@ -156,8 +160,10 @@ def events(s):
     s.op(0x1C, ref(26), 318)
     s.op(0x24, ref(5), 1, ref(26))
     s.op(0x01, ref(24))
-    # A shop opened by the script: buy shop (1), goods list of the event's first parameter.
+    # A shop opened by the script, after the keeper's words: buy shop (1), goods list of the event's
+    # first parameter.
     s.label(21)
+    s.op(0x08, ref(102))
     s.op(0x18, 301, 1)
     s.op(0x01, ref(3))
     # The arena: its entry, then while a cup is entered, a round a battle; the cup's prize and the
@@ -284,7 +290,7 @@ TOWN_ACTS = [
     (2, 3, 8, 0, 8, 3, TALK, [], [([0xFD, MAYOR], '門番「町長の　許しが　出たか。通れ。\\E', 'Guard: The mayor allows it. Pass.\\E'),
                                   ([], '門番「ここは　通せない。\\E', 'Guard: You may not pass.\\E')]),
     (2, 3, 8, 0, 2, 9, TALK, [], [([], '道具屋「いらっしゃい。\\G(G=1,P=1)\\E', 'Item shop: Welcome.\\G(G=1,P=1)\\E')]),
-    (2, 3, 8, 0, 4, 9, SHOP, [[0xEC, 1]], []),
+    (2, 3, 8, 0, 4, 9, SHOP, [[0xEC, 1]], [([], '武器屋「いらっしゃい。\\E', 'Weapon shop: Welcome.\\E')]),
     (2, 3, 8, 0, 6, 9, TALK, [], [([], '買取屋「何を　売る？\\G(G=1,P=2)\\E', 'Buyer: What will you sell?\\G(G=1,P=2)\\E')]),
     (2, 3, 8, 0, 8, 9, ARENA, [], []),
     (2, 3, 8, 0, 10, 9, TALK, [], [([], '兵士「勝負だ！\\G(G=0,P=60)\\E', 'Soldier: Fight me!\\G(G=0,P=60)\\E')]),
