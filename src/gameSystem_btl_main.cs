@@ -29,11 +29,14 @@ public partial class gameSystem
 			btl_main_start_mov(app);
 			return;
 		}
-		// Auto battle is left with the first soft key; it takes effect at the next party turn.
-		// battle_auto_trg keeps one press from switching twice.
+		// Auto battle is left with the first soft key (its Return label, or the back key); it takes
+		// effect at the next party turn, and this turn's moves keep the auto pace
+		// (btl_auto_flg_chg_chk_flg). battle_auto_trg keeps one press from switching twice.
 		if (app.btl_auto_flg && battle_auto_trg == 0 && (shared_data.joyTrg & _KEY_DIR_SOFT1) != 0) {
 			snd_req_sub(app, KEY_DIR_3, 1);
 			app.btl_auto_flg = false;
+			app.btl_auto_flg_chg_chk_flg = true;
+			app.sftKeyChg = 0;
 			battle_auto_trg = 10;
 		}
 		// A fallen enemy fades out while btldeathTime (set by btl_death_set) runs; btl_char_disp
@@ -482,10 +485,11 @@ public partial class gameSystem
 			app.btl_pha = 5;
 			break;
 		case 5:
-			// Auto battle from here on: the command ring is skipped until the first soft key
-			// turns it off (btl_main).
+			// Auto battle from here on: the command ring is skipped until the first soft key, its
+			// Return label (3, the one the battle draws) or the back key, turns it off (btl_main).
 			snd_req_sub(app, KEY_DIR_4, 1);
 			app.btl_auto_flg = true;
+			app.sftKeyChg = 3;
 			battle_auto_trg = 10;
 			btl_main_auto_decide(app, act);
 			break;

@@ -243,6 +243,39 @@ public class BattleTest
 		}
 	}
 
+	/// <summary>Auto battle (the ring's second page, third button) runs turns with no input; its
+	/// Return label, or the back key, leaves it, and the ring is back on the next party turn.</summary>
+	[Fact]
+	public void AutoBattleRunsTurnsByItselfUntilTheReturnLabelOrTheBackKeyLeavesIt()
+	{
+		Encounter(SLIMES);
+		try {
+			app.btl_chr_no_death = 3 << Ply;
+			foreach (bool backKey in new[] { false, true }) {
+				Until(() => Ring());
+				if (app.btl_com_roll == 0) Tap(PAGE);
+				Until(() => Ring() && app.btl_com_roll == 1, 30);
+				Tap(RING2);
+				int turn = app.btl_turn_cnt;
+				Until(() => app.btl_turn_cnt >= turn + 2);
+				Assert.True(app.btl_auto_flg);
+				if (backKey) game.host.Key(UnityEngine.KeyCode.Escape);
+				else Tap(8);
+				Assert.False(app.btl_auto_flg);
+				Until(() => Ring());
+				Assert.True(Ring());
+			}
+			// An attack by touch lands.
+			app.btl_chr_no_death = 0;
+			int hp = app.btl_chr_hp[Ply];
+			Attack(Ply);
+			Until(() => Ring() || app.btl_pha == 19);
+			Assert.True(app.btl_chr_hp[Ply] < hp);
+		} finally {
+			Done();
+		}
+	}
+
 	[Fact]
 	public void TheEnemyUsesOnlySkillsItsEpPaysForAndNotTwiceInARow()
 	{
