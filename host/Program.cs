@@ -30,7 +30,7 @@ public static class Program
 			if (w[0] == "tap" && w.Length == 3) host.Tap(float.Parse(w[1]), float.Parse(w[2]));
 			else if (w[0] == "press" && w.Length == 4) host.Press(float.Parse(w[1]), float.Parse(w[2]), int.Parse(w[3]));
 			else if (w[0] == "swipe" && w.Length == 6) host.Swipe(float.Parse(w[1]), float.Parse(w[2]), float.Parse(w[3]), float.Parse(w[4]), int.Parse(w[5]));
-			else if (w[0] == "key" && w.Length >= 2 && Enum.TryParse(w[1], out KeyCode k)) host.Key(k, w.Length == 3 ? int.Parse(w[2]) : 1);
+			else if (w[0] == "key" && (w.Length == 2 || w.Length == 3) && Enum.TryParse(w[1], out KeyCode k)) host.Key(k, w.Length == 3 ? int.Parse(w[2]) : 1);
 			else if (w[0] == "pause" || w[0] == "resume") host.Pause(paused = w[0] == "pause");
 			else if (int.TryParse(w[0], out int n)) { if (!paused) for (int i = 0; i < n; i++) PacedFrame(host); }
 			else Console.Error.WriteLine("? " + line);
