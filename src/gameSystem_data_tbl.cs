@@ -1548,6 +1548,8 @@ public partial class gameSystem {
 	// 出現グループ 0-59: {候補0, 候補1, 候補2, 候補3, 最少数, 最多数, 上限つきモンスター, 上限}
 	// （逃げられる戦闘で 1 体だけのモンスターは中央の位置に置かれ、描かれないので最少数は 2）
 	// 60 以降: そのまま並べる固定編成
+	// 65-73: 闘技場の相手 65 + カップ + 難易度 + 回戦（tougijyou_emy_grp_name が名を出すモンスター 30-37 の 2 体組、72 と 73 はゴーレム。
+	// 1 体だけの固定編成は中央の位置に置かれ、モデルのない戦闘の位置表 btl_chr_2d_pos_set にないので 2 体）
 	public static readonly short[][] monster_group_tbl = {
 		new short[]{30, 31, 30, 31, 2, 3, -1, -1},	// 0
 		new short[]{30, 32, 31, 34, 2, 3, 34, 1},	// 1
@@ -1615,14 +1617,14 @@ public partial class gameSystem {
 		new short[]{30, 30},	// 63
 		new short[]{37},	// 64
 		new short[]{30, 30},	// 65
-		new short[]{30, 30},	// 66
-		new short[]{30, 30},	// 67
-		new short[]{30, 30},	// 68
-		new short[]{30, 30},	// 69
-		new short[]{30, 30},	// 70
-		new short[]{30, 30},	// 71
-		new short[]{30, 30},	// 72
-		new short[]{30, 30},	// 73
+		new short[]{31, 31},	// 66
+		new short[]{32, 32},	// 67
+		new short[]{33, 33},	// 68
+		new short[]{34, 34},	// 69
+		new short[]{35, 35},	// 70
+		new short[]{36, 36},	// 71
+		new short[]{37, 37},	// 72
+		new short[]{37, 37},	// 73
 		new short[]{30, 30},	// 74
 		new short[]{30, 30},	// 75
 		new short[]{30, 30},	// 76

@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Linq;
 using Xunit;
 
 /// <summary>The town's events through the shipped script: talking and a choice, a flag, boxes,
@@ -194,19 +195,35 @@ public class EventTest
 			Talk(8, 9);
 			Assert.Equal(5, App.scr_hensu[277]);
 			MethodInfo arena = typeof(gameSystem).GetMethod("tougijyou_ctrl", Any);
-			for (int i = 0; i < 3; i++) {
-				GameAtTitle.SetShared("joyTrg", gameSystem._KEY_DIR_SELECT);
-				arena.Invoke(Sys, new object[] { App });
+			// Keys on the arena's lists: select the first cup, the level's row key (0: the first level,
+			// marked), select it, Yes.
+			void Enter(long level) {
+				foreach (long key in new[] { gameSystem._KEY_DIR_SELECT, level, gameSystem._KEY_DIR_SELECT, gameSystem._KEY_DIR_SELECT }) {
+					GameAtTitle.SetShared("joyTrg", key);
+					arena.Invoke(Sys, new object[] { App });
+				}
+				GameAtTitle.SetShared("joyTrg", 0L);
 			}
-			GameAtTitle.SetShared("joyTrg", 0L);
+			// A round's battle, at the party's command ring (key 13): its line names the team, and
+			// its monsters are that team.
+			void Round(int round, string team) {
+				// The rounds are won without a blow, so the player is kept whole until then.
+				for (int i = 0; i < 3000 && !(game.host.Phase == 34 && App.btl_pha == 2 && Sys.sys_button_key[13, 2] > 0); i++) {
+					App.btl_chr_hp_write[0] = App.btl_chr_hp_max[0];
+					game.Run(1);
+				}
+				Assert.Equal(round, App.scr_hensu[28]);
+				Assert.Equal("Next: " + team + "!", App.scr_msg[0]);
+				short[] monsters = App.now_monster_group_tbl.Where(m => m >= 0).ToArray();
+				Assert.NotEmpty(monsters);
+				Assert.All(monsters, m => Assert.Equal(team, gameSystem.e_monster_name_tbl[m] + " Team"));
+			}
+			Enter(0);
 			Assert.Equal(900, Gold);
 			Assert.Equal(1, App.scr_flg[137]);
 			string[] teams = { "Slime Team", "Bat Team", "Wolf Team", "Goblin Team" };
 			for (int round = 0; round < 4; round++) {
-				game.RunUntil(() => game.host.Phase == 34 && App.btl_pha == 2);
-				Assert.Equal(round, App.scr_hensu[28]);
-				Assert.Equal(65 + round, App.scr_hensu[317]);
-				Assert.Equal("Next: " + teams[round] + "!", App.scr_msg[0]);
+				Round(round, teams[round]);
 				// The round's battle is won (the battle itself is the battle code's).
 				typeof(gameSystem).GetMethod("btl_main_victory", Any).Invoke(Sys, new object[] { App });
 				game.Run(100);
@@ -219,6 +236,10 @@ public class EventTest
 			Assert.Equal(1, App.scr_flg[120]);
 			Assert.Equal(potions + 1, App.scr_flg[591]);
 			Assert.Equal(0, App.scr_flg[137]);
+			// The level now open (its row, key 13) starts with its own first team.
+			Talk(8, 9);
+			Enter(1L << 13);
+			Round(0, "Bat Team");
 		} finally {
 			game.ToTitle();
 		}

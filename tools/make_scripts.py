@@ -172,9 +172,11 @@ def events(s):
     s.op(0x02, ref(30))
     s.op(0x1A, EQ, 18, 99, ref(29))
     s.label(25)
-    s.op(0x1C, ref(5), 18)          # the cup's group: 65 + cup * 4 + round
-    s.op(0x11, ref(5), 4)
+    s.op(0x1C, ref(5), 18)          # the round's team, as the arena names it: group 65 + cup + level + round
+                                    # (rows 65-73: two of monster 30 + cup + level + round, 72 and 73 golems)
     s.op(0x0F, ref(5), 65)
+    s.op(0x1C, ref(26), 19)
+    s.op(0x0F, ref(5), ref(26))
     s.op(0x1C, ref(26), 28)
     s.op(0x0F, ref(5), ref(26))
     s.op(0x18, 317, ref(5))
