@@ -860,10 +860,9 @@ public class GPLAY : MonoBehaviour,IModalDialogUser {
                 if (retry_cnt<2) {
                     retry_cnt++;
                     cloud_save_load_mode=2;
-                    cloud_save_load_flg=-1; 
-                    // The retry goes through mode 1, which reloads the server copy and compares
-                    // versions again before uploading.
-                    save_cloud(0,null,0,1,0);
+                    cloud_save_load_flg=7; 
+                    // The retry sends the prepared buffer again through the mode 2 upload.
+                    save_cloud_exec(save_cloud_ver,save_cloud_work,save_cloud_len,2,save_cloud_box);
 				} else {
                 	cloud_save_load_flg=2;
 				}
