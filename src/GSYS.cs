@@ -549,8 +549,8 @@ public class GSYS : MonoBehaviour {
 				//テクスチャ・メッシュ解放リクエスト発行
 				keep_read_fbx_name[no]="\0";
 			} else if (Glb.Wk.game_system.tex_tbl [no] != null && mode==1) {
-				Glb.Wk.game_system.tex_tbl [no] = null;
 				MonoBehaviour.Destroy (Glb.Wk.game_system.tex_tbl [no]);
+				Glb.Wk.game_system.tex_tbl [no] = null;
 				res_unload_req_flg = 1;
 				Glb.Wk.game_system.cobj_tex_del_flg [no] = false;
 				//テクスチャ・メッシュ解放リクエスト発行
@@ -653,7 +653,7 @@ public class GSYS : MonoBehaviour {
 			foreach(Transform child in childs){
 				if(string.Compare(child.gameObject.name, pname)==0){
 				cobj_data_obj[wep_obj_idx].transform.parent = child;
-				cobj_data_obj[wep_obj_idx].transform.rotation=new Quaternion(0,0,0,0);
+				cobj_data_obj[wep_obj_idx].transform.localRotation=Quaternion.identity;
 				cobj_data_obj[wep_obj_idx].transform.localPosition=new Vector3(0,0,0);
 				cobj_data_obj[wep_obj_idx].transform.localScale=new Vector3(1,1,1);
 				break;
@@ -759,6 +759,8 @@ public class GSYS : MonoBehaviour {
 							mat = Glb.Wk.game_system.makeMaterial (dst_mode, 0, dst_idx, isCull, 1, mode, 0,chg_tex_num,reset_mode);
 						}
 						new_mat [ii] = mat;
+					} else {
+						new_mat [ii] = childMRs[zz].materials [ii];
 					}
 				}
 				// Assigning the array replaces the renderer's materials. The old names are then

@@ -211,7 +211,7 @@ public partial class gameSystem: MonoBehaviour {
 						GSYS.obj_parent_set(0 + chr_no, 36 + chr_no, "shadow");
 					}
 				} else if (GSYS.cobj_data_obj[(int)(0 + chr_no)] != null) {
-					GSYS.cobj_data_obj[(int)(0 + chr_no)].transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+					GSYS.cobj_data_obj[(int)(0 + chr_no)].transform.rotation = Quaternion.identity;
 				}
 				if (mode == 0) {
 					if (i < 4) {
@@ -285,7 +285,7 @@ public partial class gameSystem: MonoBehaviour {
 					GSYS.obj_parent_set(0 + chr_no, 36 + chr_no, "shadow");
 				}
 			} else if (GSYS.cobj_data_obj[(int)(0 + chr_no)] != null) {
-				GSYS.cobj_data_obj[(int)(0 + chr_no)].transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+				GSYS.cobj_data_obj[(int)(0 + chr_no)].transform.rotation = Quaternion.identity;
 			}
 			if (mode == 0) {
 				if (i < 4) {
@@ -416,7 +416,7 @@ public partial class gameSystem: MonoBehaviour {
 				}
 			}
 		} else if (GSYS.cobj_data_obj[8 + no] != null) {
-			GSYS.cobj_data_obj[8 + no].transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+			GSYS.cobj_data_obj[8 + no].transform.rotation = Quaternion.identity;
 		}
 		if (pos >= 0) {
 			this.cobj_ani_type[8 + no] = 0;
