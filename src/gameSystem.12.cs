@@ -1051,7 +1051,7 @@ chr_idx_search(app, app.plyIdx, newX, newY, 0);
 
 									app.gchr_object_y[app.pshChr] = newY;
 
-									set_hit_atr(app, app.gchr_object_x[app.pshChr], app.gchr_object_y[app.pshChr], app.gchr_atr_size_x[num], app.gchr_atr_size_y[num], true);
+									set_hit_atr(app, app.gchr_object_x[app.pshChr], app.gchr_object_y[app.pshChr], app.gchr_atr_size_x[app.pshChr], app.gchr_atr_size_y[app.pshChr], true);
 
 								}
 
