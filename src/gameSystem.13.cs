@@ -995,7 +995,7 @@ public partial class gameSystem
                 return true;
             }
         }
-        return app.scr_flg[KEY_DIR_1] != 0 && x + width > app.scr_x - ofs - 60 && x < app.view_x + ofs + app.scr_put_dot_size_x + 60 && y + height > app.scr_y - ofs - 60 && y < app.scr_y + ofs + app.scr_put_dot_size_y + 60;
+        return app.scr_flg[KEY_DIR_1] != 0 && x + width > app.scr_x - ofs - 60 && x < app.scr_x + ofs + app.scr_put_dot_size_x + 60 && y + height > app.scr_y - ofs - 60 && y < app.scr_y + ofs + app.scr_put_dot_size_y + 60;
     }
 
     /// <summary>
