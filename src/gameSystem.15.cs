@@ -619,7 +619,7 @@ public partial class gameSystem
 			if(app.bcombo_ply_flg && chr_idx >= 4)
 			{
 				
-				a = skl_atk_num_get(app, skl_no, app.scr_hensu[394+app.scr_hensu[273]], app.scr_hensu[410+app.scr_hensu[269+chr_idx]]);	
+				a = skl_atk_num_get(app, skl_no, app.scr_hensu[394+app.scr_hensu[269+chr_idx]], app.scr_hensu[410+app.scr_hensu[269+chr_idx]]);	
 			}
 			else {
 				
