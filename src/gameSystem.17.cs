@@ -868,7 +868,7 @@ private int cock_wrt(GameLib app, int flg)
 						100, icade_col_par_get(), 0, 0, 0, 0,
 						0, 0);
 
-		if (app.menu_act_time != 0) {
+		if (app.menu_act_time > 0) {
 			setClipPop();
 		}
 
