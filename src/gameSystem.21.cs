@@ -1475,7 +1475,7 @@ public partial class gameSystem
                                         // Restores the amount dealt to the target, because the
                                         // actor's gain overwrote btl_damage_point.
                                         app.btl_damage_point = drain_dam;
-                                        if (skill_data_tbl[app.skillIdxSta][11] == 1 && non_death_chk(app, idx) == 0)
+                                        if (skill_data_tbl[app.skillIdxSta][11] != 1 && non_death_chk(app, idx) == 0)
                                         {
                                             app.dam_keep_tbl[idx] += app.btl_damage_point * -1;
                                             if (app.btl_chr_hp[idx] <= app.dam_keep_tbl[idx])
@@ -1923,7 +1923,8 @@ public partial class gameSystem
                                             state_flg = app.btl_chr_sp_write[idx];
                                         app.btl_chr_sp_write[idx] -= state_flg;
                                         app.btl_chr_sp[idx] = app.btl_chr_sp_write[idx];
-                                        app.scr_hensu[410 + app.scr_hensu[269 + idx]] = (short)app.btl_chr_sp[idx];
+                                        if (idx < shared_data.btl_ply_max)
+                                            app.scr_hensu[410 + app.scr_hensu[269 + idx]] = (short)app.btl_chr_sp[idx];
                                         dam_draw_req(app, shared_data.btl_act_que_tbl[0], state_flg, 1, 14, eff_type + dam_late);
 
                                         dam_eff_type = 2;//ステータスアップを上書き
