@@ -1134,7 +1134,10 @@ void btl_char_disp( GameLib app )
     }
 
     i3d_flush(app);
-    app.dam_ani_time--;
+    if(app.dam_ani_time>0)
+    {
+      app.dam_ani_time--;
+    }
 
     if(app.btl_auto_flg==true)
     {
