@@ -39,7 +39,7 @@ public partial class gameSystem {
 		if(	cnt == 0 && app.scr_msg_wait == 0 && app.chr_mov_flg == 0 && app.map_emy_flg  != 0 && 
 			app.scr_flg[KEY_DIR_25] != 2 && app.scr_flg[KEY_DIR_25] != 3 && exit_flg == 0) {
 				
-			if(app.ply_old_x != app.gchr_x[app.plyIdx] && app.ply_old_y != app.gchr_y[app.plyIdx]) {
+			if(app.ply_old_x != app.gchr_x[app.plyIdx] || app.ply_old_y != app.gchr_y[app.plyIdx]) {
 				moving = 1;
 			}
 				
