@@ -408,8 +408,8 @@ public partial class gameSystem {
 
 		//死亡無効を消さないようにしているフラグ対応
 		if(flg_keep2) {
-			// This is a plain assignment, so after a death btl_chr_flg holds only this bit.
-			app.btl_chr_flg[idx] = (0x2000000);
+			// This bit is added to btl_chr_flg, so bits set after the clear are kept.
+			app.btl_chr_flg[idx] |= (0x2000000);
 		}
 
 		if(guest_hp_lost) {
