@@ -366,7 +366,7 @@ public partial class gameSystem {
 	                	// The joy bits are raised only while a button is held (icade_btn_on_cnt).
 	                	// Only action 1 also raises the trigger bits. icade_joy_mem is always
 	                	// updated.
-	                	key = 1 << (int)sys_button_key[ i, 11];
+	                	key = 1L << (int)sys_button_key[ i, 11];
 	                	if (icade_btn_on_cnt > 0) {
 		                   	shared_data.joy |= key;
 		                  	shared_data.joyAdd |= key;
@@ -586,7 +586,7 @@ public partial class gameSystem {
 			if (idx != -1) {
 				int joy_typ = (int)sys_button_key[ idx, 11];
 				if (joy_typ != 0) {
-					key = 1 << joy_typ;
+					key = 1L << joy_typ;
 				}
 			}
 		}
