@@ -739,7 +739,7 @@ private void hen_gold_add( gameSystem.GameLib app, int gold )										//* 1802:
 	if( sint_get( app, app.scr_hensu, 308 ) > 99999999 ) {											//* 1804:
 		sint_set( app, app.scr_hensu, 308, 99999999 );												//* 1805:
 	}																								//* 1806:
-	if( gold < -99999999 ) {																		//* 1807:
+	if( gold < 0 ) {																		//* 1807:
 		sint_add( app, app.scr_hensu, 1005, gold * -1 );											//* 1808:
 		if( sint_get( app, app.scr_hensu, 1005 ) > 99999999 ) {										//* 1809:
 			sint_set( app, app.scr_hensu, 1005, 99999999 );											//* 1810:

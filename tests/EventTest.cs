@@ -152,13 +152,15 @@ public class EventTest
 	{
 		try {
 			ToTown();
-			int gold = Gold, potions = App.scr_flg[591];
+			int gold = Gold, potions = App.scr_flg[591], spent = App.scr_hensu[1005];
 			Talk(2, 9);
 			Close();
 			Assert.Equal(1, App.scr_hensu[301]);
 			Assert.Equal(new short[] { 0, 1, 21 }, App.shop_item_list[..3]);
 			ShopOne(1);
 			Assert.Equal(gold - 50, Gold);
+			// The record of gold spent counts the purchase.
+			Assert.Equal(spent + 50, App.scr_hensu[1005]);
 			Assert.Equal(potions + 1, App.scr_flg[591]);
 			ShopKey(gameSystem._KEY_DIR_SOFT1);
 			game.Run(30);
