@@ -469,6 +469,7 @@ public partial class gameSystem
 			if(start >= 0){
 				i = 1;
 				num_flg = 0;
+				num_str.Length = 0;
 				do {
 					code = get_scr_code(app,start+i,0);
 					if(code >= KEY_DIR_SHARP && code <= 57){ // '0' - '9'
