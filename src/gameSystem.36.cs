@@ -161,8 +161,7 @@ public partial class gameSystem {
                                     } else if (kk == 'T') {
                                         app.kaiwa_sel_flg = 1;
                                         app.kaiwa_time = 0;
-                                        app.kaiwa_time_add = (sbyte)(int.Parse(sjis_to_unicode(app.scr_data, app.scr_msg_idx + 1, 3)));
-                                        app.kaiwa_time_add /= 10;
+                                        app.kaiwa_time_add = (sbyte)(int.Parse(sjis_to_unicode(app.scr_data, app.scr_msg_idx + 1, 3)) / 10);
                                         if (app.kaiwa_time_add > KEY_DIR_18) {
                                             app.kaiwa_time_add = KEY_DIR_18;
                                         }
@@ -919,6 +918,7 @@ while (kakoi == 0);
                         // A warp is dropped when the player has 0 HP, after the warp characters
                         // are cleared.
                         if (app.gchr_hp[app.plyIdx] == 0) {
+                            app.scr_idx += 2;
                             break;
                         }
                         efe_wait_set(app, 1);

@@ -1137,6 +1137,7 @@ public partial class gameSystem
 						if (app.gchr_hp[app.plyIdx] == 0)
 						{
 							app.makParCnt = 0;
+							app.scr_idx += 2;
 						}
 						else
 						{
@@ -1235,6 +1236,7 @@ public partial class gameSystem
 					else
 					{
 						app.makParCnt = 0;
+						app.scr_idx += 2;
 					}
 					break;
 				case 34:
