@@ -723,9 +723,9 @@ public partial class gameSystem
 				{
 					j = 2;
 				}else if(app.gchr_x[app.plyIdx] >= 0 && app.gchr_y[app.plyIdx] >= 0 && app.gchr_x[app.plyIdx] <= 11940 && app.gchr_y[app.plyIdx] <= 2400
-						|| app.gchr_x[app.plyIdx] >= 0 && app.gchr_y[app.plyIdx] >= 9540 && app.gchr_x[app.plyIdx] <= 11940 && app.gchr_y[app.plyIdx] <= 9540)
+						|| app.gchr_x[app.plyIdx] >= 0 && app.gchr_y[app.plyIdx] >= 9540 && app.gchr_x[app.plyIdx] <= 11940 && app.gchr_y[app.plyIdx] <= 11940)
 				{
-					// The second test matches only y equal to 9540.
+					// The second test matches the lower band from y 9540 to the map edge.
 					j = 1;
 				}
 				i = enco_hosei_tbl[KEY_DIR_MOVE+j];
