@@ -626,6 +626,7 @@ public partial class gameSystem {
 						fname = string.Format("{0}{1, 2:d2}.{2}", dl_fname, data_download_tbl[data_download_idx], download_file_ext_tbl[data_download_tbl[data_download_idx]]);
 					}
 
+					www.Dispose();
 					www = new WWW(url + fname);
 					while (!www.isDone) {
 						if (www.error == null) data_download_progress_add = (short)(www.progress * 100);
@@ -714,8 +715,8 @@ public partial class gameSystem {
 		try {
 			chk_data = File.ReadAllBytes(path);
 			int	i;
-			for (i=0; i<chk_data.Length; i++) {
-				if (i >= 16 || chk_data[i] != data[i]) {
+			for (i=0; i<chk_data.Length || i<16; i++) {
+				if (i >= 16 || i >= chk_data.Length || chk_data[i] != data[i]) {
 					i = 9999;
 					break;
 				}
