@@ -557,7 +557,7 @@ public partial class gameSystem
 							{
 								moveX *= -1;
 							}
-							app.scr_x += moveX + (int)app.add_scr_y_work;
+							app.scr_x += moveX + (int)app.add_scr_x_work;
 						}
 						if (moveY + (int)app.add_scr_y_work <= limit)
 						{
@@ -767,7 +767,7 @@ public partial class gameSystem
 					// 65535 a blank cell is drawn.
 					if (parts == 65535)
 					{
-						parts = (int)this.map_null_parts_idx_tbl[(int)app.null_parts_map_num] & 255;
+						parts = (int)this.map_null_parts_idx_tbl[(int)app.null_parts_map_num] & 65535;
 					}
 					if (parts == 65535)
 					{
