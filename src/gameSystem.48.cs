@@ -701,6 +701,9 @@ public partial class gameSystem {
 				sped = (short)((sped * stat_rate + 99) / 100);
 			}
 			app.tama_spd[num] = sped;
+			// The projectile starts centred on its parent and already one velocity step along.
+			app.tama_x[num] = (app.gchr_x[oyaIdx] + (app.gchr_atr_size_x[oyaIdx] - app.tama_size_x[num]) / 2) * 0x0020 + app.tama_spd_x[num];
+			app.tama_y[num] = (app.gchr_y[oyaIdx] + (app.gchr_atr_size_y[oyaIdx] - app.tama_size_y[num]) / 2) * 0x0020 + app.tama_spd_y[num];
 			if ((flg & 128) != 0) {
 				if ((flg & 64) != 0) {
 					app.tama_sch[num] = near_mst_get(app,(short)(app.tama_x[num] / 32),(short)(app.tama_y[num] / 32),app.tama_height[num],app.tama_search_dis[num]);
@@ -710,9 +713,6 @@ public partial class gameSystem {
 				}
 				app.tama_cnt[num] = 2;
 			}
-			// The projectile starts centred on its parent and already one velocity step along.
-			app.tama_x[num] = (app.gchr_x[oyaIdx] + (app.gchr_atr_size_x[oyaIdx] - app.tama_size_x[num]) / 2) * 0x0020 + app.tama_spd_x[num];
-			app.tama_y[num] = (app.gchr_y[oyaIdx] + (app.gchr_atr_size_x[oyaIdx] - app.tama_size_y[num]) / 2) * 0x0020 + app.tama_spd_y[num];
 			app.tama_flg[num] |= flg;
 		}
 		return num;
