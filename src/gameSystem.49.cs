@@ -218,8 +218,8 @@ public partial class gameSystem {
 						dx -= dam_cen_tbl[5][0];
 						dy -= dam_cen_tbl[5][1];
 					} else {
-						dx -= dam_cen_tbl[(int)app.gchr_dam_atb[i]][0];
-						dy -= dam_cen_tbl[(int)app.gchr_dam_atb[i]][1];
+						dx -= dam_cen_tbl[(int)app.brk_hit_atr[i]][0];
+						dy -= dam_cen_tbl[(int)app.brk_hit_atr[i]][1];
 					}
 					draw_chr(app, KEY_DIR_21, dx, dy, pat, dy);
 					if (app.scr_flg[KEY_DIR_24] == 0 || app.scr_flg[1212] != 0) {
