@@ -186,7 +186,7 @@ public partial class gameSystem {
 		if(step < 1) {step = 1;}
 
 		int  r, g, b;
-		for(int i2 = 0; y1 < ii - step; y1 += step) {
+		for(int i2 = 0; y1 <= ii - step; y1 += step) {
 			r = r1 + ((r2-r1)*i2 / (sy-1));
 			g = g1 + ((g2-g1)*i2 / (sy-1));
 			b = b1 + ((b2-b1)*i2 / (sy-1));
