@@ -648,7 +648,7 @@ public partial class gameSystem {
 			}else {
 				fspd = lspd * 65536;
 			}
-			if( app.chg_key_flg == 0 && !( ( app.ply_efe_num >= 3 || app.ply_efe_num <= 5 ) && app.ply_efe_cnt >= 0 ) ) {
+			if( app.chg_key_flg == 0 && !( ( app.ply_efe_num >= 3 && app.ply_efe_num <= 5 ) && app.ply_efe_cnt >= 0 ) ) {
 				
 				// Straight moves keep full speed. Only moves with both axes non-zero are slowed.
 				if(  stx == 0 || sty == 0 ) {
