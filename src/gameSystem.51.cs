@@ -83,7 +83,7 @@ public partial class gameSystem
                     int area8 = app.gchr_spd_y[num] / KEY_DIR_20;
                     app.gchr_y[num] = app.gchr_object_y[num] += (short)area8;
                     if (app.gchr_spd_y[num] / KEY_DIR_20 == 0)
-                        app.gchr_y[num] = (short)((int)app.ply_act_mov_pos[area2 + 1] - (int)app.gchr_atr_size_y[num] / 2);
+                        app.gchr_y[num] = (short)((int)app.ply_act_mov_pos[area2 + 1] - ((int)app.gchr_atr_size_y[num] - 1));
                     if (num < 2)
                         app.ply_fmov_y[num] = (int)app.gchr_y[num] << 16;
                 }
@@ -551,6 +551,8 @@ public partial class gameSystem
           app.ply_fmov_x[0] = (int)app.gchr_x[0] << 16;
           app.ply_fmov_y[0] = (int)app.gchr_y[0] << 16;
           app.ply_fmov_muki[0] = app.gchr_muki[0];
+          app.ply_fmov_x[1] = (int)app.gchr_x[1] << 16;
+          app.ply_fmov_y[1] = (int)app.gchr_y[1] << 16;
         }
         else
           app.gchr_muki[(int)app.plyIdx] = (sbyte)3;
