@@ -509,7 +509,7 @@ public partial class gameSystem
                 app.worp_ret = -1;
 
 
-                if (mode == 0 || (app.map_data[mx][my] & 0xfff & 0x2000) != 0)
+                if (mode == 0 || (app.map_data[mx][my] & 0x2000) != 0)
                 {
                     chk = gctrl_chr_idx_search(app, num, (short)tex, (short)tey, 0x80 | mode);
                     if (chk != -1)
