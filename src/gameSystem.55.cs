@@ -687,11 +687,11 @@ public partial class gameSystem
                   }
                 }
                 else if (app.ply_up_cnt > 0) {
-                  app.ply_up_cnt = 0;
-                  if (app.plyIdx == 0) {
+                  if (app.plyIdx == 0 && (app.ply_up_cnt < KEY_DIR_8 || app.scr_flg[KEY_DIR_25] != 0)) {
                     shared_data.joyTrg |= 0x01000000;
                     shared_data.joy |= 0x01000000;
                   }
+                  app.ply_up_cnt = 0;
                 }
               }
               else {
