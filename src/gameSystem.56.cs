@@ -133,6 +133,7 @@ public partial class gameSystem
 			if (soubi_status_chk(app, app.plyIdx, 53248) == 0)
 			{
 				time = 0;
+				app.spike_time = time;
 			}
 			else
 			{
