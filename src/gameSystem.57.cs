@@ -258,9 +258,9 @@ public partial class gameSystem
 										// KEY_DIR_18. For example, 153 gives an index of 3 and an
 										// add of 15. The timed reply fires once kaiwa_time reaches
 										// 270.
-										app.kaiwa_time_add = (sbyte)int.Parse(sjis_to_unicode(app.scr_data, app.scr_msg_idx + 1, 3));
-										app.kaiwa_add_idx = (sbyte)(app.kaiwa_time_add % 10);
-										app.kaiwa_time_add /= 10;
+										arg1 = int.Parse(sjis_to_unicode(app.scr_data, app.scr_msg_idx + 1, 3));
+										app.kaiwa_add_idx = (sbyte)(arg1 % 10);
+										app.kaiwa_time_add = (sbyte)(arg1 / 10);
 										if (app.kaiwa_time_add > KEY_DIR_18)
 										{
 											app.kaiwa_time_add = KEY_DIR_18;
@@ -450,7 +450,7 @@ public partial class gameSystem
 								// give 120, which shows in full after 12 frames at an add of 10.
 								if (app.top_msg_flg != 2 && topMsgState != 2 && app.scr_msg_line < 3)
 								{
-									app.a_msg[app.scr_msg_line].Append(text);
+									app.scr_msg[app.scr_msg_line] += text;
 									app.scr_msg_cnt[app.scr_msg_line] += charCount;
 									app.scr_msg_cnt_max += charCount * 10;
 								}
