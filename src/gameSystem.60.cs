@@ -412,7 +412,7 @@ public partial class gameSystem
 										// With touch, left on row 5 or row 10 moves the cursor to
 										// the cloud title item. This needs never-flag 1 to be
 										// unset.
-										if( idx1 == 5 || (app.selOpt+app.selOptSta) == 10) {
+										if( idx1 == 5 || (app.selOpt == 10 && app.title_jump != 0) ) {
 											app.menu_title_mode_csr = 1;
 											snd_req_sub(app, KEY_DIR_3, 1);
 											app.joyCnt &= ~9L;
