@@ -567,7 +567,7 @@ public partial class gameSystem {
     	        i -= 5;
     	        app.selGrp = 1;
     	        app.selSys = i;
-    	        app.selEqu = app.scr_hensu[1013+app.scr_hensu[269+app.selSys-1]];
+    	        app.selEqu = ( app.selSys == 0 ) ? 0 : app.scr_hensu[1013+app.scr_hensu[269+app.selSys-1]];
     	        sel_ctrl_sub_init( app, 0, app.selEqu, 5, 1, 1 );
     	        snd_req_sub( app, KEY_DIR_4, 1 );
     	        u1 = 2;
@@ -606,7 +606,7 @@ public partial class gameSystem {
     	          app.scr_hensu[1013+j] = (short)app.selEqu;
     	        }
     	        app.selGrp = 0;
-    	        sel_ctrl_sub_init( app, 0, app.selSys, 5, 1, 1 );
+    	        sel_ctrl_sub_init( app, 0, app.selSys, app.player_max+1, 1, 1 );
     	      }
     	      
     	}else if(u1==0){

@@ -91,6 +91,27 @@ public class MenuTest
 		}
 	}
 
+	/// <summary>Tactics by keys: the member's tactic is set, and the cursor then stays on the rows
+	/// drawn (all members, then each one), so a confirm writes no other script variable.</summary>
+	[Fact]
+	public void TacticsSetByKeysKeepTheCursorOnTheMembersRows()
+	{
+		try {
+			OnTheField(0);
+			App.scr_hensu[1012] = 77;
+			int tactic = App.scr_hensu[1013 + App.scr_hensu[269]];
+			Key(KeyCode.Menu);
+			Entry(2);
+			foreach (KeyCode k in new[] { KeyCode.DownArrow, KeyCode.K, KeyCode.P, KeyCode.DownArrow, KeyCode.K, KeyCode.P }) Key(k);
+			Assert.Equal(tactic + 1, (int)App.scr_hensu[1013 + App.scr_hensu[269]]);
+			foreach (KeyCode k in new[] { KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.K, KeyCode.P, KeyCode.K, KeyCode.P }) Key(k);
+			Assert.InRange((int)App.selSys, 0, App.player_max);
+			Assert.Equal(77, (int)App.scr_hensu[1012]);
+		} finally {
+			game.ToTitle();
+		}
+	}
+
 	/// <summary>By touch, the field menu opens on a flick up from the bottom edge.</summary>
 	[Fact]
 	public void AFlickUpFromTheBottomOpensTheFieldMenu()
