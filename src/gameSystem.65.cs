@@ -124,7 +124,7 @@ public partial class gameSystem
         }
         else
         {
-          fillRectPolyAng(x, y, z, w, h, color, 0, ang);
+          fillRectRGB(x, y, w, h, (color & 0xFFFFFF) | unchecked((int)0xff000000), 0, 1);
           shared_data.draw_3d_flg = 1;
         }
       }
