@@ -264,7 +264,7 @@ public partial class gameSystem {
 			// データファイルへ書き込み
 			try {
 				Glb.Wk.game_system.fileStm1 = 
-					new System.IO.FileStream(mem_path+wok_name, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
+					new System.IO.FileStream(mem_path+wok_name, System.IO.FileMode.Create, System.IO.FileAccess.Write);
 				Glb.Wk.game_system.fileStm1.Write(rec_data, 0, len);
 			} catch (System.Exception  /** e */) {
 				rt = 1;
@@ -369,7 +369,7 @@ public partial class gameSystem {
 			// データファイルへ書き込み
 			try {
 				Glb.Wk.game_system.fileStm1 = 
-					new System.IO.FileStream(mem_path+wok_name, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
+					new System.IO.FileStream(mem_path+wok_name, System.IO.FileMode.Create, System.IO.FileAccess.Write);
 				Glb.Wk.game_system.fileStm1.Write(rec_data, 0, len);
 			} catch (System.Exception  /** e */) {
 				rt = 1;
