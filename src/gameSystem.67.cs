@@ -199,6 +199,7 @@ public partial class gameSystem
         // Measuring finishes only after enough passes reach the end of the string.
         tex_font_st = tex_font_ed;
 
+        UnityEngine.Object.Destroy( tex2 );
         tex2 = null;
         col2 = null;
 
@@ -1167,7 +1168,7 @@ public partial class gameSystem
         gcam.camera.near = near;
         gcam.camera.far = far;
         gcam.camera.transform.position = new Vector3( 0, 0, 0 );
-        gcam.camera.transform.rotation = new Quaternion( 0, 0, 0, 0 );
+        gcam.camera.transform.rotation = Quaternion.identity;
     }
 
     void g3d_req_init( float x, float y, float w, float h, float near, float far )
