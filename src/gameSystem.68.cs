@@ -537,7 +537,7 @@ public partial class gameSystem {
 							}
 							for( j = 0 ; j < 3 ; j++ ) {
 								if( key_flgp[j] != 0 && key_newidx[j] != -1 && old_mv_x[key_newidx[j]] != -1 ) {
-									onTouchEventSub( key_newidx[j], old_mv_x[j], old_mv_y[j], 1 );
+									onTouchEventSub( key_newidx[j], old_mv_x[key_newidx[j]], old_mv_y[key_newidx[j]], 1 );
 									point_cnt--;
 								}
 							}
@@ -545,7 +545,7 @@ public partial class gameSystem {
 							touch_id = key_newidx[i];
 							if( touch_id != -1 && old_mv_x[touch_id] != -1 ) {
 								//last はAndoridで最後のデータが取れない時用
-								onTouchEventSub( touch_id, old_mv_x[i], old_mv_y[i], 1 );
+								onTouchEventSub( touch_id, old_mv_x[touch_id], old_mv_y[touch_id], 1 );
 							}
 						}
 						
