@@ -836,7 +836,7 @@ public partial class gameSystem
                                             // ends. On success data_download_max is undone and i
                                             // is stepped back, so file i is hashed again on the
                                             // next pass of the loop.
-                                            if (sub_download_file_make(path, data_download_tbl[data_download_idx]) != 0)
+                                            if (sub_download_file_make(path, data_download_tbl[data_download_max]) != 0)
                                             {
                                                 app.gamMod = KEY_DIR_18;
                                                 data_download_end_flg = 3;
