@@ -915,11 +915,11 @@ public partial class gameSystem
 		// Splits num2 into a whole part (num2 / 256) and a low byte. The result is about a1w * a2w
 		// / 32: a1w = 100, a2w = 3 gives 800 * 0 + 50 * 24 / 16 = 75, then 75 / 8 = 9.
 		result = num * (num2 / 256);
-		// For num2 between -255 and -1, C# division truncates to 0 while num2 & 255 is num2 + 256,
-		// so the whole part -1 is supplied here as -num.
-		if (result == 0 && num2 < 0)
+		// For negative num2 that is not a multiple of 256, C# division truncates toward 0 while
+		// num2 & 255 counts up from the next lower multiple, so one more -num is added here.
+		if (num2 < 0 && (num2 & 255) != 0)
 		{
-			result = num * -1;
+			result += num * -1;
 		}
 		result += num / 16 * (num2 & 255) / 16;
 		// The cast to short wraps any result outside -32768..32767.
@@ -938,8 +938,13 @@ public partial class gameSystem
 			return 0;
 		}
 		num = this.get_sqrt(app, num);
-		// This is the sine of the angle scaled to 65535, signed by y2 - y1.
+		// This is the size of the sine of the angle scaled to 65535. The quadrant mapping below
+		// supplies the direction.
 		int num2 = (int)(((long)y2 - (long)y1) * 65535L / num);
+		if (num2 < 0)
+		{
+			num2 = -num2;
+		}
 		int num3 = 0;
 		// Finds the pair of sin90_tbl entries that brackets num2 and keeps the nearer index. The
 		// loop reads index num3 + 1 up to 90, so the table needs at least 91 entries. If no pair
