@@ -315,7 +315,9 @@ public partial class gameSystem {
 	// バッファの内容をセーブ
 	private int data_idx_save( GameLib app, sbyte[] datap, int id, int pos, int size )
 	{
-		return( setRecord( app, id, datap, size ) );
+		sbyte[] tmp_data = new sbyte[ size ];
+		System.Array.Copy( datap, pos, tmp_data, 0, size );
+		return( setRecord( app, id, tmp_data, size ) );
 	}
 	
 	// ロード
@@ -1003,7 +1005,7 @@ public partial class gameSystem {
 				if( gap_tmp > rap_tmp )
 				{
 					app.mini_scr_x += gap_tmp - app.map_cel_size / 2;
-					if( app.mini_scr_x > app.scr_max_x - app.scr_put_dot_size_x )
+					if( app.mini_scr_x > app.scr_max_x - app.mini_scr_put_dot_size_x )
 					{
 						app.mini_scr_x = app.scr_max_x - app.mini_scr_put_dot_size_x;
 					}
