@@ -310,8 +310,10 @@ public partial class gameSystem {
 				return;
 			}
 		} else {
-			x += (int)draw_ofx;
-			y += (int)draw_ofy;
+			if (x != -1 || y != -1 || szx != -1 || szy != -1) {
+				x += (int)draw_ofx;
+				y += (int)draw_ofy;
+			}
 			x1 = x;
 			y1 = y;
 			i = key_dir;
@@ -879,6 +881,7 @@ IN	mode	0	受付なし
 		_katamuki_key_work.base_degz = _katamuki_key_work.base_degy = _katamuki_key_work.base_degx = 0;
 		_katamuki_key_work.mv_degz   = _katamuki_key_work.mv_degy   = _katamuki_key_work.mv_degx   = 0;
 		_katamuki_key_work._katamuki_key           = 0;
+		_katamuki_key_work._key_asobix             = asobix;
 		_katamuki_key_work._key_asobiy             = asobiy;
 		_katamuki_key_work._katamuki_key_pos.x     = _katamuki_key_work._katamuki_key_pos.y = _katamuki_key_work._katamuki_key_pos.z = 9999;
 		_katamuki_key_work._katamuki_key_pos_old.x = _katamuki_key_work._katamuki_key_pos_old.y = _katamuki_key_work._katamuki_key_pos_old.z = 9999;
@@ -909,7 +912,7 @@ IN	mode	0	受付なし
 			ys2 = -1;
 		}
 		else ys2 = 1;
-		degxyz[0] = (short)(line_rad_get(0,0,x,(int)(ys2*Mathf.Sqrt(x*x + z*z))*180)/PI);
+		degxyz[0] = (short)(line_rad_get(0,0,x,(int)(ys2*Mathf.Sqrt(x*x + z*z)))*180/PI);
 		// Atan2 gives -180..180 degrees. Adding 180 and taking % 360 maps this to 0..359, so -90
 		// becomes 90 and +180 becomes 0.
 		degxyz[0] += 180;
