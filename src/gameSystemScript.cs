@@ -92,7 +92,7 @@ public partial class gameSystem
 		}
         else
         {
-            if ((app.ply_efe_num >= 3 || app.ply_efe_num <= 5) && app.ply_efe_cnt >= 0)
+            if ((app.ply_efe_num >= 3 && app.ply_efe_num <= 5) && app.ply_efe_cnt >= 0)
             {
                 if (num != app.plyIdx) {
                     return 1;
@@ -247,7 +247,7 @@ public partial class gameSystem
                     }
                 }
                 else if (moveIdx != -1 && app.gchr_x[num] == app.gchr_object_x[num] &&
-                         app.gchr_y[num] == app.gchr_object_y[num] && app.gchr_old_z[num] != 0 &&
+                         app.gchr_y[num] == app.gchr_object_y[num] && app.gchr_old_z[num] == 0 &&
                          app.gchr_add_pru_cnt[num] == 0 && app.gchr_rot_add[num] == 0) {
                     arrived = 1;
                 }
