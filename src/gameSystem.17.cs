@@ -1704,7 +1704,8 @@ private int cock_wrt(GameLib app, int flg)
 					_drawString("を下にフリックで", 815 + disp_size_ofs, work2 + 2);
 					_drawString("メニューを閉じます", 815 + disp_size_ofs, work2 + KEY_DIR_10);
 				} else {
-					_drawString("Flick to open menu.", 815 + disp_size_ofs, work2 + 2);
+					_drawString("Flick down to", 815 + disp_size_ofs, work2 + 2);
+					_drawString("close menu.", 815 + disp_size_ofs, work2 + KEY_DIR_10);
 				}
 
 				setFont(0, KEY_DIR_12);

@@ -471,8 +471,10 @@ public partial class gameSystem
 			if (japan){
 			_drawString("を下にフリックで", 815+disp_size_ofs, KEY_DIR_ASTER);
 			_drawString("メニューを閉じます", 815+disp_size_ofs, 67);
-			} else
-			_drawString("Flick to open menu.", 815+disp_size_ofs, KEY_DIR_ASTER);
+			} else {
+			_drawString("Flick down to", 815+disp_size_ofs, KEY_DIR_ASTER);
+			_drawString("close menu.", 815+disp_size_ofs, 67);
+			}
 			setFont(0, KEY_DIR_12);
 			}
 			draw_ptn_sub2(app, 194, 452, KEY_DIR_4, 100, 80, 0, 100, icade_col_par_get(), 0, 0, 0, 0, 0, 0);

@@ -158,7 +158,8 @@ public partial class gameSystem : MonoBehaviour {
 						_drawString("を下にフリックで",818-3+disp_size_ofs,mnuy+2);
 						_drawString("メニューを閉じます",818-3+disp_size_ofs,mnuy+22);
 					} else {
-						_drawString("Flick to open menu.",818-3+disp_size_ofs,mnuy+2);
+						_drawString("Flick down to",818-3+disp_size_ofs,mnuy+2);
+						_drawString("close menu.",818-3+disp_size_ofs,mnuy+22);
 					}
 					setFont(0, 24);
 				}
