@@ -817,7 +817,7 @@ public partial class gameSystem
 							ply = int.Parse(name.Substring(i, 1));
 							if(ply < app.player_max) {
 								ply = app.scr_hensu[269 + (ply)];
-								str = app.ply_name_tbl[ply];
+								str = get_chr_name(app, ply);
 							}
 							break;
 						default:
@@ -878,6 +878,7 @@ public partial class gameSystem
 					// below 4. Otherwise question marks appear.
 					if(app.title_jump == 0 && ply <= app.scr_hensu[31]) {
 						if(ply < 4) { 
+							if((ply == 3) && party_col_chg_chk(app, 1)) { ply = 6; }
 							str = app.ply_name_tbl[ply];
 						}else {
 							if(japan == true) { str = "？？？"; }
