@@ -215,7 +215,7 @@ public partial class gameSystem
 
       for(y = sy;y < max_y;++y) 
       {
-        if((app.map_ex_data[x][y]&0x3F) != 0xFF)
+        if((app.map_ex_data[x][y]&0xFF) != 0xFF)
         {
           // all_ptn holds 4 values per pattern (source x, source y, width, height), so pattern a
           // starts at a*4.
@@ -316,7 +316,7 @@ public partial class gameSystem
           // The left border is drawn only when the map starts right of the screen edge.
           if(x > 0)
           {
-            _fillRect(0,g,x,240);
+            _fillRect(0,g,x,640);
           }
         }
       }
@@ -748,7 +748,7 @@ public partial class gameSystem
     }
     else
     {
-      IdrawImageNumCut(app.all_idx[ptn],cx,cy,app.all_ptn[sad+0],app.all_ptn[sad+1],cwh,cht);
+      IdrawImageNumCut(app.all_idx[ptn],cx,cy,app.all_ptn[sad+0]+(cx-x),app.all_ptn[sad+1]+(cy-y),cwh,cht);
     }
   }
 
