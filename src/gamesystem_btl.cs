@@ -537,6 +537,7 @@ public partial class gameSystem
             // until used.
             app.req_dam_tbl[idx][0] = -1;
             app.req_dam_tbl_num[idx] = 0;
+            app.req_dam_tbl[idx][1] = 0;
             app.req_dam_tbl[idx][2] = 0;
             app.req_dam_tbl[idx][3] = -1;
             app.req_dam_tbl[idx][6] = -1;
