@@ -1,6 +1,6 @@
 // ゲームデータテーブル（アイテム・装備・スキル・モンスター・マップ・戦闘・エフェクト）
 //
-// Counts chosen here (the text tables of issue 6 index the same ids):
+// Counts chosen here (the text tables in gameSystem_text_tbl.cs index the same ids):
 //   items    : 334 ids. 0-69 tools (0 = healing herb, 1 = potion, 5 = ether, 10 = elixir,
 //              20 = bomb, 21 = antidote; the item AI takes 0-4 as HP, 5-9 as EP, 10-13 as HP/EP
 //              items), 70-189 weapons (70 = sword, 71 = spear), 190-249 armour
@@ -28,7 +28,7 @@
 //              used by name), help pictures (help_ptn_tbl) 100 (0-99), ally animations 27,
 //              enemy animations 7, arena (tougijyou_info_tbl) 4 cups x 3 levels,
 //              boss-war items 5 (0-4, name number = row).
-//   wep_str_tbl (issue 6's list, not declared here) is numeric: the attack of weapons 70-189
+//   wep_str_tbl (declared in gameSystem_text_tbl.cs) is numeric: the attack of weapons 70-189
 //              (120 entries; sword 12, spear 18 in this data).
 //   files    : Assets/Resources/map/map00_*.bytes (field), map/map01_*.bytes (town),
 //              map/parts01.png, tex/font00-06.png, tex/title1.png, tex/title2.png, set1_022.bytes.
