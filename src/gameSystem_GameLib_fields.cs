@@ -2,9 +2,9 @@ using UnityEngine;
 using System;
 using System.Text;
 
-// GameLib の作業領域（続き）: gameSystem.69.cs で宣言されていない GameLib のフィールド。
-// 配列はここで外側だけを確保する。ジャグ配列の内側は app_mem_init (gameSystem.41.cs) と
-// gctrl_mem_init (gameSystem.59.cs) が確保する。
+// GameLib の作業領域（続き）: gameSystem_GameLib_work.cs で宣言されていない GameLib のフィールド。
+// 配列はここで外側だけを確保する。ジャグ配列の内側は app_mem_init (gameSystem_skill_damage_sound.cs) と
+// gctrl_mem_init (gameSystem_cobweb_draw_mini_map.cs) が確保する。
 public partial class gameSystem {
 	public partial class GameLib{
 		// スクリプト変数・フラグ・セーブ

@@ -9,12 +9,12 @@ import struct
 FPS = 30
 # Effect numbers by the code that requests them.
 ATTACK = [0, 1, 2, 4, 5, 6, 8]               # get_btl_atk_efe_no, btl_nor_atk_efe_set
-WEAPON = [38, 47]                            # weapon extra hits (gameSystem.33.cs)
+WEAPON = [38, 47]                            # weapon extra hits (gameSystem_stats_gold_quick_save.cs)
 CAST = [122, 123, 124, 125]                  # get_eishou_efe
 DRAIN_HEAL = [0, 22, 41, 45, 106]            # drain_heal_efe_get
 SKILL = [27, 37, 59, 75, 76, 78, 85, 88, 110, 112, 120, 135, 140, 141, 145, 148, 159, 161, 169,
          171, 173, 208, 224, 238, 252, 253]  # skl_ran_efe_req's table
-DEATH_BOSS = [165, 167, 168, 179]            # enemy death (gameSystem.27.cs), boss attack
+DEATH_BOSS = [165, 167, 168, 179]            # enemy death (gameSystem_btl_death_queue.cs), boss attack
 LINKED = [0, 1, 3, 6, 10, 11, 12, 14, 15, 17, 31, 45, 60, 61, 62, 65, 67, 68, 69, 74, 77, 96, 97,
           100, 101, 103, 104, 107, 114, 115, 124, 133, 137, 143, 149, 152, 153, 155, 156, 157, 160,
           162, 178, 181, 194, 195, 196, 230, 231, 235]  # ani_link_req's rows

@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 # Writes the map files that gctrl_map_png_set and the map-load code read (Assets/Resources/map):
 # atr01, the part attributes (from byte 123, one byte a part: 0 floor, 21 wall, 3 sea; with no
-# attribute-1 part the wall blocks and the sea blocks on foot, gameSystem.47.cs), and for each
+# attribute-1 part the wall blocks and the sea blocks on foot, gameSystem_gctrl_map_write.cs), and for each
 # place NN (00 the world map, 01 the town, 08 field 8) mapNN_0 parts (u16 width, u16 height, u16 a
 # cell),
 # _1 overlay (u16 width, height, a byte a cell; 255 none), _2 scroll stops (count 0), _3 warps

@@ -100,10 +100,10 @@ def common(lang):
         s.op(0x1A, EQ, 3, act, ref(lab))
     s.label(24)
     s.op(0x08, ref(102))
-    # A player event (gameSystem.13.cs, .55.cs; scr_flg[37] 0 on foot, 1 the ship, 2 the airship):
+    # A player event (gameSystem_warp_run_scr.cs, gameSystem_gctrl_player_main.cs; scr_flg[37] 0 on foot, 1 the ship, 2 the airship):
     # 27 leave the ship, 28 board the airship, 29 the airship landed. Talking to the world map's
-    # slot 1 or 2 boards the ship or the airship. Move codes 85 / 86 walk to or off the ship / airship (.39.cs).
-    # 25: a shop that a script opened is left (gameSystem.40.cs), and closes.
+    # slot 1 or 2 boards the ship or the airship. Move codes 85 / 86 walk to or off the ship / airship (gameSystem_event_go_chk.cs).
+    # 25: a shop that a script opened is left (gameSystem_menu_proc_shop.cs), and closes.
     s.label(3)
     for ev, lab in ((27, 41), (28, 42), (29, 43), (TALK, 44), (25, 47)):
         s.op(0x1A, EQ, 3, ev, ref(lab))

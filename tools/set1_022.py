@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-# Writes Assets/Resources/set1_022.bytes, the monster file that monster_set (gameSystem.4.cs) reads:
+# Writes Assets/Resources/set1_022.bytes, the monster file that monster_set (gameSystem_icade_events_levels_monsters.cs) reads:
 # a u16 record count, a u16 value count per record, then per monster its values as little-endian
 # int16 (monster_dat_tbl columns 3 on): HP, EP, attack, defence, spirit, spirit defence, agility,
 # element, experience, gold, drop item, its chance, think number, skill set (1-based), flags.

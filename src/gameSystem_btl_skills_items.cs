@@ -1,8 +1,7 @@
 using UnityEngine;
 
 // Helpers around the battle that the result screen, the menus and the scripts share: element
-// ranks and learned skills, held items, equipment lists, portraits, and the map checks that the
-// same gap list names.
+// ranks and learned skills, held items, equipment lists, portraits, and map checks.
 public partial class gameSystem
 {
 	//============================================================
