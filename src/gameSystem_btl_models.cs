@@ -17,17 +17,17 @@ public partial class gameSystem: MonoBehaviour {
 	;
 		cha_ani_tbl = new int[] { 1, 13, 22, 25 };
 		for (i = 0; i < this.shared_data.btl_ply_max; i++) {
-			if ((app.btl_chr_flg[i] & 0x0004) == 0 && app.btl_chr_hp[i] > 0 && this.cobj_ani_type[(int)(0 + app.scr_hensu[269 + i])] > 0) {
+			if ((app.btl_chr_flg[i] & 0x0004) == 0 && app.btl_chr_hp[i] > 0 && this.cobj_ani_type[app.scr_hensu[269 + i]] > 0) {
 				chg_flg = 0;
 				fbx_idx = (int)app.scr_hensu[269 + i];
 				for (j = 0; j < 4; j++) {
-					if (cha_ani_tbl[j] != this.cobj_ani_type[(int)(0 + fbx_idx)]) {
-						obj_ani_end_set(app, cha_ani_tbl[j], 0 + fbx_idx, 3);
+					if (cha_ani_tbl[j] != this.cobj_ani_type[fbx_idx]) {
+						obj_ani_end_set(app, cha_ani_tbl[j], fbx_idx, 3);
 						chg_flg++;
 					}
 				}
-				if (chg_flg != 0 || GSYS.cobj_data_obj[(int)(0 + fbx_idx)] != null && !GSYS.cobj_data_obj[(int)(0 + fbx_idx)].animation.IsPlaying(this.anime_name_tbl[(int)this.cobj_ani_type[(int)(0 + fbx_idx)]])) {
-					btl_obj_animation_req(0 + fbx_idx, this.anime_name_tbl[(int)this.cobj_ani_type[(int)(0 + fbx_idx)]], 0.05f, 0);
+				if (chg_flg != 0 || GSYS.cobj_data_obj[fbx_idx] != null && !GSYS.cobj_data_obj[fbx_idx].animation.IsPlaying(this.anime_name_tbl[(int)this.cobj_ani_type[fbx_idx]])) {
+					btl_obj_animation_req(fbx_idx, this.anime_name_tbl[(int)this.cobj_ani_type[fbx_idx]], 0.05f, 0);
 				}
 			}
 		}
@@ -210,8 +210,8 @@ public partial class gameSystem: MonoBehaviour {
 						// Shadow object 36 + chr_no hangs under the model's "shadow" node.
 						GSYS.obj_parent_set(0 + chr_no, 36 + chr_no, "shadow");
 					}
-				} else if (GSYS.cobj_data_obj[(int)(0 + chr_no)] != null) {
-					GSYS.cobj_data_obj[(int)(0 + chr_no)].transform.rotation = Quaternion.identity;
+				} else if (GSYS.cobj_data_obj[chr_no] != null) {
+					GSYS.cobj_data_obj[chr_no].transform.rotation = Quaternion.identity;
 				}
 				if (mode == 0) {
 					if (i < 4) {
@@ -223,24 +223,24 @@ public partial class gameSystem: MonoBehaviour {
 				}
 				if (mode == 0) {
 					g3d_col_set_chr(app, i, 1f, 1f, 1f, 1f, 6);
-					if (GSYS.cobj_data_obj[(int)(0 + chr_no)] != null) {
-						GSYS.cobj_data_obj[(int)(0 + chr_no)].animation.playAutomatically = false;
-						GSYS.cobj_data_obj[(int)(0 + chr_no)].animation.Stop(this.anime_name_tbl[0]);
+					if (GSYS.cobj_data_obj[chr_no] != null) {
+						GSYS.cobj_data_obj[chr_no].animation.playAutomatically = false;
+						GSYS.cobj_data_obj[chr_no].animation.Stop(this.anime_name_tbl[0]);
 						for (j = 0; j < 27; j++) {
-							GSYS.cobj_data_obj[(int)(0 + chr_no)].animation[this.anime_name_tbl[j]].layer = this.anime_layer_tbl[j];
+							GSYS.cobj_data_obj[chr_no].animation[this.anime_name_tbl[j]].layer = this.anime_layer_tbl[j];
 						}
 					}
 					// Slots 4 and 5 are loaded but get a delete request and animation 9.
 					if (i >= 4) {
-						g3d_del_req(GSYS.cobj_data_obj[(int)(0 + chr_no)]);
+						g3d_del_req(GSYS.cobj_data_obj[chr_no]);
 						btl_animation_req(chr_no, 9, 0f, 0);
 					} else {
 						app.btl_chr_alpha_now[(int)i] = 1f;
 						if (app.btl_retry_flg != 0) {
-							this.cobj_ani_type[(int)(0 + chr_no)] = 1;
-							if (GSYS.cobj_data_obj[(int)(0 + chr_no)] != null) {
-								GSYS.cobj_data_obj[(int)(0 + chr_no)].animation.Play(this.anime_name_tbl[1]);
-								GSYS.cobj_data_obj[(int)(0 + chr_no)].animation.Stop(this.anime_name_tbl[15]);
+							this.cobj_ani_type[chr_no] = 1;
+							if (GSYS.cobj_data_obj[chr_no] != null) {
+								GSYS.cobj_data_obj[chr_no].animation.Play(this.anime_name_tbl[1]);
+								GSYS.cobj_data_obj[chr_no].animation.Stop(this.anime_name_tbl[15]);
 							}
 						} else {
 							btl_animation_req(chr_no, 1, 0f, 3);
@@ -284,8 +284,8 @@ public partial class gameSystem: MonoBehaviour {
 				if (mode == 0) {
 					GSYS.obj_parent_set(0 + chr_no, 36 + chr_no, "shadow");
 				}
-			} else if (GSYS.cobj_data_obj[(int)(0 + chr_no)] != null) {
-				GSYS.cobj_data_obj[(int)(0 + chr_no)].transform.rotation = Quaternion.identity;
+			} else if (GSYS.cobj_data_obj[chr_no] != null) {
+				GSYS.cobj_data_obj[chr_no].transform.rotation = Quaternion.identity;
 			}
 			if (mode == 0) {
 				if (i < 4) {
@@ -296,23 +296,23 @@ public partial class gameSystem: MonoBehaviour {
 			}
 			if (mode == 0) {
 				g3d_col_set_chr(app, i, 1f, 1f, 1f, 1f, 6);
-				if (GSYS.cobj_data_obj[(int)(0 + chr_no)] != null) {
-					GSYS.cobj_data_obj[(int)(0 + chr_no)].animation.playAutomatically = false;
-					GSYS.cobj_data_obj[(int)(0 + chr_no)].animation.Stop(this.anime_name_tbl[0]);
+				if (GSYS.cobj_data_obj[chr_no] != null) {
+					GSYS.cobj_data_obj[chr_no].animation.playAutomatically = false;
+					GSYS.cobj_data_obj[chr_no].animation.Stop(this.anime_name_tbl[0]);
 					for (j = 0; j < 27; j++) {
-						GSYS.cobj_data_obj[(int)(0 + chr_no)].animation[this.anime_name_tbl[j]].layer = this.anime_layer_tbl[j];
+						GSYS.cobj_data_obj[chr_no].animation[this.anime_name_tbl[j]].layer = this.anime_layer_tbl[j];
 					}
 				}
 				if (i >= 4) {
-					g3d_del_req(GSYS.cobj_data_obj[(int)(0 + chr_no)]);
+					g3d_del_req(GSYS.cobj_data_obj[chr_no]);
 					btl_animation_req(chr_no, 9, 0f, 0);
 				} else {
 					app.btl_chr_alpha_now[(int)i] = 1f;
 					if (app.btl_retry_flg != 0) {
-						this.cobj_ani_type[(int)(0 + chr_no)] = 1;
-						if (GSYS.cobj_data_obj[(int)(0 + chr_no)] != null) {
-							GSYS.cobj_data_obj[(int)(0 + chr_no)].animation.Play(this.anime_name_tbl[1]);
-							GSYS.cobj_data_obj[(int)(0 + chr_no)].animation.Stop(this.anime_name_tbl[15]);
+						this.cobj_ani_type[chr_no] = 1;
+						if (GSYS.cobj_data_obj[chr_no] != null) {
+							GSYS.cobj_data_obj[chr_no].animation.Play(this.anime_name_tbl[1]);
+							GSYS.cobj_data_obj[chr_no].animation.Stop(this.anime_name_tbl[15]);
 						}
 					} else {
 						btl_animation_req(chr_no, 1, 0f, 3);

@@ -803,7 +803,7 @@ public partial class gameSystem {
 		}
 		
 		
-		app.intFlg = app._intEve = false;;
+		app.intFlg = app._intEve = false;
 		// All system settings are cleared before the individual defaults below are written.
 		for(i = 0;i < SYS_KEY_BUTTON_ON;i++){
 			shared_data.sys_save[i] = 0;

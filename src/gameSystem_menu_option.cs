@@ -39,7 +39,7 @@ public partial class gameSystem
 			}
 			else if( app.sys_menu_pha == KEY_DIR_10 )
 			{
-				if( (shared_data.joyTrg & 196608L) != (long)0 )
+				if( (shared_data.joyTrg & 196608L) != 0 )
 				{
 					// Only the two prompt buttons are masked here, and subtracting 4 maps their
 					// key index to 0 (yes) or 1 (no).
@@ -68,14 +68,14 @@ public partial class gameSystem
 				{
 					app.selAsk = sel_ctrl(app);
 				}
-				if( (shared_data.joyTrg & gameSystem._KEY_DIR_SOFT1) != (long)0 )
+				if( (shared_data.joyTrg & gameSystem._KEY_DIR_SOFT1) != 0 )
 				{
 					snd_req_sub(app,KEY_DIR_3,1);
 					app.sys_menu_pha = KEY_DIR_9;
 					f = 1;
 					app.sftKeyChg2 = 0;
 				}
-				else if( (shared_data.joyTrg & (gameSystem._KEY_DIR_SELECT)) != (long)0 || f2 != 0 )
+				else if( (shared_data.joyTrg & (gameSystem._KEY_DIR_SELECT)) != 0 || f2 != 0 )
 				{
 					snd_req_sub(app,KEY_DIR_4,1);
 					f = 1;
@@ -143,7 +143,7 @@ public partial class gameSystem
 			{
 				// Back closes the menu, and so does a flick. The flick only counts while
 				// sys_save[KEY_DIR_17] is zero.
-				if( (shared_data.joyTrg & gameSystem._KEY_DIR_SOFT1) != (long)0 || (shared_data.sys_save[KEY_DIR_17] == 0 && flick_chk(KEY_DIR_ANA_ALL,-screen_ofx,0,screen_width,180,-screen_ofx,0,screen_width,100) == 3) )
+				if( (shared_data.joyTrg & gameSystem._KEY_DIR_SOFT1) != 0 || (shared_data.sys_save[KEY_DIR_17] == 0 && flick_chk(KEY_DIR_ANA_ALL,-screen_ofx,0,screen_width,180,-screen_ofx,0,screen_width,100) == 3) )
 				{
 					snd_req_sub(app,KEY_DIR_3,1);
 					// Setting menu_act_time to 5 delays the restore for the length of the closing
@@ -346,7 +346,7 @@ public partial class gameSystem
 							app.joyCnt = 0;
 							shared_data.joyTrg = 0;
 						}
-						if( (shared_data.joyTrg & _KEY_DIR_31) != (long)0 )
+						if( (shared_data.joyTrg & _KEY_DIR_31) != 0 )
 						{
 							if( app.menu_title_mode_csr != 0 )
 							{
@@ -360,7 +360,7 @@ public partial class gameSystem
 								opt_old_csr_idx = app.selOpt;
 							}
 						}
-						if( (shared_data.joyTrg & gameSystem._KEY_DIR_SELECT) != (long)0 && app.menu_title_mode_csr != 0 )
+						if( (shared_data.joyTrg & gameSystem._KEY_DIR_SELECT) != 0 && app.menu_title_mode_csr != 0 )
 						{
 							flag = 1;
 						}
@@ -399,7 +399,7 @@ public partial class gameSystem
 						{
 							if( app.menu_title_mode_csr == 0 )
 							{
-								if( (app.joyCnt & 8L) != (long)0 )
+								if( (app.joyCnt & 8L) != 0 )
 								{
 									int idx1;
 									if( app.selOptSta == 0 ) {
@@ -427,7 +427,7 @@ public partial class gameSystem
 							}
 							else
 							{
-								if( (app.joyCnt & 1L) != (long)0 )
+								if( (app.joyCnt & 1L) != 0 )
 								{
 									app.menu_title_mode_csr = 0;
 									snd_req_sub(app,KEY_DIR_3,1);
@@ -465,23 +465,23 @@ public partial class gameSystem
 					// Direct key and touch picks are handled only while no cursor or adjust keys
 					// are held.
 					if( (app.joyCnt
-					& 1225L) == (long)0 )
+					& 1225L) == 0 )
 					{
 						if( touch_mode == 0 ) {
 							if( app.selSubMnu == 0 ) {
 								if( (shared_data.joyTrg
-								& 520192L) != (long)0 )
+								& 520192L) != 0 )
 								{
 										app.selOpt = app.selOptSta+get_sc_key_idx(shared_data.joyTrg & 520192L);
 										snd_req_sub(app,KEY_DIR_3,1);
 								}
-								else if( (shared_data.joyTrg & 4194304L) != (long)0 ) {
+								else if( (shared_data.joyTrg & 4194304L) != 0 ) {
 									f = 1;
 								}
 							}
 							else {
 								if( (shared_data.joyTrg
-								& 12288L) != (long)0 )
+								& 12288L) != 0 )
 								{
 									i = get_sc_key_idx(shared_data.joyTrg & 12288L);
 									if( app.selAsk != i ) {
@@ -499,22 +499,22 @@ public partial class gameSystem
 								for( i = 0 ; i < 3 ; i++ ) {
 									// A finger on a volume bar selects that bar's row and
 									// overrides other touches.
-									if( (shared_data.joy & key_bit_analog[i]) != (long)0 ) {
+									if( (shared_data.joy & key_bit_analog[i]) != 0 ) {
 										app.selOpt = i;
 										break;
 									}
 								}
 								if( i >= 3 ) {
 									if( (shared_data.joyTrg
-									& 520192L) != (long)0 )
+									& 520192L) != 0 )
 									{
 										app.selOpt = app.selOptSta+get_sc_key_idx(shared_data.joyTrg & 520192L);
 										f = 1;
 									}
-									else if( (shared_data.joyTrg & gameSystem._KEY_DIR_SC_UP) != (long)0 ) {
+									else if( (shared_data.joyTrg & gameSystem._KEY_DIR_SC_UP) != 0 ) {
 										f = 2;
 									}
-									else if( (shared_data.joyTrg & gameSystem._KEY_DIR_SC_DN) != (long)0 ) {
+									else if( (shared_data.joyTrg & gameSystem._KEY_DIR_SC_DN) != 0 ) {
 										f = 3;
 									}
 								}
@@ -522,7 +522,7 @@ public partial class gameSystem
 							else
 							{
 								if( (shared_data.joyTrg
-								& 12288L) != (long)0 )
+								& 12288L) != 0 )
 								{
 									app.selAsk = get_sc_key_idx(shared_data.joyTrg & 12288L);
 									f = 1;
@@ -532,7 +532,7 @@ public partial class gameSystem
 					}
 					if( app.selSubMnu == 0 ) {
 						if( (app.joyCnt
-						& 9L) != (long)0 )
+						& 9L) != 0 )
 						{
 							if( app.title_jump == 1 ) {
 								if( app.selOptSta == 0 ) {
@@ -554,7 +554,7 @@ public partial class gameSystem
 						}
 						else if( app.selOpt < 3
 						&& (app.joyCnt
-						   & 192L) != (long)0 ) {
+						   & 192L) != 0 ) {
 							i = app.selOpt;
 							// Holding left or right speeds up the change, 1 to KEY_DIR_8 per
 							// frame. Volume wraps from 0 to 100 and from 100 to 0 only when it
@@ -563,7 +563,7 @@ public partial class gameSystem
 							if( app.genCnt >= KEY_DIR_8 ) {
 								app.genCnt = KEY_DIR_8;
 							}
-							if( (app.joyCnt & 128L) != (long)0 ) {
+							if( (app.joyCnt & 128L) != 0 ) {
 								if( shared_data.sys_save[sys_sav_tbl[i]] == 0 ) {
 									shared_data.sys_save[sys_sav_tbl[i]] = 100;
 								}
@@ -587,7 +587,7 @@ public partial class gameSystem
 							}
 							snd_vol_chg_idx(i,shared_data.sys_save[sys_sav_tbl[i]]);
 						}
-						else if( ((shared_data.joyTrg & 128L) != (long)0 || f == 2)
+						else if( ((shared_data.joyTrg & 128L) != 0 || f == 2)
 						){
 							snd_req_sub(app,KEY_DIR_3,1);
 							// There are two pages of six rows, starting at 0 and 6. Paging wraps
@@ -599,7 +599,7 @@ public partial class gameSystem
 							app.selOpt = app.selOptSta;
 							app.genCnt = 0;
 						}
-						else if( ((shared_data.joyTrg & 64L) != (long)0 || f == 3)
+						else if( ((shared_data.joyTrg & 64L) != 0 || f == 3)
 						){
 							snd_req_sub(app,KEY_DIR_3,1);
 							app.selOptSta+=6;
@@ -610,13 +610,13 @@ public partial class gameSystem
 							app.genCnt = 0;
 						}
 						else {
-							if( app.selOpt < 3 && (shared_data.joy & 192L) == (long)0 )
+							if( app.selOpt < 3 && (shared_data.joy & 192L) == 0 )
 							{
 								app.genCnt = 0;
 							}
 							for( i = 0 ; i < 3 ; i++ ) {
 								if( flag_y == 0 ) {
-									if( (shared_data.joy & key_bit_analog[i]) != (long)0 ) {
+									if( (shared_data.joy & key_bit_analog[i]) != 0 ) {
 										j = get_analog_item_bar_cur_pos(app,343,500,1,i+1);
 										// This maps a bar position of 0 to 500 onto 0 to 100. For
 										// example, 250 * 65535 / 500 = 32767, times 100 is
@@ -647,7 +647,7 @@ public partial class gameSystem
 								}
 							}
 							if( app.selOpt >= 3 ) {
-								if( (shared_data.joyTrg & gameSystem._KEY_DIR_SELECT) != (long)0 || f != 0 )
+								if( (shared_data.joyTrg & gameSystem._KEY_DIR_SELECT) != 0 || f != 0 )
 								{
 									// Row 10 does nothing while in battle, and it makes no sound
 									// there.
@@ -710,7 +710,7 @@ public partial class gameSystem
 							}
 						}
 					} else {
-						if( (shared_data.joyTrg & gameSystem._KEY_DIR_SELECT) != (long)0 || f != 0 )
+						if( (shared_data.joyTrg & gameSystem._KEY_DIR_SELECT) != 0 || f != 0 )
 						{
 							snd_req_sub(app,KEY_DIR_4,1);
 							app.selSubMnu = 0;
@@ -739,7 +739,7 @@ public partial class gameSystem
 								data_idx_save(app,shared_data.sys_save,0,0,gameSystem.SYS_KEY_BUTTON_ON);
 							}
 						}
-						else if( (app.joyCnt & 192L) != (long)0 ) {
+						else if( (app.joyCnt & 192L) != 0 ) {
 							snd_req_sub(app,KEY_DIR_3,1);
 							app.selAsk = (app.selAsk+1)&1;
 						}
@@ -771,14 +771,14 @@ public partial class gameSystem
 				data_idx_save(app,shared_data.sys_save,0,0,gameSystem.SYS_KEY_BUTTON_ON);
 				app.title_menu_end_flg = 0;
 			}
-			else if( (app.selSubMnu == 0 && (shared_data.joyTrg & gameSystem._KEY_DIR_SOFT1) != (long)0) || (shared_data.sys_save[KEY_DIR_17] == 0 && flick_chk(KEY_DIR_ANA_ALL,-screen_ofx,0,screen_width,180,-screen_ofx,0,screen_width,100) == 3) )
+			else if( (app.selSubMnu == 0 && (shared_data.joyTrg & gameSystem._KEY_DIR_SOFT1) != 0) || (shared_data.sys_save[KEY_DIR_17] == 0 && flick_chk(KEY_DIR_ANA_ALL,-screen_ofx,0,screen_width,180,-screen_ofx,0,screen_width,100) == 3) )
 			{
 				snd_req_sub(app,KEY_DIR_3,1);
 				app.menu_act_time = 5;
 				app.title_menu_end_flg = 1;
 				app.sftKeyChg = 0;
 			}
-			else if( app.selSubMnu != 0 && (shared_data.joyTrg & gameSystem._KEY_DIR_SOFT1) != (long)0 ) {
+			else if( app.selSubMnu != 0 && (shared_data.joyTrg & gameSystem._KEY_DIR_SOFT1) != 0 ) {
 				snd_req_sub(app,KEY_DIR_3,1);
 				app.selSubMnu = 0;
 			}

@@ -825,7 +825,7 @@ public partial class gameSystem
 							break;
 					}
 				}
-				init.Append(str);;
+				init.Append(str);
 			}
 			str2 = init.ToString();
 		}
@@ -889,7 +889,7 @@ public partial class gameSystem
 						else { str = "???"; }
 					}
 				}
-				init.Append(str);;
+				init.Append(str);
 			}
 			str2 = init.ToString();
 		}
