@@ -663,9 +663,10 @@ public partial class gameSystem
               }
               // When this setting is 0, a held 0x01000000 is swallowed from all four input words
               // and counted. On reaching KEY_DIR_8 frames, with scr_flg[KEY_DIR_25] at 0,
-              // 0x00400000 is injected as a long press. If the button is released earlier, player
-              // 0 gets 0x01000000 back on release as a short press. The count is not reset when
-              // the long press fires, so it fires only once per hold.
+              // 0x00400000 is injected as a long press. If the button is released earlier, or
+              // aboard a vessel where no long press fires, player 0 gets 0x01000000 back on
+              // release as a short press. The count is not reset when the long press fires, so it
+              // fires only once per hold.
               if (shared_data.sys_save[KEY_DIR_1] == 0) {
                 if ((shared_data.joy & 0x01000000) != 0 ||
                     (shared_data.joyTrg & 0x01000000) != 0 ||

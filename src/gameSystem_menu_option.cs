@@ -409,9 +409,10 @@ public partial class gameSystem
 										idx1 = app.selOpt % app.selOptSta;
 									}
 									if( GSYS.get_never_flg( 1 ) == 0 ) {
-										// With touch, left on row 5 or row 10 moves the cursor to
-										// the cloud title item. This needs never-flag 1 to be
-										// unset.
+										// With touch, left on row 5 moves the cursor to the cloud
+										// title item, and on row 10 to the Game Pad button, which
+										// is drawn only from the title. This needs never-flag 1 to
+										// be unset.
 										if( idx1 == 5 || (app.selOpt == 10 && app.title_jump != 0) ) {
 											app.menu_title_mode_csr = 1;
 											snd_req_sub(app, KEY_DIR_3, 1);
