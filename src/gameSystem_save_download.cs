@@ -580,7 +580,7 @@ public partial class gameSystem {
 	*****************************************************************/
 	public IEnumerator coroutine_data_download(GameLib app) {
 		// 追加データの元のURL・サーバ
-		string	url = "http://downloads.example/apk_files/AD00570000/";
+		string	url = "https://downloads.example/apk_files/AD00570000/";
 
 		string	path;
 		if (storage_mode == 1) path = sdcard_path;
@@ -661,7 +661,7 @@ public partial class gameSystem {
 	*****************************************************************/
 	public IEnumerator coroutine_data_chk(GameLib app) {
 		// 追加データの元のURL・サーバ
-		string	url = "http://downloads.example/apk_files/AD00570000/";
+		string	url = "https://downloads.example/apk_files/AD00570000/";
 
 		// バージョンファイルは_hs.binから取りに行く
 		string	fname = string.Format("{0}{1, 2:d2}_hs.bin", dl_fname, data_download_idx);

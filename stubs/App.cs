@@ -1,7 +1,7 @@
 // Stands in for the Unity engine: Screen, Time, Application, PlayerPrefs, Debug, Handheld and WWW.
 // Time counts the frames the host runs; the system language follows this machine's language setting;
-// PlayerPrefs keeps its keys in a file; WWW fetches over HTTP, with hosts mapped by the WWW_HOST_MAP
-// setting ("host=host:port;...") to a server on this machine.
+// PlayerPrefs keeps its keys in a file; WWW fetches over HTTP(S), with hosts mapped by the WWW_HOST_MAP
+// setting ("host=host:port;...", or "host=http://host:port" for a plain server) to a server on this machine.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -134,7 +134,7 @@ namespace UnityEngine
 			foreach (string pair in map.Split(';')) {
 				string[] kv = pair.Split('=');
 				if (kv.Length == 2 && Uri.TryCreate(url, UriKind.Absolute, out Uri u) && u.Host == kv[0].Trim())
-					return u.Scheme + "://" + kv[1].Trim() + u.PathAndQuery;
+					return (kv[1].Contains("://") ? kv[1].Trim() : u.Scheme + "://" + kv[1].Trim()) + u.PathAndQuery;
 			}
 			return url;
 		}

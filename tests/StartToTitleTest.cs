@@ -20,7 +20,7 @@ public class GameAtTitle : IDisposable
 	{
 		string root = RepoRoot();
 		server = new LocalDownloadServer(Path.Combine(root, "download"));
-		Environment.SetEnvironmentVariable("WWW_HOST_MAP", "downloads.example=127.0.0.1:" + server.Port);
+		Environment.SetEnvironmentVariable("WWW_HOST_MAP", "downloads.example=http://127.0.0.1:" + server.Port);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", persist);
 		Resources.Root = Path.Combine(root, "Assets", "Resources");
 
