@@ -193,8 +193,8 @@ public partial class gameSystem
 			if (xx > 0 && yy > 0)
 			{
 				this.drawTex_cut(app, idx, x - h, y - dw, alpha, 0, 1, sz);
-				app.@trans_mode = 0;
 			}
+			app.@trans_mode = 0;
 		}
 		this.shared_data.@sprite_hanten_flg = (int)(0);
 	}
