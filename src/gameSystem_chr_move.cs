@@ -1389,7 +1389,10 @@ short addY = difY = (short)(app.gchr_object_y[num] - app.gchr_y[num]);
 		// Other characters, and the player while scr_flg[KEY_DIR_25] is set, never warp.
 		if ((num != app.plyIdx && app.gchr_char_type[num] != 1) || (num == app.plyIdx && app.scr_flg[KEY_DIR_25] != 0)) {
 
-			app.gchr_flg[app.worp_chr_idx] = KEY_DIR_5;
+			// worp_chr_idx is -1 on a map without a warp character.
+			if (app.worp_chr_idx >= 0) {
+				app.gchr_flg[app.worp_chr_idx] = KEY_DIR_5;
+			}
 
 			return -1;
 

@@ -1,7 +1,9 @@
 public partial class gameSystem {
   private int gctrl_worp_hit_chk(GameLib app, int num, short x, short y, int mode) {
     if (num != app.plyIdx && app.gchr_char_type[num] != 1) {
-      app.gchr_flg[app.worp_chr_idx] = KEY_DIR_5;
+      if (app.worp_chr_idx >= 0) {
+        app.gchr_flg[app.worp_chr_idx] = KEY_DIR_5;
+      }
       return -1;
     }
     int i, j;
