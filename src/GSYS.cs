@@ -107,8 +107,9 @@ public class GSYS : MonoBehaviour {
 	}
 
 	void drender_wait() {
-		// Waits for OnPreRender to clear the flags, which shows a frame was drawn. It runs at most
-		// 100 passes of 10 ms, so about one second, then forces both flags to zero.
+		// Waits for OnPreRender to clear the flags, which shows a frame was drawn, then forces both
+		// flags to zero. OnPreRender runs on this same thread, so a pass of 10 ms that sees no frame
+		// ends the wait: no frame can come while it sleeps.
 		for (int ii=0;ii<100 && render_wait_flg>0;ii++) {
 			System.Threading.Thread.Sleep(10);
 			if (render_wait_flg_pre == 0) {
@@ -116,6 +117,8 @@ public class GSYS : MonoBehaviour {
 					render_wait_flg--;
 				}
 				System.Threading.Thread.Sleep(30);
+			} else {
+				break;
 			}
 		}
 		render_wait_flg=0;

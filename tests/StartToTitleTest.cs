@@ -169,7 +169,10 @@ public class StartToTitleTest
 	{
 		game.Run(1);
 		Assert.Equal(8, Slb.SndDrv.old_bgm_no);
+		var clock = System.Diagnostics.Stopwatch.StartNew();
 		game.host.Pause(true);
+		// No frame is drawn while the pause runs, so its render waits don't sleep out their second.
+		Assert.True(clock.ElapsedMilliseconds < 2000);
 		Assert.False(BgmPlaying());
 		game.host.Pause(false);
 		game.Run(30);
